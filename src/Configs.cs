@@ -591,6 +591,8 @@ namespace StormboundFalseSon
             CFGvoidGeodeCount = RegisterConfigInt(cfg, "Miscellaneous - Void Fields", "Void Fields Geode Count", voidGeodeCount, "The amount of spawned geodes that need to be destroyed to open the green portal in void fields. Setting this to 0 will open the green portal automatically after clearing void fields.", 0, 9);
             CFGvoidLightIntensity = RegisterConfigFloat(cfg, "Miscellaneous - Void Fields", "Geode Light Intensity", voidLightIntensity, "Intensity of the light emission from the void fields geodes. Set this to a higher value to make them easier to spot.", 0f, 10f, false, true);
             CFGvoidLightRange = RegisterConfigFloat(cfg, "Miscellaneous - Void Fields", "Geode Light Range", voidLightRange, "Range of the light emission from the void fields geodes. Set this to a higher value to make them easier to spot.", 0f, 50f, false, true);
+            // Every entry is bound now, so the fields take the file values when the switch is on.
+            UpdateConfigValues();
         }
 
         /// <summary>
