@@ -18,6 +18,7 @@ using EntityStates.MeridianEvent;
 using EntityStates.ShrineRebirth;
 using EntityStates.LightningStorm;
 using RoR2BepInExPack.GameAssetPathsBetter;
+using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 using Mono.Cecil.Cil;
 using MonoMod.Cil;
 using UnityEngine.Networking;

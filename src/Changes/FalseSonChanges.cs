@@ -21,7 +21,7 @@ using RoR2.Navigation;
 using EntityStates;
 using EntityStates.FalseSonBoss;
 using EntityStates.Destructible;
-using static StormboundFalseSon.Main;
+using static StormboundFalseSon.Changes.Main;
 using static StormboundFalseSon.Modules.Assets;
 using StormboundFalseSon.Modules;
 using RoR2.Projectile;
@@ -2179,7 +2179,7 @@ namespace StormboundFalseSon.Changes
             }
             // Sweeping lines are suspended for 8 seconds from the start of the leap.
             StormboundHardModeController.lineBlock = 8;
-            StormboundFalseSon.Main.StormboundKnockbackManager knockBackManager = self.characterBody.GetComponent<StormboundFalseSon.Main.StormboundKnockbackManager>();
+            StormboundFalseSon.Changes.Main.StormboundKnockbackManager knockBackManager = self.characterBody.GetComponent<StormboundFalseSon.Changes.Main.StormboundKnockbackManager>();
             if (knockBackManager != null)
             {
                 knockBackManager.blockCharge = EntityStates.PrimeMeridian.LunarGazeLaserCharge.duration;

@@ -10,7 +10,7 @@ using R2API;
 
 namespace StormboundFalseSon.Changes
 {
-    public class LaserChanges
+    public partial class LaserChanges
     {
         /// <summary>
         /// Passing false keeps the clone out of network registration, so each client instantiates
@@ -54,6 +54,7 @@ namespace StormboundFalseSon.Changes
 
         public void Initialize()
         {
+            lightPrefab.AddComponent<UnityEngine.Light>();
             On.RoR2.MeridianEventTriggerInteraction.Start += OnMeridianStart;
 
             On.EntityStates.PrimeMeridian.LunarGazeLaserCharge.OnEnter += OnLaserChargeEnter;
@@ -195,136 +196,6 @@ namespace StormboundFalseSon.Changes
                 // Linear ramp to laserLightIntensity over the charge duration, capped at 3. With
                 // intensity 2 and a 2 s charge, it is 1 after 1 s.
                 statueLight.intensity = Mathf.Min(3f, self.chargingStopwatch * (Configs.laserLightIntensity / LunarGazeLaserCharge.duration));
-            }
-        }
-
-        /// <summary>
-        /// orig is never called, so none of the state's own OnEnter runs. Stats, muzzle, eye
-        /// colours, aim ray and enemy finder all have to be set up here.
-        /// </summary>
-        private void OnLaserFireEnter(On.EntityStates.PrimeMeridian.LunarGazeLaserFire.orig_OnEnter orig, LunarGazeLaserFire self)
-        {
-            if (self.characterBody)
-            {
-                self.attackSpeedStat = self.characterBody.attackSpeed;
-                self.damageStat = self.characterBody.damage;
-                self.critStat = self.characterBody.crit;
-                self.moveSpeedStat = self.characterBody.moveSpeed;
-            }
-
-            // The attack sound plays from the arena centre, not from the statue.
-            Util.PlaySound(self.playAttackSoundString, MeridianEventTriggerInteraction.instance.arenaCenter.gameObject);
-            if (self.isAuthority)
-            {
-                self.characterBody.RecalculateStats();
-            }
-            AimAnimator aimAnimator = self.GetAimAnimator();
-            if (aimAnimator)
-            {
-                aimAnimator.enabled = true;
-            }
-            self.meridianStatueHeadObject = self.gameObject;
-            self.meridianStatueHeadTransform = self.meridianStatueHeadObject.transform;
-
-            MeshRenderer meshRenderer = MeridianEventTriggerInteraction.instance.colossusHeadEyeMeshRenderer.GetComponent<MeshRenderer>();
-
-            self.currentEyeColor = meshRenderer.material.GetColor("_Color");
-            self.currentEyeEmissionColor = meshRenderer.material.GetColor("_EmColor");
-
-            IEnumerable<HurtBox> results1;
-            if (self.meridianStatueHeadTransform)
-            {
-                ChildLocator component = self.meridianStatueHeadTransform.GetComponent<ChildLocator>();
-                if (component)
-                {
-                    self.muzzleTransform = component.FindChild("HeadMuzzleLaser");
-                }
-            }
-            // Plus variants get the second burst prefab. The effect is parented so it follows the
-            // muzzle.
-            UnityEngine.Object.Instantiate<GameObject>((self is LunarGazeLaserFirePlus) ? Main.burstEffectPrefab2 : Main.burstEffectPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation).transform.parent = self.muzzleTransform;
-
-            self.laserTargetStartTransform = MeridianEventTriggerInteraction.instance.arenaCenter;
-            self.aimRay = new Ray(self.meridianStatueHeadTransform.position, self.meridianStatueHeadTransform.forward);
-            self.enemyFinder = new BullseyeSearch();
-
-            if (self.characterBody)
-            {
-                self.enemyFinder.viewer = self.characterBody;
-            }
-
-            self.enemyFinder.maxDistanceFilter = self.maxDistance;
-            self.enemyFinder.maxAngleFilter = self.lockOnAngle;
-            self.enemyFinder.searchOrigin = self.aimRay.origin;
-            self.enemyFinder.searchDirection = self.aimRay.direction;
-
-            self.enemyFinder.filterByLoS = false;
-
-            self.enemyFinder.sortMode = BullseyeSearch.SortMode.Angle;
-            self.enemyFinder.teamMaskFilter = TeamMask.allButNeutral;
-
-            if (self.teamComponent)
-            {
-                self.enemyFinder.teamMaskFilter.RemoveTeam(self.teamComponent.teamIndex);
-            }
-
-            if (statueLight != null)
-            {
-                // Full configured intensity once firing starts. The 3 cap during charge does not
-                // apply here.
-                statueLight.intensity = Configs.laserLightIntensity;
-            }
-
-            // These values override the ones set just above. A 270° cone at 9999 range, with line
-            // of sight off, picks up every non-neutral target outside the statue's team, whatever
-            // way the head faces.
-            self.enemyFinder.searchOrigin = self.aimRay.origin;
-            self.enemyFinder.searchDirection = self.aimRay.direction;
-            self.enemyFinder.maxAngleFilter = 270f;
-            self.enemyFinder.maxDistanceFilter = 9999f;
-            self.enemyFinder.filterByLoS = false;
-            self.enemyFinder.RefreshCandidates();
-
-            results1 = self.enemyFinder.GetResults();
-
-            laserTargets = new List<LaserTargetInfo2>();
-            foreach (HurtBox hurtBox in results1)
-            {
-                if (hurtBox.healthComponent)
-                {
-                    CharacterBody characterBody = hurtBox.healthComponent.gameObject.GetComponent<CharacterBody>();
-
-                    // Only player-controlled bodies get a beam pair, so the list can be empty and
-                    // every later loop then does nothing.
-                    if (characterBody && characterBody.isPlayerControlled && self.muzzleTransform && laserAimPrefab)
-                    {
-                        LaserTargetInfo2 laserTargetInfo_ = new LaserTargetInfo2();
-                        laserTargetInfo_.laserEffect = UnityEngine.Object.Instantiate<GameObject>(laserAimPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation);
-
-                        Main.SetAlpha(laserTargetInfo_.laserEffect, 0.5f);
-
-                        // laserEffect is the aiming beam and laserEffect2 the damaging beam.
-                        // Exactly one of them is visible at a time, and laserActive records which.
-                        laserTargetInfo_.laserEffect2 = UnityEngine.Object.Instantiate<GameObject>((self is LunarGazeLaserFirePlus) ? Main.laserPrefab2 : Main.laserPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation);
-                        laserTargetInfo_.laserEffect.transform.parent = self.muzzleTransform;
-                        laserTargetInfo_.laserEffect2.transform.parent = self.muzzleTransform;
-
-                        ChildLocator childLocator = laserTargetInfo_.laserEffect.GetComponent<ChildLocator>();
-                        laserTargetInfo_.laserEffectEnd = childLocator.FindChild("LaserEnd");
-                        Util.PlaySound(self.playLoopSoundString, laserTargetInfo_.laserEffectEnd.gameObject);
-
-                        laserTargetInfo_.laserEffect2.SetActive(false);
-
-                        laserTargetInfo_.laserActive = false;
-                        laserTargetInfo_.hurtbox = hurtBox;
-                        laserTargetInfo_.body = characterBody;
-                        // The beam starts at the arena centre and sweeps onto the player during
-                        // lock-on.
-                        laserTargetInfo_.lastLockedOnPosition = self.laserTargetStartTransform.transform.position;
-
-                        laserTargets.Add(laserTargetInfo_);
-                    }
-                }
             }
         }
 
@@ -614,72 +485,6 @@ namespace StormboundFalseSon.Changes
                     string targetMuzzle = "HeadMuzzleLaser";
                     ModdedFireBullet(self, laserTargetInfo_, self.meridianStatueHeadTransform, ray, targetMuzzle, (vector2 - ray.origin).magnitude + 0.1f, vector2);
                 }
-            }
-        }
-
-        private void ModdedFireBullet(LunarGazeLaserFire self, LaserTargetInfo2 laserTargetInfo, Transform modelTransform, Ray aimRay, string targetMuzzle, float maxDistance, Vector3 vector)
-        {
-            // Bullets and the blast are only created on the authority. Other clients only move
-            // beams.
-            if (self.isAuthority)
-            {
-                DamageTypeCombo damageType = new DamageTypeCombo()
-                {
-                    damageType = DamageType.Generic,
-                    damageTypeExtended = DamageTypeExtended.Generic,
-                    damageSource = DamageSource.NoneSpecified
-                };
-
-                BulletAttack ba = new BulletAttack
-                {
-                    owner = self.gameObject,
-                    weapon = self.gameObject,
-                    origin = aimRay.origin,
-                    aimVector = aimRay.direction,
-                    minSpread = self.minSpread,
-                    maxSpread = self.maxSpread,
-                    bulletCount = (uint)1,
-                    damage = Configs.laserDamage * self.damageStat,
-                    force = self.force,
-                    damageType = damageType,
-                    muzzleName = targetMuzzle,
-                    hitEffectPrefab = null,
-                    procCoefficient = 1f,
-                    HitEffectNormal = false,
-                    radius = 0.6f,
-                    maxDistance = maxDistance,
-                    stopperMask = LayerIndex.entityPrecise.mask,
-                    hitMask = LayerIndex.CommonMasks.bullet
-                };
-                // The damaging beam carries stormboundLaser and a muzzle flash. The aiming beam
-                // carries stormboundLaserTargeting instead.
-                if (laserTargetInfo.laserActive)
-                {
-                    ba.AddModdedDamageType(DamageTypes.stormboundLaser);
-                    EffectManager.SimpleMuzzleFlash(Main.laserEffectPrefab, self.gameObject, targetMuzzle, false);
-                }
-                else
-                {
-                    ba.AddModdedDamageType(DamageTypes.stormboundLaserTargeting);
-                }
-                ba.Fire();
-
-                    // A small blast at the beam end goes off on every tick in both modes, and
-                    // never hits the statue itself.
-                    var blastAttack = new BlastAttack();
-                    blastAttack.attacker = self.gameObject;
-                    blastAttack.damageColorIndex = DamageColorIndex.Item;
-                    blastAttack.baseDamage = 1f;
-                    blastAttack.radius = 2f;
-                    blastAttack.falloffModel = BlastAttack.FalloffModel.None;
-                    blastAttack.procCoefficient = EntityStates.Destructible.LunarRainDeathState.explosionProcCoefficient;
-                    blastAttack.teamIndex = TeamIndex.Monster;
-                    blastAttack.damageType = (DamageType)131072;
-                    blastAttack.position = vector;
-                    blastAttack.baseForce = 0f;
-                    blastAttack.attackerFiltering = AttackerFiltering.NeverHitSelf;
-                    blastAttack.AddModdedDamageType(DamageTypes.stormboundLaserCrystal);
-                    blastAttack.Fire();
             }
         }
     }

@@ -800,7 +800,7 @@ namespace StormboundFalseSon.Changes
                             // and they are aimed from the boss toward the arena centre.
                             if (Main.hardMode && Configs.thunderPulseFissures > 0)
                             {
-                                body.StartCoroutine(FalseSonChanges.FireFissureColumn(body.transform.position, MeridianEventTriggerInteraction.instance.arenaCenter.position, body, 0f, Configs.thunderPulseFissures));
+                                body.StartCoroutine(FalseSonChanges.FireFissureColumn(body.transform.position, MeridianEventTriggerInteraction.instance.arenaCenter.position, body, 0f, Configs.thunderPulseFissures, false));
                             }
 
 

@@ -8,7 +8,7 @@ using UnityEngine.Networking;
 using UnityEngine.AddressableAssets;
 using RoR2BepInExPack.GameAssetPathsBetter;
 using StormboundFalseSon.Changes;
-using StormboundFalseSon.Changes.Main;
+using static StormboundFalseSon.Changes.Main;
 
 namespace StormboundFalseSon.Modules
 {
