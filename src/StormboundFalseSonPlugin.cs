@@ -1,6 +1,4 @@
 using BepInEx;
-using StormboundFalseSon.Changes;
-using StormboundFalseSon.Modules;
 
 namespace StormboundFalseSon
 {
@@ -24,9 +22,6 @@ namespace StormboundFalseSon
             PInfo = Info;
             Log.Init(Logger);
             Configs.SetupConfig(Config);
-            // Content is registered inside Awake, before the game collects the providers.
-            new ContentPacks().Initialize();
-            new Main().Initialize();
         }
     }
 }
