@@ -1,4 +1,6 @@
 using BepInEx;
+using StormboundFalseSon.Changes;
+using StormboundFalseSon.Modules;
 
 namespace StormboundFalseSon
 {
@@ -22,6 +24,9 @@ namespace StormboundFalseSon
             PInfo = Info;
             Log.Init(Logger);
             Configs.SetupConfig(Config);
+            // Content is registered inside Awake, before the game collects the providers.
+            new ContentPacks().Initialize();
+            new Main().Initialize();
         }
     }
 }

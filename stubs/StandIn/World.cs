@@ -38,6 +38,7 @@ namespace StandIn
             live.Clear(); started.Clear(); destroyQueue.Clear(); timedDestroys.Clear(); timers.Clear(); coroutines.Clear();
             Time.Reset();
             UnityEngine.Random.InitState(1);
+            UnityEngine.Networking.NetworkServer.Reset();
         }
 
         /// <summary>Advances the world by one fixed step.</summary>

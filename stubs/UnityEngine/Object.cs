@@ -241,6 +241,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren<Component>(false).Where(type.IsInstanceOfType).ToArray();
         public T[] GetComponentsInChildren<T>(bool includeInactive)
             => Hierarchy().Where(g => includeInactive || g.activeInHierarchy || g.isTemplateObject).SelectMany(g => g.GetComponents<T>()).ToArray();
         public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(true)); }
@@ -312,7 +313,7 @@ namespace UnityEngine
             var copy = new GameObject(false) { name = original.name + (map.Count == 0 ? "(Clone)" : ""), layer = original.layer, tag = original.tag, active = original.active };
             map[original] = copy;
             Transform t = (Transform)original.transform.MemberwiseCloneComponent();
-            t.children.Clear();
+            t.children = new List<Transform>();
             t.parentTransform = null;
             copy.Add(t, false);
             map[original.transform] = t;
@@ -339,6 +340,7 @@ namespace UnityEngine
                     object v = f.GetValue(src);
                     if (v == null) continue;
                     if (map.TryGetValue(v, out object mapped)) f.SetValue(dst, mapped);
+                    else if (v is Events.UnityEventBase) f.SetValue(dst, Activator.CreateInstance(v.GetType(), true));
                     else if (v is Array a && a.GetType().GetElementType().IsClass)
                     {
                         var na = (Array)a.Clone();
