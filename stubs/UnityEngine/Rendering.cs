@@ -100,7 +100,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        Material[] shared = new Material[0];
+        Material[] shared = { new Material((Shader)null) { name = "Default-Material" } };
         public bool receiveShadows = true;
         public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
         public int sortingOrder;

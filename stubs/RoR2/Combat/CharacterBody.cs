@@ -307,12 +307,15 @@ namespace RoR2
         // ---- temporary visual effects ----
         public TemporaryVisualEffect teslaFieldEffect;
         public static GameObject teslaFieldEffectPrefab = GameObject.CreateTemplate("TeslaFieldBuffEffect");
+        public TemporaryVisualEffect shockDamageEnergizedEffect;
+        public static GameObject shockDamageEnergizedEffectPrefab = GameObject.CreateTemplate("ShockDamageEnergizedEffect");
 
         public void UpdateAllTemporaryVisualEffects() => StandIn.Hooks.Chain<On.RoR2.CharacterBody.orig_UpdateAllTemporaryVisualEffects>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void orig_UpdateAllTemporaryVisualEffects()
         {
             UpdateSingleTemporaryVisualEffect(ref teslaFieldEffect, teslaFieldEffectPrefab, radius, HasBuff(RoR2Content.Buffs.TeslaField), "");
+            UpdateSingleTemporaryVisualEffect(ref shockDamageEnergizedEffect, shockDamageEnergizedEffectPrefab, radius, HasBuff(DLC3Content.Buffs.ShockDamageEnergized), "");
         }
 
         /// <summary>Shows the effect while active (an instance parented to the body) and removes it otherwise.</summary>
