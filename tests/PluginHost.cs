@@ -22,7 +22,8 @@ namespace StormboundFalseSon.Tests
         {
             get
             {
-                if (plugin != null) return plugin;
+                // Compared as a plain reference: the host object may be destroyed by a world reset.
+                if ((object)plugin != null) return plugin;
                 Directory.CreateDirectory(ConfigFolder);
                 File.WriteAllText(Path.Combine(ConfigFolder, StormboundFalseSonPlugin.PluginGUID + ".cfg"),
                     "[!!!IMPORTANT!!!]\nEnable Configuration = true\n\n[False Son]\nScaling Multiplier = 1.5\nLunar Ruin Damage Cap = 2\n");
