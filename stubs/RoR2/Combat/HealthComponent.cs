@@ -86,8 +86,9 @@ namespace RoR2
             float damage = damageInfo.damage;
             if (damageInfo.crit) damage *= attackerInfo.attackerBody ? attackerInfo.attackerBody.critMultiplier : 2f;
 
-            // Each lunar ruin stack adds 10 % damage.
-            float ruinBonus = 0.1f * body.GetBuffCount(DLC2Content.Buffs.lunarruin);
+            // Each lunar ruin stack adds 10 % to an attacker's damage (hits from no one, such as storm lightning, take none).
+            float ruinBonus = 0f;
+            if (attackerInfo.attackerBody) ruinBonus = 0.1f * body.GetBuffCount(DLC2Content.Buffs.lunarruin);
             damage *= 1f + ruinBonus;
 
             if ((damageInfo.damageType.damageType & DamageType.BypassArmor) == 0)
