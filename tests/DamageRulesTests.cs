@@ -1,5 +1,6 @@
 using R2API;
 using RoR2;
+using RoR2.PostProcessing;
 using StormboundFalseSon.Changes;
 using StormboundFalseSon.Modules;
 using Xunit;
@@ -89,10 +90,19 @@ namespace StormboundFalseSon.Tests
         {
             Game.Reset();
             CharacterBody victim = Game.Body();
+            var screenEffect = new ScreenDamageCalculatorDisabledSkills();
+            victim.screenDamageSkillsDisabled = screenEffect;
+            victim.healthComponent.screenDamageCalculator = screenEffect;
             DotController.InflictDot(victim.gameObject, Game.Body().gameObject, Main.devastatorDotIndex, 1.5f);
             StandIn.World.Run(Configs.devastatorDebuffInterval);
             Assert.Equal(1, victim.GetBuffCount(DLC2Content.Buffs.lunarruin));
             Assert.Contains(Util.sounds, s => s.soundString == "Play_item_use_BFG_zaps" && s.gameObject == victim.gameObject);
+            Assert.Contains(EffectManager.spawned, e => e.prefab == CoreChanges.devastatorEffect && e.effectData.rootObject == victim.gameObject);
+            // The debuff's last stack goes with the DoT, and its screen effect ends.
+            StandIn.World.Run(1f);
+            Assert.False(victim.HasBuff(Main.StormboundDevastatorDebuff));
+            Assert.Null(victim.healthComponent.screenDamageCalculator);
+            Assert.True(screenEffect.ended);
         }
 
         [Fact]

@@ -58,6 +58,7 @@ namespace StormboundFalseSon.Tests
             // src/'s lunar-ruin edit run against a method without the instructions it looks for.
             var edit = (ILContext.Manipulator)typeof(CoreChanges).GetMethod("LunarRuinDotFix", BindingFlags.Instance | BindingFlags.NonPublic)
                 .CreateDelegate(typeof(ILContext.Manipulator), new CoreChanges());
+            int logged = ManualLogSource.Lines.Count;
             StandIn.ILHooks.Add<On.RoR2.SetStateOnHurt.orig_SetFrozen>(edit);
             try
             {
@@ -69,6 +70,8 @@ namespace StormboundFalseSon.Tests
             finally
             {
                 StandIn.ILHooks.Remove<On.RoR2.SetStateOnHurt.orig_SetFrozen>(edit);
+                // The error is this test's own: other tests read the log for errors of the start.
+                ManualLogSource.Lines.RemoveRange(logged, ManualLogSource.Lines.Count - logged);
             }
         }
     }
