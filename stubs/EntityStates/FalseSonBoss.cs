@@ -359,7 +359,8 @@ namespace EntityStates.FalseSonBoss
         public float maxSpread;
         public float damageCoefficient = 1f;
         public float force = 100f;
-        public GameObject projectilePrefab;
+        /// <summary>The boss's lunar spike, as the state's configuration gives it.</summary>
+        public GameObject projectilePrefab = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.LunarSpikeBoss_prefab).WaitForCompletion();
         public static GameObject muzzleFlashEffectPrefab;
         public float stopwatch;
         public bool firedProjectile;
@@ -421,9 +422,18 @@ namespace EntityStates.FalseSonBoss
         public static float minimumDistanceBetweenDrops = 15f;
         public static float blastRadius = 10f;
         public static float blastDamageCoefficient = 2f;
-        public static GameObject rainCrashEffectPrefab;
+        public static GameObject rainCrashEffectPrefab = CrashEffect();
         public static GameObject warningEffectPrefab;
-        public static GameObject lunarShardPrefab;
+        /// <summary>The crystal each drop leaves.</summary>
+        public static GameObject lunarShardPrefab = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.LunarRain_prefab).WaitForCompletion();
+
+        /// <summary>The effect where a crystal lands.</summary>
+        static GameObject CrashEffect()
+        {
+            GameObject effect = GameObject.CreateTemplate("LunarRainCrashEffect");
+            effect.AddComponent<EffectComponent>();
+            return effect;
+        }
 
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.LunarRain.orig_OnEnter>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]

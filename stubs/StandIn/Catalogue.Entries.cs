@@ -174,11 +174,24 @@ namespace StandIn
             Add(RoR2_Base_Titan.TitanGoldMaster_prefab, () => Master("TitanGoldMaster",
                 "FireFist", "RechargeRocks", "FireMegaLaser", "Chase", "Wander"));
 
-            // The lunar rain spawner: a KillOnTimer whose duration FalseSonChanges sets.
+            // The lunar rain's crystal: a neutral body (token LUNARRAINSHARD) with a hurt box, a model that
+            // flashes, a "Body" machine for its death state, and a KillOnTimer whose duration FalseSonChanges sets.
             Add(RoR2_DLC2_FalseSonBoss.LunarRain_prefab, () =>
             {
                 GameObject rain = GameObject.CreateTemplate("LunarRain");
                 rain.AddComponent<NetworkIdentity>();
+                rain.AddComponent<TeamComponent>().teamIndex = TeamIndex.Neutral;
+                CharacterBody body = rain.AddComponent<CharacterBody>();
+                body.baseNameToken = "LUNARRAINSHARD_BODY_NAME";
+                body.baseMaxHealth = 100f;
+                HealthComponent healthComponent = rain.AddComponent<HealthComponent>();
+                rain.AddComponent<EntityStateMachine>().customName = "Body";
+                GameObject modelBase = Child(rain, "ModelBase");
+                GameObject model = Child(modelBase, "mdlLunarRain", typeof(FlashEmission));
+                ModelLocator modelLocator = rain.AddComponent<ModelLocator>();
+                modelLocator.modelTransform = model.transform;
+                modelLocator.modelBaseTransform = modelBase.transform;
+                Child(model, "HurtBox", typeof(HurtBox)).GetComponent<HurtBox>().healthComponent = healthComponent;
                 rain.AddComponent<KillOnTimer>().duration = 60f;
                 return rain;
             });
@@ -358,6 +371,7 @@ namespace StandIn
             body.baseRegen = 0f;
             body.levelRegen = 0f;
             HealthComponent healthComponent = bodyObject.AddComponent<HealthComponent>();
+            bodyObject.AddComponent<KinematicCharacterController.KinematicCharacterMotor>();
             bodyObject.AddComponent<CharacterMotor>();
             bodyObject.AddComponent<CharacterDirection>();
             bodyObject.AddComponent<InputBankTest>();
