@@ -50,10 +50,11 @@ namespace StormboundFalseSon.Tests
         {
             Game.Reset();
             float strikeSpeed = Main.strikeSpeed;
+            GameObject lightning = LunarGazeExitLeap.lightningPrefab;
             try
             {
                 Main.strikeSpeed = 1f;
-                if (!LunarGazeExitLeap.lightningPrefab) LunarGazeExitLeap.lightningPrefab = Load(GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeInstance_prefab);
+                if (!lightning) LunarGazeExitLeap.lightningPrefab = Load(GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeInstance_prefab);
                 CharacterBody player = Game.Body(new Vector3(0f, 0f, 60f), TeamIndex.Player, player: true);
                 CharacterBody boss = Boss(player);
                 EntityStateMachine machine = Enter(boss, new CorruptedPathsDash());
@@ -75,9 +76,11 @@ namespace StormboundFalseSon.Tests
                 Assert.All(strikes, s => Assert.Equal(0f, s.impactPosition.y));
                 Assert.All(strikes, s => Assert.Equal(Main.strikeSpeed * Configs.dashLightningDelay, s.workingImpactDelay, 4));
                 Assert.InRange(path.Length, 13, 18);
+                Assert.InRange(path[0], 3.5f, 4.5f);
+                Assert.InRange(boss.transform.position.z - path[^1], 0f, 4.5f);
                 for (int i = 1; i < path.Length; i++) Assert.InRange(path[i] - path[i - 1], 3.5f, 4.5f);
             }
-            finally { Main.strikeSpeed = strikeSpeed; }
+            finally { Main.strikeSpeed = strikeSpeed; LunarGazeExitLeap.lightningPrefab = lightning; }
         }
 
         [Fact]
