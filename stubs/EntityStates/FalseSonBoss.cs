@@ -421,7 +421,9 @@ namespace EntityStates.FalseSonBoss
         public static float minimumDistanceBetweenDrops = 15f;
         public static float blastRadius = 10f;
         public static float blastDamageCoefficient = 2f;
-        public static GameObject rainCrashEffectPrefab;
+        /// <summary>The crash effect the game's state configuration gives it (an effect template).</summary>
+        public static GameObject rainCrashEffectPrefab = CrashEffect();
+        static GameObject CrashEffect() { GameObject effect = GameObject.CreateTemplate("LunarRainCrashEffect"); effect.AddComponent<EffectComponent>(); return effect; }
         public static GameObject warningEffectPrefab;
         public static GameObject lunarShardPrefab;
 
