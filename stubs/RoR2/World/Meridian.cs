@@ -211,6 +211,9 @@ namespace RoR2
         {
             yield return new WaitForSeconds(workingImpactDelay);
             blastInfo.position = impactPosition;
+            // Lightning hits whatever stands under it, of any team, its attacker too.
+            blastInfo.teamIndex = TeamIndex.None;
+            blastInfo.attackerFiltering = AttackerFiltering.AlwaysHit;
             blastInfo.Fire();
             hasStruck = true;
             strikeIsActive = false;
