@@ -61,6 +61,8 @@ namespace RoR2
         public static string GetString(string token)
         {
             if (token == null) return null;
+            string added = R2API.LanguageAPI.Lookup(token);
+            if (added != null) return added;
             if (overlays.TryGetValue(token, out string o)) return o;
             return strings.TryGetValue(token, out string s) ? s : token;
         }
