@@ -421,7 +421,8 @@ namespace EntityStates.FalseSonBoss
         public static float minimumDistanceBetweenDrops = 15f;
         public static float blastRadius = 10f;
         public static float blastDamageCoefficient = 2f;
-        public static GameObject rainCrashEffectPrefab;
+        /// <summary>The crash effect (the game's state configuration gives it).</summary>
+        public static GameObject rainCrashEffectPrefab = GameObject.CreateTemplate("LunarRainCrashEffect").AddComponent<EffectComponent>().gameObject;
         public static GameObject warningEffectPrefab;
         public static GameObject lunarShardPrefab;
 
@@ -541,7 +542,8 @@ namespace EntityStates.FalseSonBoss
     public class LunarGazeExitLeap : BaseState
     {
         public static float duration = 1f;
-        public static GameObject lightningPrefab;
+        /// <summary>The meridian's lightning strike (the game's state configuration gives it).</summary>
+        public static GameObject lightningPrefab = (GameObject)StandIn.Catalogue.Load(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeInstance_prefab);
 
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.LunarGazeExitLeap.orig_OnEnter>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
