@@ -36,7 +36,7 @@ namespace StormboundFalseSon.Tests
                 Assert.Equal(locked + 2.5f, manager.timers[2], 1);
                 Assert.Equal(locked, manager.timers[3], 1);
                 Assert.All(new[] { boss.skillLocator.secondary, boss.skillLocator.utility, boss.skillLocator.special }, s => Assert.Equal(0, s.maxStock));
-                StandIn.World.Run(3f);
+                StandIn.World.Run(2.9f);
                 Assert.IsType<LunarGazeLaserCharge>(arena.colossusHead.GetComponent<EntityStateMachine>().state);
                 Assert.NotEqual(0, boss.skillLocator.primary.maxStock);
 

@@ -73,7 +73,8 @@ namespace EntityStates.PrimeMeridian
         public float force = 100f;
         public float damageCoefficient = 0.5f;
         public GameObject burstEffectPrefab;
-        public GameObject laserPrefab;
+        /// <summary>The damaging beam (the game's state configuration gives it): a line ending in "LaserEnd".</summary>
+        public GameObject laserPrefab = (GameObject)StandIn.Catalogue.Load(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_Titan.LaserTitanGold_prefab);
         public GameObject hitEffectPrefab;
         public GameObject effectPrefab;
         /// <summary>The hurt boxes the lasers point at.</summary>
@@ -107,7 +108,7 @@ namespace EntityStates.PrimeMeridian
                 stopwatch += dt;
                 fireStopwatch += dt;
                 UpdateTargettingLasers();
-                if (fireStopwatch >= 1f / fireFrequency)
+                if (fireStopwatch > 1f / fireFrequency)
                 {
                     if (isAuthority) FireAtTargets();
                     fireStopwatch = 0f;

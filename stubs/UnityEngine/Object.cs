@@ -345,8 +345,18 @@ namespace UnityEngine
                     {
                         // Arrays are serialized with the object: each copy gets its own, of values too.
                         var na = (Array)a.Clone();
-                        if (a.GetType().GetElementType().IsClass)
+                        Type et = a.GetType().GetElementType();
+                        if (et.IsClass)
                             for (int i = 0; i < na.Length; i++) if (na.GetValue(i) is object e && map.TryGetValue(e, out object m)) na.SetValue(m, i);
+                        // Structs (such as name and transform pairs) have their references pointed at the copies too.
+                        if (et.IsValueType && !et.IsPrimitive && !et.IsEnum)
+                            for (int i = 0; i < na.Length; i++)
+                            {
+                                object e = na.GetValue(i);
+                                foreach (FieldInfo ef in et.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                                    if (ef.GetValue(e) is object fv && map.TryGetValue(fv, out object m)) ef.SetValue(e, m);
+                                na.SetValue(e, i);
+                            }
                         f.SetValue(dst, na);
                     }
                     else if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
