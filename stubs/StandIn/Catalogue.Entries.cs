@@ -260,6 +260,9 @@ namespace StandIn
                 {
                     InteractableSpawnCard card = ScriptableObject.CreateInstance<InteractableSpawnCard>();
                     card.name = FileName(key);
+                    // The portal: a networked object the players can enter.
+                    card.prefab = GameObject.CreateTemplate(FileName(key).Substring(3));
+                    card.prefab.AddComponent<NetworkIdentity>();
                     return card;
                 });
             foreach (string key in new[] { RoR2_DLC2_Halcyonite.cscHalcyonite_asset, RoR2_Base_Golem.cscGolem_asset })

@@ -1,7 +1,8 @@
 // Stand-in for the game's directors and spawning: SpawnCard (and its character/interactable kinds),
 // DirectorPlacementRule, DirectorSpawnRequest, DirectorCore (TrySpawnObject places and instantiates),
-// DirectorCard, SceneDirector (interactable cards, credits, PopulateScene), CombatDirector (monster
-// cards, combat shrine activation), and the navigation graph (RoR2.Navigation) placement reads.
+// DirectorCard, SceneDirector (interactable cards, credits, PopulateScene), ClassicStageInfo (the stage's
+// monster cards), CombatDirector (monster cards, combat shrine activation), and the navigation graph
+// (RoR2.Navigation) placement reads.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -207,7 +208,17 @@ namespace RoR2
         }
     }
 
-    /// <summary>Spends monster credit on monster cards; the combat shrine asks it for one card and a wave of it.</summary>
+    /// <summary>The stage's own monster cards, which its combat directors draw from.</summary>
+    public class ClassicStageInfo : MonoBehaviour
+    {
+        public static ClassicStageInfo instance;
+        public List<DirectorCard> monsterCards = new List<DirectorCard>();
+
+        void Awake() { instance = this; }
+        void OnDestroy() { if (instance == (object)this) instance = null; }
+    }
+
+    /// <summary>Spends monster credit on monster cards (its own, or else the stage's); the combat shrine asks it for one card and a wave of it.</summary>
     public class CombatDirector : MonoBehaviour
     {
         public float creditMultiplier = 1f;
@@ -231,7 +242,7 @@ namespace RoR2
         public DirectorCard SelectMonsterCardForCombatShrine(float monsterCredit)
         {
             var selection = new WeightedSelection<DirectorCard>();
-            foreach (DirectorCard card in monsterCards)
+            foreach (DirectorCard card in monsterCards.Count > 0 || !ClassicStageInfo.instance ? monsterCards : ClassicStageInfo.instance.monsterCards)
                 if (card != null && card.IsAvailable() && card.cost <= monsterCredit) selection.AddChoice(card, card.selectionWeight);
             if (selection.Count == 0) return null;
             return selection.Evaluate((rng ??= new Xoroshiro128Plus(0UL)).nextNormalizedFloat);

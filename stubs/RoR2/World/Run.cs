@@ -215,8 +215,9 @@ namespace RoR2
         public ulong seed = 1;
         public DifficultyIndex selectedDifficulty = DifficultyIndex.Normal;
         public int stageClearCount;
-        public int loopClearCount => stageClearCount / stageClearsPerLoop;
-        public int stageClearCountInCurrentLoop => stageClearCount % stageClearsPerLoop;
+        /// <summary>The loops passed (a run may clear more stages than a loop holds before it loops).</summary>
+        public int loopClearCount;
+        public int stageClearCountInCurrentLoop => stageClearCount - loopClearCount * stageClearsPerLoop;
         public const int stageClearsPerLoop = 5;
         public float difficultyCoefficient = 1f;
         public float compensatedDifficultyCoefficient => difficultyCoefficient;
