@@ -15,7 +15,9 @@ namespace StormboundFalseSon.Tests
         static Run Stage(string sceneName, float difficulty = 1f)
         {
             Game.Reset();
-            Run run = new GameObject("Run").AddComponent<Run>();
+            var runObject = new GameObject("Run");
+            runObject.AddComponent<RunArtifactManager>();
+            Run run = runObject.AddComponent<Run>();
             run.difficultyCoefficient = difficulty;
             SceneDef sceneDef = ScriptableObject.CreateInstance<SceneDef>();
             sceneDef.cachedName = sceneName;
@@ -33,6 +35,7 @@ namespace StormboundFalseSon.Tests
             card.name = name;
             card.directorCreditCost = cost;
             card.prefab = GameObject.CreateTemplate(name);
+            card.prefab.AddComponent<UnityEngine.Networking.NetworkIdentity>();
             card.prefab.AddComponent<PurchaseInteraction>();
             return new DirectorCard { spawnCard = card, selectionWeight = 10 };
         }
@@ -134,6 +137,7 @@ namespace StormboundFalseSon.Tests
                 {
                     Stage("meridian");
                     Main.hardMode = hard;
+                    new GameObject("MeridianEvent").AddComponent<MeridianEventTriggerInteraction>();
                     CharacterBody boss = Game.Body();
                     var state = new SkyJumpDeathState();
                     boss.gameObject.AddComponent<EntityStateMachine>().SetState(state);
