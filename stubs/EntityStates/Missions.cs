@@ -106,8 +106,19 @@ namespace EntityStates.Missions.MiniGeodeTracker
 {
     public class Listening : EntityState
     {
-        public static ExpansionDef requiredExpansion;
-        public static string bannedFalseSonBossCompleteEventFlag = "";
+        /// <summary>The expansion the mini-geodes belong to, which asks for its own entitlement.</summary>
+        public static ExpansionDef requiredExpansion = Expansion();
+        public static string bannedFalseSonBossCompleteEventFlag = "FalseSonBossComplete";
+
+        static ExpansionDef Expansion()
+        {
+            ExpansionDef expansion = ScriptableObject.CreateInstance<ExpansionDef>();
+            expansion.name = "DLC2";
+            expansion.nameToken = "DLC2_NAME";
+            expansion.requiredEntitlement = ScriptableObject.CreateInstance<RoR2.EntitlementManagement.EntitlementDef>();
+            expansion.requiredEntitlement.name = "entitlementDLC2";
+            return expansion;
+        }
     }
 }
 
