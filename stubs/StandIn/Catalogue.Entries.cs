@@ -209,6 +209,7 @@ namespace StandIn
                 GameObject geode = GameObject.CreateTemplate("Geode");
                 geode.AddComponent<NetworkIdentity>();
                 geode.AddComponent<GeodeController>();
+                geode.AddComponent<EntityStateMachine>().customName = "Body";
                 Child(geode, "mdlGeode", typeof(MeshRenderer));
                 return geode;
             });
@@ -265,11 +266,16 @@ namespace StandIn
                     card.prefab.AddComponent<NetworkIdentity>();
                     return card;
                 });
+            // Character cards: a master (with its inventory) that spawns its body.
             foreach (string key in new[] { RoR2_DLC2_Halcyonite.cscHalcyonite_asset, RoR2_Base_Golem.cscGolem_asset })
                 Add(key, () =>
                 {
-                    SpawnCard card = ScriptableObject.CreateInstance<SpawnCard>();
+                    CharacterSpawnCard card = ScriptableObject.CreateInstance<CharacterSpawnCard>();
                     card.name = FileName(key);
+                    string name = card.name.Substring(3);
+                    card.prefab = Master(name + "Master");
+                    card.prefab.AddComponent<Inventory>();
+                    card.prefab.GetComponent<CharacterMaster>().bodyPrefab = Body(name + "Body", name.ToUpperInvariant() + "_BODY_NAME", 500f, 150f, 7f);
                     return card;
                 });
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's object model (Object, GameObject, Component, Behaviour, MonoBehaviour,
 // ScriptableObject): Unity's null rules, components on game objects, Instantiate copying a hierarchy,
-// and the message methods (Awake, OnEnable, Start, FixedUpdate, Update, OnDestroy) that StandIn.World runs.
+// and the message methods (Awake, OnEnable, Start, FixedUpdate, Update, OnDestroy) that StandIn.World runs;
+// hiding or showing a destroyed game object throws, as in Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -166,6 +167,12 @@ namespace UnityEngine
         public static void print(object message) => Debug.Log(message);
     }
 
+    /// <summary>Thrown when a destroyed object is used.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -205,6 +212,7 @@ namespace UnityEngine
         public Scene scene => default;
         public void SetActive(bool value)
         {
+            if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
             if (active == value) return;
             active = value;
             foreach (Behaviour b in components.OfType<Behaviour>().Where(b => b.enabled).ToList())

@@ -56,6 +56,17 @@ namespace RoR2
     {
         public bool noElites;
         public bool forbiddenAsBoss;
+
+        /// <summary>Spawns the master (on the request's team, if it overrides one) and its body at the place given.</summary>
+        public override SpawnResult DoSpawn(Vector3 position, Quaternion rotation, DirectorSpawnRequest spawnRequest)
+        {
+            SpawnResult result = base.DoSpawn(position, rotation, spawnRequest);
+            CharacterMaster master = result.spawnedInstance ? result.spawnedInstance.GetComponent<CharacterMaster>() : null;
+            if (!master) return result;
+            if (spawnRequest.teamIndexOverride.HasValue) master.teamIndex = spawnRequest.teamIndexOverride.Value;
+            master.SpawnBody(position, rotation);
+            return result;
+        }
     }
 
     public class DirectorPlacementRule

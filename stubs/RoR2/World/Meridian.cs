@@ -98,35 +98,30 @@ namespace RoR2
         }
 
         // The three ring/clear handlers hide the arena geodes with plain SetActive(false) calls on the
-        // fields (src's IL hooks remove exactly those instruction runs).
+        // fields (src's IL hooks remove exactly those instruction runs), then mark that they ran.
         public void OnMiddleRingStartFalling() => StandIn.Hooks.Chain<On.RoR2.MeridianEventTriggerInteraction.orig_OnMiddleRingStartFalling>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void orig_OnMiddleRingStartFalling()
         {
+            arenaGeode4.SetActive(false);
             middleRingFalling = true;
-            if (arenaGeode4)
-                arenaGeode4.SetActive(false);
         }
 
         public void OnOuterRingStartFalling() => StandIn.Hooks.Chain<On.RoR2.MeridianEventTriggerInteraction.orig_OnOuterRingStartFalling>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void orig_OnOuterRingStartFalling()
         {
+            arenaGeode3.SetActive(false);
             outerRingFalling = true;
-            if (arenaGeode3)
-                arenaGeode3.SetActive(false);
         }
 
         public void HandleEventClearedFX() => StandIn.Hooks.Chain<On.RoR2.MeridianEventTriggerInteraction.orig_HandleEventClearedFX>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void orig_HandleEventClearedFX()
         {
+            arenaGeode1.SetActive(false);
+            arenaGeode2.SetActive(false);
             eventClearedFXPlayed = true;
-            if (arenaGeode1 && arenaGeode2)
-            {
-                arenaGeode1.SetActive(false);
-                arenaGeode2.SetActive(false);
-            }
         }
     }
 
