@@ -1,5 +1,4 @@
 using System.Linq;
-using EntityStates;
 using EntityStates.FalseSonBoss;
 using EntityStates.ShrineRebirth;
 using RoR2;
