@@ -1,7 +1,8 @@
 // Stand-in for the game's directors and spawning: SpawnCard (and its character/interactable kinds),
 // DirectorPlacementRule, DirectorSpawnRequest, DirectorCore (TrySpawnObject places and instantiates),
-// DirectorCard, SceneDirector (interactable cards, credits, PopulateScene), CombatDirector (monster
-// cards, combat shrine activation), and the navigation graph (RoR2.Navigation) placement reads.
+// DirectorCard, SceneDirector (interactable cards, credits, PopulateScene), ClassicStageInfo (the stage's
+// monster cards), CombatDirector (monster cards, combat shrine activation), and the navigation graph
+// (RoR2.Navigation) placement reads.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,6 +56,17 @@ namespace RoR2
     {
         public bool noElites;
         public bool forbiddenAsBoss;
+
+        /// <summary>Spawns the master (on the request's team, if it overrides one) and its body at the place given.</summary>
+        public override SpawnResult DoSpawn(Vector3 position, Quaternion rotation, DirectorSpawnRequest spawnRequest)
+        {
+            SpawnResult result = base.DoSpawn(position, rotation, spawnRequest);
+            CharacterMaster master = result.spawnedInstance ? result.spawnedInstance.GetComponent<CharacterMaster>() : null;
+            if (!master) return result;
+            if (spawnRequest.teamIndexOverride.HasValue) master.teamIndex = spawnRequest.teamIndexOverride.Value;
+            master.SpawnBody(position, rotation);
+            return result;
+        }
     }
 
     public class DirectorPlacementRule
@@ -207,7 +219,17 @@ namespace RoR2
         }
     }
 
-    /// <summary>Spends monster credit on monster cards; the combat shrine asks it for one card and a wave of it.</summary>
+    /// <summary>The stage's own monster cards, which its combat directors draw from.</summary>
+    public class ClassicStageInfo : MonoBehaviour
+    {
+        public static ClassicStageInfo instance;
+        public List<DirectorCard> monsterCards = new List<DirectorCard>();
+
+        void Awake() { instance = this; }
+        void OnDestroy() { if (instance == (object)this) instance = null; }
+    }
+
+    /// <summary>Spends monster credit on monster cards (its own, or else the stage's); the combat shrine asks it for one card and a wave of it.</summary>
     public class CombatDirector : MonoBehaviour
     {
         public float creditMultiplier = 1f;
@@ -231,7 +253,7 @@ namespace RoR2
         public DirectorCard SelectMonsterCardForCombatShrine(float monsterCredit)
         {
             var selection = new WeightedSelection<DirectorCard>();
-            foreach (DirectorCard card in monsterCards)
+            foreach (DirectorCard card in monsterCards.Count > 0 || !ClassicStageInfo.instance ? monsterCards : ClassicStageInfo.instance.monsterCards)
                 if (card != null && card.IsAvailable() && card.cost <= monsterCredit) selection.AddChoice(card, card.selectionWeight);
             if (selection.Count == 0) return null;
             return selection.Evaluate((rng ??= new Xoroshiro128Plus(0UL)).nextNormalizedFloat);
