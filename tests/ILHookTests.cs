@@ -54,7 +54,7 @@ namespace StormboundFalseSon.Tests
         public void EditThatFindsNothingLogsAndLeavesTheMethodAsItWas()
         {
             Game.Reset();
-            Assert.DoesNotContain(ManualLogSource.Lines, l => l.Contains(" Hook ") && l.EndsWith(" failed!"));
+            Assert.DoesNotContain(PluginHost.StartLog, l => l.Contains(" Hook ") && l.EndsWith(" failed!"));
             // src/'s lunar-ruin edit run against a method without the instructions it looks for.
             var edit = (ILContext.Manipulator)typeof(CoreChanges).GetMethod("LunarRuinDotFix", BindingFlags.Instance | BindingFlags.NonPublic)
                 .CreateDelegate(typeof(ILContext.Manipulator), new CoreChanges());

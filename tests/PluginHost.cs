@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using StormboundFalseSon;
 using Xunit;
 
@@ -16,6 +17,8 @@ namespace StormboundFalseSon.Tests
     {
         public static readonly string ConfigFolder = Path.Combine(Path.GetTempPath(), "sfs-tests-" + Guid.NewGuid().ToString("N"));
         public static float StartScalingMult, StartLunarRuinCap;
+        /// <summary>What the start logged, through the loader's log and the engine's.</summary>
+        public static string[] StartLog, StartEngineLog;
         static StormboundFalseSonPlugin plugin;
 
         public static StormboundFalseSonPlugin Plugin
@@ -28,6 +31,8 @@ namespace StormboundFalseSon.Tests
                 File.WriteAllText(Path.Combine(ConfigFolder, StormboundFalseSonPlugin.PluginGUID + ".cfg"),
                     "[!!!IMPORTANT!!!]\nEnable Configuration = true\n\n[False Son]\nScaling Multiplier = 1.5\nLunar Ruin Damage Cap = 2\n");
                 plugin = Example.Host.Start(ConfigFolder);
+                StartLog = BepInEx.Logging.ManualLogSource.Lines.ToArray();
+                StartEngineLog = UnityEngine.Debug.logged.ToArray();
                 StartScalingMult = Configs.scalingMult;
                 StartLunarRuinCap = Configs.lunarRuinCap;
                 Configs.enableConfigs.Value = false;

@@ -19,8 +19,8 @@ namespace StormboundFalseSon.Tests
         public void StartRegistersTheContentAndSetsUpTheBoss()
         {
             _ = PluginHost.Plugin;
-            Assert.DoesNotContain(ManualLogSource.Lines, l => l.StartsWith("[Error") || l.StartsWith("[Fatal"));
-            Assert.DoesNotContain(Debug.logged, l => l.StartsWith("[Exception]") || l.StartsWith("[Error]"));
+            Assert.DoesNotContain(PluginHost.StartLog, l => l.StartsWith("[Error") || l.StartsWith("[Fatal"));
+            Assert.DoesNotContain(PluginHost.StartEngineLog, l => l.StartsWith("[Exception]") || l.StartsWith("[Error]"));
 
             ContentPack pack = ContentManager.allLoadedContentPacks.Single(p => p.identifier == StormboundFalseSonPlugin.PluginGUID);
             Assert.Equal(9, pack.effectDefs.Length);
