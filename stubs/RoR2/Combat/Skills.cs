@@ -24,11 +24,24 @@ namespace RoR2.Skills
 
     public static class SkillCatalog
     {
-        public static SkillDef[] _allSkillDefs = Array.Empty<SkillDef>();
+        /// <summary>The game's own skill defs (the boss's, by name and default cooldown) until content is indexed.</summary>
+        public static SkillDef[] _allSkillDefs = new[]
+        {
+            GameSkill("FissureSlamWindup", 8f), GameSkill("CorruptedPaths", 4f), GameSkill("CorruptedPaths", 20f),
+            GameSkill("TaintedOffering", 6f), GameSkill("Laser", 35f), GameSkill("LunarGazePlus", 35f), GameSkill("PrimeDevastator", 45f),
+        };
         public static IEnumerable<SkillDef> allSkillDefs => _allSkillDefs;
 
         /// <summary>Lists the given skill defs (the content area's ContentManager calls this).</summary>
         public static void SetSkillDefs(SkillDef[] newSkillDefs) => _allSkillDefs = (newSkillDefs ?? Array.Empty<SkillDef>()).Where(d => d != null).ToArray();
+
+        static SkillDef GameSkill(string skillName, float baseRechargeInterval)
+        {
+            SkillDef def = ScriptableObject.CreateInstance<SkillDef>();
+            def.skillName = skillName;
+            def.baseRechargeInterval = baseRechargeInterval;
+            return def;
+        }
     }
 }
 

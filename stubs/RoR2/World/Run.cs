@@ -1,5 +1,5 @@
 // Stand-in for the game's run and stage: Run (difficulty, stage counts, seeded generators, event flags,
-// expansions, unlocks), Stage, SceneDef, SceneInfo, SceneCatalog, DifficultyIndex/DifficultyCatalog,
+// expansions, unlocks, its RunArtifactManager), Stage, SceneDef, SceneInfo, SceneCatalog, DifficultyIndex/DifficultyCatalog,
 // Xoroshiro128Plus (a real seeded generator), WeightedSelection<T>, artifacts, unlockables, expansions
 // and entitlements.
 using System;
@@ -235,6 +235,7 @@ namespace RoR2
         {
             instance = this;
             SetSeed(seed);
+            if (!GetComponent<RunArtifactManager>()) gameObject.AddComponent<RunArtifactManager>();
         }
         public void SetSeed(ulong newSeed)
         {
