@@ -1,6 +1,6 @@
 // Stand-in for the game's players, users and their records: Chat (a record of what was said), Language,
 // LocalUserManager/LocalUser/UserProfile, NetworkUser, PlayerCharacterMasterController, RoR2.Stats
-// (StatDef, StatSheet), achievements (RegisterAchievement, BaseAchievement, artifact achievements),
+// (StatDef, StatSheet), achievements (RegisterAchievement, the achievement manager, BaseAchievement, artifact achievements),
 // the main menu's start event, TeleportHelper, and the few UI/HUD/networking/mannequin/item types.
 using System;
 using System.Collections.Generic;
@@ -62,10 +62,12 @@ namespace RoR2
         {
             if (token == null) return null;
             if (overlays.TryGetValue(token, out string o)) return o;
+            string added = R2API.LanguageAPI.Lookup(token);
+            if (added != null) return added;
             return strings.TryGetValue(token, out string s) ? s : token;
         }
         public static string GetStringFormatted(string token, params object[] args) => string.Format(GetString(token), args);
-        public static bool IsTokenInvalid(string token) => token == null || !strings.ContainsKey(token) && !overlays.ContainsKey(token);
+        public static bool IsTokenInvalid(string token) => token == null || !strings.ContainsKey(token) && !overlays.ContainsKey(token) && R2API.LanguageAPI.Lookup(token) == null;
         public string GetLocalizedStringByToken(string token) => GetString(token);
     }
 
@@ -77,7 +79,12 @@ namespace RoR2
         public readonly List<UnlockableDef> unlockables = new List<UnlockableDef>();
         public readonly List<string> achievements = new List<string>();
 
-        public void GrantUnlockable(UnlockableDef unlockableDef) { if (unlockableDef != null && !unlockables.Contains(unlockableDef)) unlockables.Add(unlockableDef); }
+        public void GrantUnlockable(UnlockableDef unlockableDef)
+        {
+            if (unlockableDef == null || unlockables.Contains(unlockableDef)) return;
+            unlockables.Add(unlockableDef);
+            AchievementManager.CheckAchievements(this);
+        }
         public bool HasUnlockable(UnlockableDef unlockableDef) => unlockables.Contains(unlockableDef);
         public bool HasAchievement(string achievementName) => achievements.Contains(achievementName);
         public void AddAchievement(string achievementName, bool isExternal) { if (!achievements.Contains(achievementName)) achievements.Add(achievementName); }
@@ -151,6 +158,44 @@ namespace RoR2
         }
     }
 
+    /// <summary>
+    /// The achievement system: the [RegisterAchievement] classes of the loaded assemblies, one of each tracked
+    /// per profile (made when the profile is first checked); each grants itself once its condition holds.
+    /// </summary>
+    public static class AchievementManager
+    {
+        static readonly Dictionary<UserProfile, List<BaseAchievement>> tracked = new Dictionary<UserProfile, List<BaseAchievement>>();
+
+        public static List<(RegisterAchievementAttribute def, Type type)> FindAchievementDefs()
+            => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .Where(t => !t.IsAbstract && typeof(BaseAchievement).IsAssignableFrom(t))
+                .Select(t => (def: (RegisterAchievementAttribute)Attribute.GetCustomAttribute(t, typeof(RegisterAchievementAttribute)), type: t))
+                .Where(d => d.def != null).ToList();
+
+        public static IReadOnlyList<BaseAchievement> GetAchievements(UserProfile profile)
+        {
+            if (tracked.TryGetValue(profile, out List<BaseAchievement> achievements)) return achievements;
+            achievements = tracked[profile] = new List<BaseAchievement>();
+            foreach (var (def, type) in FindAchievementDefs())
+            {
+                var achievement = (BaseAchievement)Activator.CreateInstance(type);
+                achievement.userProfile = profile;
+                achievement.identifier = def.identifier;
+                achievement.unlockableRewardIdentifier = def.unlockableRewardIdentifier;
+                achievement.granted = profile.HasAchievement(def.identifier);
+                achievements.Add(achievement);
+                achievement.OnInstall();
+            }
+            return achievements;
+        }
+
+        /// <summary>Grants each of the profile's achievements whose condition now holds.</summary>
+        public static void CheckAchievements(UserProfile profile)
+        {
+            foreach (BaseAchievement achievement in GetAchievements(profile)) if (!achievement.granted) achievement.Check();
+        }
+    }
+
     /// <summary>An achievement tracked for one profile: Grant records it and gives its unlockable.</summary>
     public abstract class BaseAchievement
     {
@@ -161,6 +206,8 @@ namespace RoR2
 
         public virtual void OnInstall() { }
         public virtual void OnUninstall() { }
+        /// <summary>Grants the achievement if its condition holds.</summary>
+        public virtual void Check() { }
         public void Grant()
         {
             if (granted) return;
@@ -178,7 +225,7 @@ namespace RoR2.Achievements.Artifacts
     public abstract class BaseObtainArtifactAchievement : BaseAchievement
     {
         public abstract ArtifactDef artifactDef { get; }
-        public void Check()
+        public override void Check()
         {
             ArtifactDef def = artifactDef;
             if (def != null && def.unlockableDef != null && userProfile != null && userProfile.HasUnlockable(def.unlockableDef)) Grant();
