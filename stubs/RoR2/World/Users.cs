@@ -64,8 +64,6 @@ namespace RoR2
             string added = R2API.LanguageAPI.Lookup(token);
             if (added != null) return added;
             if (overlays.TryGetValue(token, out string o)) return o;
-            string added = R2API.LanguageAPI.Lookup(token);
-            if (added != null) return added;
             return strings.TryGetValue(token, out string s) ? s : token;
         }
         public static string GetStringFormatted(string token, params object[] args) => string.Format(GetString(token), args);
