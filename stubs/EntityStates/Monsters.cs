@@ -122,7 +122,7 @@ namespace EntityStates.TitanMonster
         public static float baseDuration = 3f;
         public static string attackSoundString = "";
         public static GameObject effectPrefab;
-        public static GameObject rockControllerPrefab;
+        public static GameObject rockControllerPrefab = RockControllerPrefab();
         public float duration;
         public float stopwatch;
         public GameObject chargeEffect;
@@ -160,6 +160,15 @@ namespace EntityStates.TitanMonster
                 }
                 if (isAuthority) outer.SetNextStateToMain();
             }
+        }
+
+        /// <summary>The networked rock controller the state raises (what the game's state configuration assigns).</summary>
+        static GameObject RockControllerPrefab()
+        {
+            GameObject rock = GameObject.CreateTemplate("TitanRockController");
+            rock.AddComponent<TitanRockController>();
+            rock.AddComponent<UnityEngine.Networking.NetworkIdentity>();
+            return rock;
         }
 
         public override void OnExit() => StandIn.Hooks.Chain<On.EntityStates.TitanMonster.RechargeRocks.orig_OnExit>()(this);
