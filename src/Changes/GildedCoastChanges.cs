@@ -343,8 +343,9 @@ namespace StormboundFalseSon.Changes
                 }
             }
 
-            // The new timer starts at 75 s and only counts down once the boss is active.
-            timers.Add(75);
+            // The new timer starts at the configured extinguish time and only counts down once
+            // the boss is active.
+            timers.Add(Configs.coastBeaconTimer);
             if (!bossActive)
             {
                 yield return new WaitUntil(() => bossActive == true);
@@ -368,10 +369,10 @@ namespace StormboundFalseSon.Changes
             }
             string stageBaseName = stage.sceneDef.cachedName;
 
-            if (stageBaseName == "goldshores")
+            if (stageBaseName == "goldshores" && Configs.coastBonusChest)
             {
                 // Fixed spot on the gold beach for the extra chest, spawned on every visit to that
-                // stage.
+                // stage while the bonus chest is on.
                 Vector3 pos = new Vector3(76.39f, -10.300f, -111.200f);
                 Vector3 rot = Vector3.zero;
 

@@ -126,7 +126,7 @@ namespace EntityStates.Interactables.GoldBeacon
         }
     }
 
-    /// <summary>A lit beacon: no longer for sale.</summary>
+    /// <summary>A lit beacon: no longer for sale; the mission counts it as active while it stays lit.</summary>
     public class Ready : EntityState
     {
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.Interactables.GoldBeacon.Ready.orig_OnEnter>()(this);
@@ -136,6 +136,13 @@ namespace EntityStates.Interactables.GoldBeacon
             base.OnEnter();
             PurchaseInteraction purchase = gameObject ? gameObject.GetComponent<PurchaseInteraction>() : null;
             if (purchase) purchase.SetAvailable(false);
+            if (GoldshoresMissionController.instance) GoldshoresMissionController.instance.ActivateBeacon();
+        }
+
+        public override void OnExit()
+        {
+            if (GoldshoresMissionController.instance) GoldshoresMissionController.instance.DeactivateBeacon();
+            base.OnExit();
         }
     }
 }

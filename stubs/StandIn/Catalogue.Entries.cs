@@ -170,9 +170,13 @@ namespace StandIn
                 "FissureSlam", "SwatAwayPlayers", "Corrupted Paths (Step Brothers)", "Lunar Rain", "LunarGaze", "PrimeDevastator", "Follow Last Known Target", "Chase", "Wander"));
             Add(RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardBrokenMaster_prefab, () => Master("FalseSonBossLunarShardBrokenMaster",
                 "FissureSlam", "SwatAwayPlayers", "Corrupted Paths (Step Brothers)", "Lunar Rain", "LunarGazePlus", "PrimeDevastator", "Follow Last Known Target", "Chase", "Wander"));
-            // Aurelionite's master: its drivers include "RechargeRocks".
-            Add(RoR2_Base_Titan.TitanGoldMaster_prefab, () => Master("TitanGoldMaster",
-                "FireFist", "RechargeRocks", "FireMegaLaser", "Chase", "Wander"));
+            // Aurelionite's master: its drivers include "RechargeRocks"; its body is "TitanGoldBody".
+            Add(RoR2_Base_Titan.TitanGoldMaster_prefab, () =>
+            {
+                GameObject master = Master("TitanGoldMaster", "FireFist", "RechargeRocks", "FireMegaLaser", "Chase", "Wander");
+                master.GetComponent<CharacterMaster>().bodyPrefab = Body("TitanGoldBody", "TITANGOLD_BODY_NAME", 2100f, 630f, 5f);
+                return master;
+            });
 
             // The lunar rain spawner: a KillOnTimer whose duration FalseSonChanges sets.
             Add(RoR2_DLC2_FalseSonBoss.LunarRain_prefab, () =>

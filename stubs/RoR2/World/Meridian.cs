@@ -282,6 +282,7 @@ namespace RoR2
         void OnDestroy() { if (instance == (object)this) instance = null; }
 
         public void ActivateBeacon() { if (beaconsActive < beaconCount) beaconsActive++; }
+        public void DeactivateBeacon() { if (beaconsActive > 0) beaconsActive--; }
         public void ExitTransitionIntoBossfight() { bossfightStarted = true; exitTransitionCalls++; }
     }
 
@@ -300,12 +301,29 @@ namespace RoR2
         }
     }
 
+    /// <summary>An encounter's monsters: each spawn card's master (with its body) spawned at spawnPoint into the squad.</summary>
     public class ScriptedCombatEncounter : MonoBehaviour
     {
         public CombatSquad combatSquad;
         public bool hasSpawnedServer;
+        public SpawnCard[] spawnCards = Array.Empty<SpawnCard>();
+        public Transform spawnPoint;
         void Awake() { if (!combatSquad) combatSquad = GetComponent<CombatSquad>(); }
-        public void BeginEncounter() => hasSpawnedServer = true;
+        public void BeginEncounter()
+        {
+            if (hasSpawnedServer) return;
+            hasSpawnedServer = true;
+            Transform point = spawnPoint ? spawnPoint : transform;
+            foreach (SpawnCard card in spawnCards)
+            {
+                GameObject spawned = card ? card.DoSpawn(point.position, point.rotation, null).spawnedInstance : null;
+                CharacterMaster master = spawned ? spawned.GetComponent<CharacterMaster>() : null;
+                if (!master) continue;
+                if (master.teamIndex == TeamIndex.None) master.teamIndex = TeamIndex.Monster;
+                master.SpawnBody(point.position, point.rotation);
+                if (combatSquad) combatSquad.AddMember(master);
+            }
+        }
     }
 
     public class BossGroup : MonoBehaviour
