@@ -7,6 +7,7 @@ using RoR2.Projectile;
 using StandIn;
 using StormboundFalseSon.Changes;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Xunit;
 
 namespace StormboundFalseSon.Tests
@@ -23,6 +24,9 @@ namespace StormboundFalseSon.Tests
             titan.aimOriginTransform.SetParent(titan.transform, false);
             titan.aimOriginTransform.localPosition = new Vector3(0f, 10f, 0f);
             titan.gameObject.AddComponent<InputBankTest>();
+            var model = new GameObject("mdlTitanGold", typeof(Animator));
+            model.transform.SetParent(titan.transform, false);
+            titan.gameObject.AddComponent<ModelLocator>().modelTransform = model.transform;
             machine = titan.gameObject.AddComponent<EntityStateMachine>();
             return titan;
         }
@@ -58,7 +62,7 @@ namespace StormboundFalseSon.Tests
             Meridian(MeridianEventTriggerInteraction.MeridianEventState.Phase3, 35f);
             new GameObject("Director").AddComponent<DirectorCore>();
             var card = ScriptableObject.CreateInstance<CharacterSpawnCard>();
-            card.prefab = GameObject.CreateTemplate("TitanGoldBody");
+            card.prefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_Titan.TitanGoldMaster_prefab).WaitForCompletion();
             try
             {
                 GoldTitanManager.goldTitanSpawnCard = card;
