@@ -926,7 +926,7 @@ namespace StormboundFalseSon.Changes
                     var target = self.characterBody.master.GetComponent<RoR2.CharacterAI.BaseAI>().currentEnemy;
                     return new CorruptedPathsDash();
                 }
-                Main.StormboundSkillManager skillManager = self.gameObject.GetComponent<Main.StormboundSkillManager>();
+                Main.StormboundSkillManager skillManager = self.characterBody.masterObject.GetComponent<Main.StormboundSkillManager>();
                 if (skillManager != null)
                 {
                     skillManager.BlockSkill(0, Configs.slamCooldown * 1.5f, self.skillLocator);
@@ -2613,15 +2613,16 @@ namespace StormboundFalseSon.Changes
         private void OnSetupLightning(On.RoR2.LightningStrikeInstance.orig_SetupDefaultBlastInfo orig, LightningStrikeInstance self, ref BlastAttack info)
         {
             // Only strikes without an attacker, which covers every strike spawned in this file
-            // with its null blast info, get a radius 10% smaller, shock damage and the mod's
-            // lightning damage type. Every strike loses falloff.
+            // with its null blast info, get their radius scaled by the lightning radius
+            // multiplier, shock damage and the mod's lightning damage type. Every strike loses
+            // falloff.
             if (info.attacker == null)
             {
                 orig(self, ref info);
 
                 if (info.radius > 0)
                 {
-                    info.radius *= 0.9f;
+                    info.radius *= Configs.lightningRadiusMult;
                 }
 
                 info.damageType = new DamageTypeCombo(DamageType.Shock5s, DamageTypeExtended.Generic, DamageSource.Utility);

@@ -174,7 +174,7 @@ namespace EntityStates.FalseSonBoss
         public static float blastDamageCoefficient = 3f;
         public static float blastForce = 2000f;
         public static int fissureCount = 3;
-        public static GameObject pillarProjectilePrefab;
+        public static GameObject pillarProjectilePrefab = (GameObject)StandIn.Catalogue.Load("RoR2/DLC2/FalseSonBoss/FissureSlamPillarProjectile.prefab");
         public static GameObject blastEffectPrefab;
 
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.FissureSlam.orig_OnEnter>()(this);
@@ -421,7 +421,7 @@ namespace EntityStates.FalseSonBoss
         public static float minimumDistanceBetweenDrops = 15f;
         public static float blastRadius = 10f;
         public static float blastDamageCoefficient = 2f;
-        public static GameObject rainCrashEffectPrefab;
+        public static GameObject rainCrashEffectPrefab = (GameObject)StandIn.Catalogue.Load("RoR2/DLC2/FalseSonBoss/LunarRainCrashEffect.prefab");
         public static GameObject warningEffectPrefab;
         public static GameObject lunarShardPrefab;
 
@@ -541,7 +541,7 @@ namespace EntityStates.FalseSonBoss
     public class LunarGazeExitLeap : BaseState
     {
         public static float duration = 1f;
-        public static GameObject lightningPrefab;
+        public static GameObject lightningPrefab = (GameObject)StandIn.Catalogue.Load(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeInstance_prefab);
 
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.LunarGazeExitLeap.orig_OnEnter>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -159,6 +159,8 @@ namespace StandIn
                     explosion.detonateOnEnemy = true;
                     return projectile;
                 });
+            // The fissure slam's pillar (a static prefab of the slam state).
+            Add("RoR2/DLC2/FalseSonBoss/FissureSlamPillarProjectile.prefab", () => Projectile("FissureSlamPillarProjectile", 20f));
 
             // The False Son boss bodies (three phases) and their masters.
             Add(RoR2_DLC2_FalseSonBoss.FalseSonBossBody_prefab, () => Body("FalseSonBossBody", "FALSESONBOSS_BODY_NAME", 2000f, 600f, 10f));
@@ -182,6 +184,8 @@ namespace StandIn
                 rain.AddComponent<KillOnTimer>().duration = 60f;
                 return rain;
             });
+            // The lunar rain's crash effect (a static prefab of the rain state).
+            Add("RoR2/DLC2/FalseSonBoss/LunarRainCrashEffect.prefab", () => Effect("LunarRainCrashEffect"));
             // The meridian's lightning strike: a LightningStrikeInstance.
             Add(RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeInstance_prefab, () =>
             {
