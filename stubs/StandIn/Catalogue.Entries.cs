@@ -396,11 +396,12 @@ namespace StandIn
             return bodyObject;
         }
 
-        /// <summary>A master: CharacterMaster, BaseAI and one AISkillDriver per name, in that order.</summary>
+        /// <summary>A master: Inventory, CharacterMaster, BaseAI and one AISkillDriver per name, in that order.</summary>
         static GameObject Master(string name, params string[] driverNames)
         {
             GameObject master = GameObject.CreateTemplate(name);
             master.AddComponent<NetworkIdentity>();
+            master.AddComponent<Inventory>();
             master.AddComponent<CharacterMaster>();
             master.AddComponent<BaseAI>();
             foreach (string driverName in driverNames)
