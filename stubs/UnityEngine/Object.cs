@@ -341,7 +341,7 @@ namespace UnityEngine
                     if (v == null) continue;
                     if (map.TryGetValue(v, out object mapped)) f.SetValue(dst, mapped);
                     else if (v is Events.UnityEventBase) f.SetValue(dst, Activator.CreateInstance(v.GetType(), true));
-                    else if (v is Array a && a.GetType().GetElementType().IsClass)
+                    else if (v is Array a)
                     {
                         var na = (Array)a.Clone();
                         for (int i = 0; i < na.Length; i++) if (na.GetValue(i) is object e && map.TryGetValue(e, out object m)) na.SetValue(m, i);
