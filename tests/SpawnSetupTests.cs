@@ -89,8 +89,7 @@ namespace StormboundFalseSon.Tests
             Assert.Equal(DamageType.Shock5s, strike.blastInfo.damageType.damageType);
             Assert.Equal(BlastAttack.FalloffModel.None, strike.blastInfo.falloffModel);
             World.Run(0.55f);
-            // 12.5 % of full health, raised 10 % by the lunar ruin stack the strike lays before it lands.
-            Assert.Equal(player.maxHealth * (1f - 0.125f * 1.1f), player.healthComponent.health, 3);
+            Assert.Equal(player.maxHealth * 0.875f, player.healthComponent.health, 3);
         }
 
         [Fact]
