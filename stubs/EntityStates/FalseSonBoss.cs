@@ -422,18 +422,11 @@ namespace EntityStates.FalseSonBoss
         public static float minimumDistanceBetweenDrops = 15f;
         public static float blastRadius = 10f;
         public static float blastDamageCoefficient = 2f;
-        public static GameObject rainCrashEffectPrefab = CrashEffect();
+        /// <summary>The crash effect (the game's state configuration gives it).</summary>
+        public static GameObject rainCrashEffectPrefab = GameObject.CreateTemplate("LunarRainCrashEffect").AddComponent<EffectComponent>().gameObject;
         public static GameObject warningEffectPrefab;
         /// <summary>The crystal each drop leaves.</summary>
         public static GameObject lunarShardPrefab = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.LunarRain_prefab).WaitForCompletion();
-
-        /// <summary>The effect where a crystal lands.</summary>
-        static GameObject CrashEffect()
-        {
-            GameObject effect = GameObject.CreateTemplate("LunarRainCrashEffect");
-            effect.AddComponent<EffectComponent>();
-            return effect;
-        }
 
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.LunarRain.orig_OnEnter>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -551,6 +544,7 @@ namespace EntityStates.FalseSonBoss
     public class LunarGazeExitLeap : BaseState
     {
         public static float duration = 1f;
+        /// <summary>The meridian's lightning strike (the game's state configuration gives it).</summary>
         public static GameObject lightningPrefab = (GameObject)StandIn.Catalogue.Load(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeInstance_prefab);
 
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.LunarGazeExitLeap.orig_OnEnter>()(this);
