@@ -174,7 +174,7 @@ namespace EntityStates.FalseSonBoss
         public static float blastDamageCoefficient = 3f;
         public static float blastForce = 2000f;
         public static int fissureCount = 3;
-        public static GameObject pillarProjectilePrefab;
+        public static GameObject pillarProjectilePrefab = (GameObject)StandIn.Catalogue.Load("RoR2/DLC2/FalseSonBoss/FissureSlamPillarProjectile.prefab");
         public static GameObject blastEffectPrefab;
 
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.FissureSlam.orig_OnEnter>()(this);

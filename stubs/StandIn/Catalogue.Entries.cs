@@ -159,6 +159,8 @@ namespace StandIn
                     explosion.detonateOnEnemy = true;
                     return projectile;
                 });
+            // The fissure slam's pillar (a static prefab of the slam state).
+            Add("RoR2/DLC2/FalseSonBoss/FissureSlamPillarProjectile.prefab", () => Projectile("FissureSlamPillarProjectile", 20f));
 
             // The False Son boss bodies (three phases) and their masters.
             Add(RoR2_DLC2_FalseSonBoss.FalseSonBossBody_prefab, () => Body("FalseSonBossBody", "FALSESONBOSS_BODY_NAME", 2000f, 600f, 10f));
@@ -419,11 +421,12 @@ namespace StandIn
             return bodyObject;
         }
 
-        /// <summary>A master: CharacterMaster, BaseAI and one AISkillDriver per name, in that order.</summary>
+        /// <summary>A master: Inventory, CharacterMaster, BaseAI and one AISkillDriver per name, in that order.</summary>
         static GameObject Master(string name, params string[] driverNames)
         {
             GameObject master = GameObject.CreateTemplate(name);
             master.AddComponent<NetworkIdentity>();
+            master.AddComponent<Inventory>();
             master.AddComponent<CharacterMaster>();
             master.AddComponent<BaseAI>();
             foreach (string driverName in driverNames)
