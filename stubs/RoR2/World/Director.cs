@@ -63,7 +63,7 @@ namespace RoR2
             SpawnResult result = base.DoSpawn(position, rotation, spawnRequest);
             CharacterMaster master = result.spawnedInstance ? result.spawnedInstance.GetComponent<CharacterMaster>() : null;
             if (!master) return result;
-            if (spawnRequest.teamIndexOverride.HasValue) master.teamIndex = spawnRequest.teamIndexOverride.Value;
+            if (spawnRequest != null && spawnRequest.teamIndexOverride.HasValue) master.teamIndex = spawnRequest.teamIndexOverride.Value;
             master.SpawnBody(position, rotation);
             return result;
         }

@@ -314,11 +314,15 @@ namespace RoR2
             Transform point = spawnPoint ? spawnPoint : transform;
             foreach (SpawnCard card in spawnCards)
             {
-                GameObject spawned = card ? card.DoSpawn(point.position, point.rotation, null).spawnedInstance : null;
+                if (!card) continue;
+                // A master with no team of its own fights on the Monster team.
+                CharacterMaster cardMaster = card.prefab ? card.prefab.GetComponent<CharacterMaster>() : null;
+                var request = new DirectorSpawnRequest(card, null, null);
+                if (cardMaster && cardMaster.teamIndex == TeamIndex.None) request.teamIndexOverride = TeamIndex.Monster;
+                GameObject spawned = card.DoSpawn(point.position, point.rotation, request).spawnedInstance;
                 CharacterMaster master = spawned ? spawned.GetComponent<CharacterMaster>() : null;
                 if (!master) continue;
-                if (master.teamIndex == TeamIndex.None) master.teamIndex = TeamIndex.Monster;
-                master.SpawnBody(point.position, point.rotation);
+                if (!master.hasBody) master.SpawnBody(point.position, point.rotation);
                 if (combatSquad) combatSquad.AddMember(master);
             }
         }
