@@ -14,17 +14,12 @@ namespace StormboundFalseSon.Tests
 {
     public class DashOfferingTests
     {
-        static GameObject Load(string key) => Addressables.LoadAssetAsync<GameObject>(key).WaitForCompletion();
-
         /// <summary>The arena at the origin, a player at the given place and the boss at the origin, its AI after the player.</summary>
         static CharacterBody Boss(CharacterBody player)
         {
-            new GameObject("Arena").AddComponent<MeridianEventTriggerInteraction>().arenaCenter = new GameObject("ArenaCenter").transform;
-            CharacterMaster master = Object.Instantiate(Load(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossMaster_prefab)).GetComponent<CharacterMaster>();
-            master.bodyPrefab = Load(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBody_prefab);
-            master.teamIndex = TeamIndex.Monster;
-            CharacterBody boss = master.SpawnBody(Vector3.zero, Quaternion.identity);
-            master.GetComponent<BaseAI>().currentEnemy.gameObject = player.gameObject;
+            Game.Arena();
+            CharacterBody boss = Game.Boss(1, Vector3.zero);
+            boss.masterObject.GetComponent<BaseAI>().currentEnemy.gameObject = player.gameObject;
             boss.GetComponent<InputBankTest>().aimDirection = player.transform.position;
             return boss;
         }
@@ -54,7 +49,7 @@ namespace StormboundFalseSon.Tests
             try
             {
                 Main.strikeSpeed = 1f;
-                if (!lightning) LunarGazeExitLeap.lightningPrefab = Load(GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeInstance_prefab);
+                if (!lightning) LunarGazeExitLeap.lightningPrefab = Game.Load(GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeInstance_prefab);
                 CharacterBody player = Game.Body(new Vector3(0f, 0f, 60f), TeamIndex.Player, player: true);
                 CharacterBody boss = Boss(player);
                 EntityStateMachine machine = Enter(boss, new CorruptedPathsDash());
@@ -122,7 +117,7 @@ namespace StormboundFalseSon.Tests
         [Fact]
         public void TaintedOfferingFiresOneStakeAndFourSpikesFasterWithDistanceAndInHardModeOnlyFasterStakes()
         {
-            GameObject stake = Load(GameAssetPathsBetter.RoR2_DLC2_FalseSon.LunarStake_prefab);
+            GameObject stake = Game.Load(GameAssetPathsBetter.RoR2_DLC2_FalseSon.LunarStake_prefab);
             List<FireProjectileInfo> Offering()
             {
                 Game.Reset();

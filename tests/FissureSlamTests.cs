@@ -21,12 +21,9 @@ namespace StormboundFalseSon.Tests
         static CharacterBody Phase2Boss()
         {
             Game.Reset();
-            new GameObject("Arena").AddComponent<MeridianEventTriggerInteraction>().arenaCenter = new GameObject("ArenaCenter").transform;
-            GameObject masterObject = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardMaster_prefab).WaitForCompletion());
-            CharacterMaster master = masterObject.GetComponent<CharacterMaster>();
-            master.bodyPrefab = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBodyLunarShard_prefab).WaitForCompletion();
-            CharacterBody boss = master.SpawnBody(new Vector3(0f, 0f, 20f), Quaternion.identity);
-            masterObject.GetComponent<BaseAI>().currentEnemy.gameObject = Game.Body(new Vector3(0f, 0f, -15f), TeamIndex.Player, player: true).gameObject;
+            Game.Arena();
+            CharacterBody boss = Game.Boss(2, new Vector3(0f, 0f, 20f));
+            boss.masterObject.GetComponent<BaseAI>().currentEnemy.gameObject = Game.Body(new Vector3(0f, 0f, -15f), TeamIndex.Player, player: true).gameObject;
             return boss;
         }
 

@@ -1,5 +1,7 @@
 using RoR2;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
+using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 
 namespace StormboundFalseSon.Tests
 {
@@ -41,6 +43,27 @@ namespace StormboundFalseSon.Tests
             master.bodyInstanceObject = bodyObject;
             body.RecalculateStats();
             return body;
+        }
+
+        public static GameObject Load(string key) => Addressables.LoadAssetAsync<GameObject>(key).WaitForCompletion();
+
+        /// <summary>The Prime Meridian event, its arena centred at the origin.</summary>
+        public static MeridianEventTriggerInteraction Arena()
+        {
+            var arena = new GameObject("MeridianEvent").AddComponent<MeridianEventTriggerInteraction>();
+            arena.arenaCenter = arena.transform;
+            return arena;
+        }
+
+        /// <summary>The boss of a phase (1 to 3) as the game spawns it, from its prefabs as the plug-in left them: the master, then its body.</summary>
+        public static CharacterBody Boss(int phase, Vector3 position)
+        {
+            string[] masters = { GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossMaster_prefab, GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardMaster_prefab, GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardBrokenMaster_prefab };
+            string[] bodies = { GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBody_prefab, GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBodyLunarShard_prefab, GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBodyBrokenLunarShard_prefab };
+            CharacterMaster master = Object.Instantiate(Load(masters[phase - 1])).GetComponent<CharacterMaster>();
+            master.teamIndex = TeamIndex.Monster;
+            master.bodyPrefab = Load(bodies[phase - 1]);
+            return master.SpawnBody(position, Quaternion.identity);
         }
     }
 }

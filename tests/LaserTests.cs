@@ -127,8 +127,7 @@ namespace StormboundFalseSon.Tests
         /// <summary>The meridian's arena at the origin, and the colossus head above it, its muzzle, eye and state machine.</summary>
         static (EntityStateMachine, Transform) Statue()
         {
-            var arena = new GameObject("MeridianEvent").AddComponent<MeridianEventTriggerInteraction>();
-            arena.arenaCenter = arena.transform;
+            MeridianEventTriggerInteraction arena = Game.Arena();
             arena.meridianEventState = MeridianEventTriggerInteraction.MeridianEventState.Phase2;
             arena.colossusHeadEyeMeshRenderer = new GameObject("Eye");
             arena.colossusHeadEyeMeshRenderer.AddComponent<MeshRenderer>().material = new Material((Shader)null);

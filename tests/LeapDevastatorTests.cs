@@ -145,8 +145,7 @@ namespace StormboundFalseSon.Tests
         /// <summary>The meridian's arena at the origin, its colossus head, and ground nodes from the centre out to 100 m.</summary>
         static MeridianEventTriggerInteraction Arena()
         {
-            var arena = new GameObject("MeridianEvent").AddComponent<MeridianEventTriggerInteraction>();
-            arena.arenaCenter = arena.transform;
+            MeridianEventTriggerInteraction arena = Game.Arena();
             arena.colossusHead = new GameObject("ColossusHead");
             arena.colossusHead.AddComponent<EntityStateMachine>();
             NodeGraphFill(new GameObject("SceneInfo").AddComponent<SceneInfo>().groundNodes);
@@ -164,11 +163,7 @@ namespace StormboundFalseSon.Tests
         /// <summary>The phase-two boss as the game spawns it: its master, then its body.</summary>
         static CharacterBody Boss(Vector3 position)
         {
-            GameObject masterObject = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardMaster_prefab).WaitForCompletion());
-            CharacterMaster master = masterObject.GetComponent<CharacterMaster>();
-            master.teamIndex = TeamIndex.Monster;
-            master.bodyPrefab = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBodyLunarShard_prefab).WaitForCompletion();
-            return master.SpawnBody(position, Quaternion.identity);
+            return Game.Boss(2, position);
         }
     }
 }

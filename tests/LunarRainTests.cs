@@ -22,16 +22,14 @@ namespace StormboundFalseSon.Tests
         static CharacterBody Stage()
         {
             Game.Reset();
-            new GameObject("Arena").AddComponent<MeridianEventTriggerInteraction>().arenaCenter = new GameObject("ArenaCenter").transform;
+            Game.Arena();
             NodeGraph nodes = new GameObject("SceneInfo").AddComponent<SceneInfo>().groundNodes;
             for (int i = 0; i < 40; i++) nodes.AddNode(Quaternion.AngleAxis(9f * i, Vector3.up) * new Vector3(0f, 0f, 30f));
             for (int i = 0; i < 4; i++) nodes.AddNode(Quaternion.AngleAxis(90f * i, Vector3.up) * new Vector3(0f, 0f, i % 2 == 0 ? 5f : 90f));
             GameObject run = new GameObject("Run");
             run.AddComponent<RunArtifactManager>();
             run.AddComponent<Run>();
-            CharacterMaster master = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossMaster_prefab).WaitForCompletion()).GetComponent<CharacterMaster>();
-            master.bodyPrefab = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBody_prefab).WaitForCompletion();
-            return master.SpawnBody(Vector3.zero, Quaternion.identity);
+            return Game.Boss(1, Vector3.zero);
         }
 
         static LunarRain Cast(CharacterBody boss)

@@ -15,10 +15,7 @@ namespace StormboundFalseSon.Tests
         static CharacterBody Boss(Vector3 position)
         {
             Game.Reset();
-            GameObject masterObject = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossMaster_prefab).WaitForCompletion());
-            CharacterMaster master = masterObject.GetComponent<CharacterMaster>();
-            master.bodyPrefab = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBody_prefab).WaitForCompletion();
-            return master.SpawnBody(position, Quaternion.identity);
+            return Game.Boss(1, position);
         }
 
         /// <summary>The boss's primary: max stock 2, one stock held, a 5 s interval with 1 s of it recharged.</summary>

@@ -20,11 +20,8 @@ namespace StormboundFalseSon.Tests
         static CharacterBody SpawnPhase2Boss()
         {
             Game.Reset();
-            new GameObject("Arena").AddComponent<MeridianEventTriggerInteraction>().arenaCenter = new GameObject("ArenaCenter").transform;
-            GameObject masterObject = Object.Instantiate(Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardMaster_prefab).WaitForCompletion());
-            CharacterMaster master = masterObject.GetComponent<CharacterMaster>();
-            master.bodyPrefab = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBodyLunarShard_prefab).WaitForCompletion();
-            CharacterBody boss = master.SpawnBody(new Vector3(0f, 0f, 20f), Quaternion.identity);
+            Game.Arena();
+            CharacterBody boss = Game.Boss(2, new Vector3(0f, 0f, 20f));
             EntityStateMachine.FindByCustomName(boss.gameObject, "Body").SetNextState(new Lightning1SpawnState());
             World.Step();
             return boss;

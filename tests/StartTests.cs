@@ -13,8 +13,6 @@ namespace StormboundFalseSon.Tests
 {
     public class StartTests
     {
-        static GameObject Load(string key) => Addressables.LoadAssetAsync<GameObject>(key).WaitForCompletion();
-
         [Fact]
         public void StartRegistersTheContentAndSetsUpTheBoss()
         {
@@ -36,14 +34,14 @@ namespace StormboundFalseSon.Tests
             Assert.Same(HardModeUnlock.thunderUnlockDef, artifact.unlockableDef);
 
             CharacterBody[] bodies = new[] { GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBody_prefab, GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBodyLunarShard_prefab, GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossBodyBrokenLunarShard_prefab }
-                .Select(k => Load(k).GetComponent<CharacterBody>()).ToArray();
+                .Select(k => Game.Load(k).GetComponent<CharacterBody>()).ToArray();
             Assert.Equal(new[] { 1000f, 1100f, 1200f }, bodies.Select(b => b.baseMaxHealth));
             Assert.All(bodies, b => Assert.Equal(25f, b.baseArmor));
             Assert.Equal(bodies[0].baseMoveSpeed * 1.15f, bodies[1].baseMoveSpeed, 4);
             Assert.Equal(bodies[0].baseMoveSpeed * 1.15f, bodies[2].baseMoveSpeed, 4);
             Assert.All(bodies, b => Assert.NotNull(b.GetComponent<Main.StormboundKnockbackManager>()));
             foreach (string master in new[] { GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossMaster_prefab, GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardMaster_prefab, GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardBrokenMaster_prefab })
-                Assert.NotNull(Load(master).GetComponent<Main.StormboundSkillManager>());
+                Assert.NotNull(Game.Load(master).GetComponent<Main.StormboundSkillManager>());
         }
     }
 }
