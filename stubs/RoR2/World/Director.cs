@@ -363,17 +363,3 @@ namespace On.RoR2
         public static event hook_Awake Awake { add => StandIn.Hooks.Add<orig_Awake>(value); remove => StandIn.Hooks.Remove<orig_Awake>(value); }
     }
 }
-
-namespace IL.RoR2
-{
-    public static class SceneDirector
-    {
-        public static event MonoMod.Cil.ILContext.Manipulator GenerateInteractableCardSelection { add => StandIn.ILHooks.Add<global::On.RoR2.SceneDirector.orig_GenerateInteractableCardSelection>(value); remove => StandIn.ILHooks.Remove<global::On.RoR2.SceneDirector.orig_GenerateInteractableCardSelection>(value); }
-        public static event MonoMod.Cil.ILContext.Manipulator PopulateScene { add => StandIn.ILHooks.Add<global::On.RoR2.SceneDirector.orig_PopulateScene>(value); remove => StandIn.ILHooks.Remove<global::On.RoR2.SceneDirector.orig_PopulateScene>(value); }
-    }
-
-    public static class CombatDirector
-    {
-        public static event MonoMod.Cil.ILContext.Manipulator Awake { add => StandIn.ILHooks.Add<global::On.RoR2.CombatDirector.orig_Awake>(value); remove => StandIn.ILHooks.Remove<global::On.RoR2.CombatDirector.orig_Awake>(value); }
-    }
-}

@@ -222,16 +222,3 @@ namespace On.RoR2
         public static event hook_Awake Awake { add => StandIn.Hooks.Add<orig_Awake>(value); remove => StandIn.Hooks.Remove<orig_Awake>(value); }
     }
 }
-
-namespace IL.RoR2
-{
-    public static class GeodeController
-    {
-        public static event MonoMod.Cil.ILContext.Manipulator OnInteractionBegin { add => StandIn.ILHooks.Add<global::On.RoR2.GeodeController.orig_OnInteractionBegin>(value); remove => StandIn.ILHooks.Remove<global::On.RoR2.GeodeController.orig_OnInteractionBegin>(value); }
-    }
-
-    public static class HalcyoniteShrineInteractable
-    {
-        public static event MonoMod.Cil.ILContext.Manipulator Awake { add => StandIn.ILHooks.Add<global::On.RoR2.HalcyoniteShrineInteractable.orig_Awake>(value); remove => StandIn.ILHooks.Remove<global::On.RoR2.HalcyoniteShrineInteractable.orig_Awake>(value); }
-    }
-}
