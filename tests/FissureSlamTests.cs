@@ -20,7 +20,6 @@ namespace StormboundFalseSon.Tests
         /// </summary>
         static CharacterBody Phase2Boss()
         {
-            Game.Reset();
             Game.Arena();
             CharacterBody boss = Game.Boss(2, new Vector3(0f, 0f, 20f));
             boss.masterObject.GetComponent<BaseAI>().currentEnemy.gameObject = Game.Body(new Vector3(0f, 0f, -15f), TeamIndex.Player, player: true).gameObject;
@@ -42,6 +41,7 @@ namespace StormboundFalseSon.Tests
         [Fact]
         public void APhase2SwatBecomesASlamAndBlocksThePrimary()
         {
+            Game.Reset();
             int phase = Main.currentPhase;
             try
             {
@@ -58,6 +58,7 @@ namespace StormboundFalseSon.Tests
         [Fact]
         public void InHardModeTheFirstSwatDashesAndOneWithinItsCooldownSlams()
         {
+            Game.Reset();
             int phase = Main.currentPhase;
             try
             {
@@ -76,6 +77,7 @@ namespace StormboundFalseSon.Tests
         [Fact]
         public void APhase2SlamStrikesTwoRingsFiresPillarsAtThePlayerAndLocksSkills()
         {
+            Game.Reset();
             int phase = Main.currentPhase;
             float strikeSpeed = Main.strikeSpeed;
             try

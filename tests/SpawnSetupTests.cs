@@ -19,7 +19,6 @@ namespace StormboundFalseSon.Tests
         /// </summary>
         static CharacterBody SpawnPhase2Boss()
         {
-            Game.Reset();
             Game.Arena();
             CharacterBody boss = Game.Boss(2, new Vector3(0f, 0f, 20f));
             EntityStateMachine.FindByCustomName(boss.gameObject, "Body").SetNextState(new Lightning1SpawnState());
@@ -32,6 +31,7 @@ namespace StormboundFalseSon.Tests
         [Fact]
         public void Phase2SpawnMarksThePhaseArmsTheBossAndRegistersItsSkills()
         {
+            Game.Reset();
             int phase = Main.currentPhase;
             try
             {
@@ -51,6 +51,7 @@ namespace StormboundFalseSon.Tests
         [Fact]
         public void HardModeSpawnBoostsHealthAndAddsTheArenaController()
         {
+            Game.Reset();
             int phase = Main.currentPhase;
             try
             {
@@ -92,6 +93,7 @@ namespace StormboundFalseSon.Tests
         [Fact]
         public void TheHardModeControllerSweepsALightningLineAcrossTheArena()
         {
+            Game.Reset();
             int phase = Main.currentPhase;
             float lineBlock = FalseSonChanges.StormboundHardModeController.lineBlock;
             try
