@@ -6,7 +6,6 @@ using RoR2.CharacterAI;
 using RoR2.Projectile;
 using StormboundFalseSon.Changes;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
 using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 

@@ -6,9 +6,7 @@ using RoR2.Projectile;
 using StandIn;
 using StormboundFalseSon.Changes;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
-using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 
 namespace StormboundFalseSon.Tests
 {

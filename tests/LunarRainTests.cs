@@ -7,9 +7,7 @@ using RoR2.Navigation;
 using RoR2.Projectile;
 using StormboundFalseSon.Changes;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
-using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 
 namespace StormboundFalseSon.Tests
 {

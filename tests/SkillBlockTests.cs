@@ -3,9 +3,7 @@ using RoR2.Skills;
 using StandIn;
 using StormboundFalseSon.Changes;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
-using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 
 namespace StormboundFalseSon.Tests
 {

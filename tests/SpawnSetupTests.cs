@@ -5,9 +5,7 @@ using RoR2;
 using StandIn;
 using StormboundFalseSon.Changes;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
-using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 
 namespace StormboundFalseSon.Tests
 {

@@ -5,7 +5,6 @@ using RoR2;
 using RoR2.ContentManagement;
 using StormboundFalseSon.Changes;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
 using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 

@@ -12,55 +12,41 @@ using UnityEngine;
 
 namespace EntityStates.FalseSonBoss
 {
-    /// <summary>The first spawn of the boss; the spawn states end after their duration.</summary>
-    public class HeartSpawnState : BaseState
+    /// <summary>The boss's spawn states: each goes to the main state after its duration.</summary>
+    public abstract class BossSpawnState : BaseState
     {
         public static float duration = 2f;
 
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (fixedAge >= duration && isAuthority) outer.SetNextStateToMain();
+        }
+        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
+    }
+
+    /// <summary>The first spawn of the boss.</summary>
+    public class HeartSpawnState : BossSpawnState
+    {
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.HeartSpawnState.orig_OnEnter>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void orig_OnEnter() { base.OnEnter(); PlayAnimation("Body", "Spawn"); }
-
-        public override void FixedUpdate()
-        {
-            base.FixedUpdate();
-            if (fixedAge >= duration && isAuthority) outer.SetNextStateToMain();
-        }
-        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
     }
 
     /// <summary>The boss's spawn for phase 2.</summary>
-    public class Lightning1SpawnState : BaseState
+    public class Lightning1SpawnState : BossSpawnState
     {
-        public static float duration = 2f;
-
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.Lightning1SpawnState.orig_OnEnter>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void orig_OnEnter() { base.OnEnter(); PlayAnimation("Body", "Spawn"); }
-
-        public override void FixedUpdate()
-        {
-            base.FixedUpdate();
-            if (fixedAge >= duration && isAuthority) outer.SetNextStateToMain();
-        }
-        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
     }
 
     /// <summary>The boss's spawn for phase 3.</summary>
-    public class Lightning2SpawnState : BaseState
+    public class Lightning2SpawnState : BossSpawnState
     {
-        public static float duration = 2f;
-
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.FalseSonBoss.Lightning2SpawnState.orig_OnEnter>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void orig_OnEnter() { base.OnEnter(); PlayAnimation("Body", "Spawn"); }
-
-        public override void FixedUpdate()
-        {
-            base.FixedUpdate();
-            if (fixedAge >= duration && isAuthority) outer.SetNextStateToMain();
-        }
-        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
     }
 
     /// <summary>Winds up the swat; after its duration the machine goes to GetNextStateAuthority().</summary>
