@@ -78,6 +78,19 @@ namespace StormboundFalseSon.Tests
         }
 
         [Fact]
+        public void WithNoTargetTheDashEndsWithoutAnError()
+        {
+            Game.Reset();
+            UnityEngine.Debug.logged.Clear();
+            Game.Arena();
+            CharacterBody boss = Game.Boss(1, Vector3.zero);
+            EntityStateMachine machine = Enter(boss, new CorruptedPathsDash());
+            StandIn.World.Step();
+            Assert.IsNotType<CorruptedPathsDash>(machine.state);
+            Assert.DoesNotContain(UnityEngine.Debug.logged, l => l.StartsWith("[Exception]"));
+        }
+
+        [Fact]
         public void InHardModeAPrimaryHitInsideTheParryWindowIsRejectedAndGivesSureProc()
         {
             Game.Reset();

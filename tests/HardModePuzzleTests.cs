@@ -16,7 +16,6 @@ namespace StormboundFalseSon.Tests
         {
             Game.Reset();
             Main.hardMode = false;
-            HardModeUnlock.ThunderReceiverController.activated = false;
             Chat.Clear();
             GameObject run = new GameObject("Run");
             run.AddComponent<RunArtifactManager>();
@@ -88,6 +87,21 @@ namespace StormboundFalseSon.Tests
                 Assert.Equal(right, Main.hardMode);
                 Assert.Equal(right, Run.instance.grantedUnlocks.Any(u => u.cachedName == "Artifacts.ArtifactOfThunder"));
                 Assert.Contains(Chat.log, l => l.Contains(right ? "The Primordial Storm Awakens!" : "...but nothing happened"));
+            }
+            finally { CleanUp(); }
+        }
+
+        [Fact]
+        public void AfterAWrongCodeTheNextRunsPedestalsChangeTheCode()
+        {
+            try
+            {
+                StartStage("meridian", 3, 2, 4, 1);
+                Use(Find<HardModeUnlock.ThunderReceiverController>());
+                World.Run(6f);
+                StartStage("lemuriantemple");
+                Use(Find<HardModeUnlock.ThunderPedestalController>());
+                Assert.Equal(new[] { 1, 0, 0, 0 }, HardModeUnlock.codeInput);
             }
             finally { CleanUp(); }
         }

@@ -46,23 +46,27 @@ namespace StormboundFalseSon.Tests
         }
 
         [Fact]
-        public void HardModePhaseOneStartsTheStormAfterItsDelays()
+        public void HardModePhaseOneStartsTheStormAfterItsDelaysInEachFight()
         {
             Game.Reset();
             int phase = Main.currentPhase;
-            Main.currentPhase = 0;
             Main.hardMode = true;
             try
             {
-                EntityStateMachine machine = Event(entryDelay: 1f);
-                machine.SetState(new Phase1());
-                StandIn.World.Run(6.9f);
-                Assert.False(LightningStormController.stormActive);
-                StandIn.World.Run(0.2f);
-                Assert.True(LightningStormController.stormActive);
-                Assert.Equal(1, Main.currentPhase);
-                Assert.Same(MeridianEventTriggerInteraction.instance.startingLightningStrikePattern, LightningStormController.stormStrikePattern);
-                Assert.Equal(3.5f, LightningStormController.stormStrikePattern.frequencyOfLightningStrikes);
+                // The first fight ends in phase 1; the second fight's storm starts all the same.
+                for (int fight = 0; fight < 2; fight++)
+                {
+                    EntityStateMachine machine = Event(entryDelay: 1f);
+                    machine.SetState(new Phase1());
+                    StandIn.World.Run(6.9f);
+                    Assert.False(LightningStormController.stormActive);
+                    StandIn.World.Run(0.2f);
+                    Assert.True(LightningStormController.stormActive);
+                    Assert.Equal(1, Main.currentPhase);
+                    Assert.Same(MeridianEventTriggerInteraction.instance.startingLightningStrikePattern, LightningStormController.stormStrikePattern);
+                    Assert.Equal(3.5f, LightningStormController.stormStrikePattern.frequencyOfLightningStrikes);
+                    Object.DestroyImmediate(machine.gameObject);
+                }
             }
             finally
             {

@@ -603,6 +603,7 @@ namespace StormboundFalseSon.Changes
 
             // The unlock code input is reset for every new run.
             HardModeUnlock.codeInput = new int[4];
+            HardModeUnlock.ThunderReceiverController.activated = false;
 
         }
 
@@ -691,6 +692,7 @@ namespace StormboundFalseSon.Changes
         /// 3. The strike delay is divided by the same factor as lightning damage.
         /// </summary>
         public void OnPhase1Enter(On.EntityStates.MeridianEvent.Phase1.orig_OnEnter orig, Phase1 self) {
+            Main.currentPhase = 0;
             orig(self);
             if (NetworkServer.active) {
                 foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances) {

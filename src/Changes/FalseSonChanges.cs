@@ -1307,7 +1307,8 @@ namespace StormboundFalseSon.Changes
             if (NetworkServer.active)
             {
                 var target = self.characterBody.master.GetComponent<RoR2.CharacterAI.BaseAI>().currentEnemy;
-                // With no target the dash is skipped at once; the rest of this method still runs.
+                // With no target the dash is skipped: the next state is queued and the rest of this
+                // method does not run, so no overlap attack is made.
                 if (target == null || target.characterBody == null)
                 {
                     self.outer.SetNextState(self.GetNextStateAuthority());
@@ -1365,6 +1366,8 @@ namespace StormboundFalseSon.Changes
         public void OnDashUpdate(On.EntityStates.FalseSonBoss.CorruptedPathsDash.orig_FixedUpdate orig, EntityStates.FalseSonBoss.CorruptedPathsDash self)
         {
 
+            // A dash skipped for want of a target has no overlap attack; it only waits for its next state.
+            if (self.overlapAttack == null) return;
             var controller = self.gameObject.GetComponent<StormboundDashController>();
             // The original FixedUpdate is never called, so this method has to advance fixedAge
             // itself and do all of the dash timing.

@@ -722,7 +722,7 @@ namespace StormboundFalseSon.Changes
             public float finalDelay;
             /// <summary>
             /// These flags are static, so pedestals on other objects can read and set them. Start
-            /// resets activated each time a receiver spawns.
+            /// resets activated each time a receiver spawns, and so does the start of each run.
             /// </summary>
             public static bool activated;
             public static bool updateCodes;
