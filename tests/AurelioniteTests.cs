@@ -148,7 +148,10 @@ namespace StormboundFalseSon.Tests
         public void TheLusterBeamChargeFiresAuriBeamShotsThenTheGoldLaserBlastsThePlayerOnItsLine()
         {
             Game.Reset();
-            CharacterBody titan = Titan(Vector3.zero, out EntityStateMachine machine);
+            // Aurelionite as the game spawns it, from its master.
+            CharacterMaster master = Object.Instantiate(Game.Load(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_Titan.TitanGoldMaster_prefab)).GetComponent<CharacterMaster>();
+            CharacterBody titan = master.SpawnBody(Vector3.zero, Quaternion.identity);
+            EntityStateMachine machine = EntityStateMachine.FindByCustomName(titan.gameObject, "Body");
             CharacterBody player = Game.Body(new Vector3(0f, 0f, 40f), TeamIndex.Player, maxHealth: 100000f, player: true);
             var blasts = new List<DamageReport>();
             void Record(DamageReport report) { if (report.victimBody == player && (report.damageInfo.damageType.damageType & DamageType.IgniteOnHit) != 0) blasts.Add(report); }

@@ -34,10 +34,15 @@ namespace StormboundFalseSon.Tests
         static GeodeHalcyoniteMainController OpenThreeGeodes()
         {
             StartEvent().HandleFSBFPhase1State();
+            OpenGeodes();
+            return GeodeChanges.geodeMain;
+        }
+
+        static void OpenGeodes()
+        {
             Interactor player = Game.Body(team: TeamIndex.Player, player: true).gameObject.AddComponent<Interactor>();
             foreach (GameObject geode in Geodes()) player.AttemptInteraction(geode);
             StandIn.World.Run(1f);
-            return GeodeChanges.geodeMain;
         }
 
         static GameObject[] Geodes() => new[] { GeodeChanges.geode1, GeodeChanges.geode2, GeodeChanges.geode3 };
@@ -72,7 +77,21 @@ namespace StormboundFalseSon.Tests
         }
 
         [Fact]
-        public void HalcyoniteDeathResetsTheCountAndRegeneratesTheGeodes()
+        public void InHardModeTheHalcyoniteCarriesAnEliteAspect()
+        {
+            StartEvent().HandleFSBFPhase1State();
+            Main.hardMode = true;
+            try
+            {
+                OpenGeodes();
+                EquipmentDef aspect = EquipmentCatalog.GetEquipmentDef(GeodeChanges.geodeMain.halcBody.inventory.currentEquipmentIndex);
+                Assert.Contains(aspect, new[] { RoR2Content.Elites.Ice, RoR2Content.Elites.Fire, RoR2Content.Elites.Lightning, DLC2Content.Elites.Aurelionite }.Select(e => e.eliteEquipmentDef));
+            }
+            finally { Main.hardMode = false; }
+        }
+
+        [Fact]
+        public void HalcyoniteDeathRegeneratesTheGeodesAndTheCountStartsAgain()
         {
             GeodeHalcyoniteMainController main = OpenThreeGeodes();
 
@@ -87,6 +106,11 @@ namespace StormboundFalseSon.Tests
                 Assert.True(geode.GetComponent<GeodeHalcyoniteController>().geodeActive);
                 Assert.Empty(geode.GetComponent<TetherVfxOrigin>().tetheredTransforms);
             }
+
+            // Whole again, the geodes count toward the next summon.
+            StandIn.World.Run(GeodeRegenerate.duration);
+            OpenGeodes();
+            Assert.True(main.halcSpawned);
         }
 
         [Fact]

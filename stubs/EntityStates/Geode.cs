@@ -76,7 +76,7 @@ namespace EntityStates.Geode
         }
     }
 
-    /// <summary>The geode grows back over duration, then it is whole (the machine's main state).</summary>
+    /// <summary>The geode grows back over duration, then it is whole (the machine's main state) and can be opened again.</summary>
     public class GeodeRegenerate : EntityState
     {
         public static float duration = 2f;
@@ -85,6 +85,13 @@ namespace EntityStates.Geode
         {
             base.FixedUpdate();
             if (fixedAge >= duration && isAuthority) outer.SetNextStateToMain();
+        }
+
+        public override void OnExit()
+        {
+            GeodeController controller = gameObject ? gameObject.GetComponent<GeodeController>() : null;
+            if (controller) controller.available = true;
+            base.OnExit();
         }
     }
 }

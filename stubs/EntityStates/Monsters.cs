@@ -116,7 +116,7 @@ namespace EntityStates.TitanMonster
         public void orig_PlacePredictedAttack() { base.PlacePredictedAttack(); }
     }
 
-    /// <summary>Charges and raises the rock that fires at enemies; ends after its duration.</summary>
+    /// <summary>Raises the rock that fires at enemies as it begins, charges, and ends after its duration.</summary>
     public class RechargeRocks : BaseState
     {
         public static float baseDuration = 3f;
@@ -126,7 +126,6 @@ namespace EntityStates.TitanMonster
         public float duration;
         public float stopwatch;
         public GameObject chargeEffect;
-        public bool hasSpawnedRocks;
 
         public override void OnEnter() => StandIn.Hooks.Chain<On.EntityStates.TitanMonster.RechargeRocks.orig_OnEnter>()(this);
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -142,6 +141,13 @@ namespace EntityStates.TitanMonster
                 chargeEffect = Object.Instantiate(effectPrefab, muzzle.position, muzzle.rotation);
                 chargeEffect.transform.parent = muzzle;
             }
+            // The server raises the rocks as the state begins.
+            if (UnityEngine.Networking.NetworkServer.active && rockControllerPrefab)
+            {
+                GameObject rocks = Object.Instantiate(rockControllerPrefab);
+                rocks.GetComponent<TitanRockController>()?.SetOwner(gameObject);
+                UnityEngine.Networking.NetworkServer.Spawn(rocks);
+            }
         }
 
         public override void FixedUpdate() => StandIn.Hooks.Chain<On.EntityStates.TitanMonster.RechargeRocks.orig_FixedUpdate>()(this);
@@ -150,16 +156,7 @@ namespace EntityStates.TitanMonster
         {
             base.FixedUpdate();
             stopwatch += GetDeltaTime();
-            if (stopwatch >= duration && !hasSpawnedRocks)
-            {
-                hasSpawnedRocks = true;
-                if (rockControllerPrefab)
-                {
-                    GameObject rocks = Object.Instantiate(rockControllerPrefab);
-                    rocks.GetComponent<TitanRockController>()?.SetOwner(gameObject);
-                }
-                if (isAuthority) outer.SetNextStateToMain();
-            }
+            if (stopwatch >= duration && isAuthority) outer.SetNextStateToMain();
         }
 
         /// <summary>The networked rock controller the state raises (what the game's state configuration assigns).</summary>

@@ -172,11 +172,16 @@ namespace StandIn
                 "FissureSlam", "SwatAwayPlayers", "Corrupted Paths (Step Brothers)", "Lunar Rain", "LunarGaze", "PrimeDevastator", "Follow Last Known Target", "Chase", "Wander"));
             Add(RoR2_DLC2_FalseSonBoss.FalseSonBossLunarShardBrokenMaster_prefab, () => Master("FalseSonBossLunarShardBrokenMaster",
                 "FissureSlam", "SwatAwayPlayers", "Corrupted Paths (Step Brothers)", "Lunar Rain", "LunarGazePlus", "PrimeDevastator", "Follow Last Known Target", "Chase", "Wander"));
-            // Aurelionite's master: its drivers include "RechargeRocks"; its body is "TitanGoldBody".
+            // Aurelionite's master: its drivers include "RechargeRocks"; its body is "TitanGoldBody", its head "MuzzleLaser".
             Add(RoR2_Base_Titan.TitanGoldMaster_prefab, () =>
             {
                 GameObject master = Master("TitanGoldMaster", "FireFist", "RechargeRocks", "FireMegaLaser", "Chase", "Wander");
-                master.GetComponent<CharacterMaster>().bodyPrefab = Body("TitanGoldBody", "TITANGOLD_BODY_NAME", 2100f, 630f, 5f);
+                GameObject body = Body("TitanGoldBody", "TITANGOLD_BODY_NAME", 2100f, 630f, 5f);
+                // Its head, 10 m up: the Luster Beam leaves it, and the titan aims from it.
+                GameObject head = Child(body.GetComponent<ModelLocator>().modelTransform.gameObject, "MuzzleLaser");
+                head.transform.localPosition = new Vector3(0f, 10f, 0f);
+                body.GetComponent<CharacterBody>().aimOriginTransform = head.transform;
+                master.GetComponent<CharacterMaster>().bodyPrefab = body;
                 return master;
             });
 

@@ -134,6 +134,8 @@ namespace RoR2.ContentManagement
         {
             BuffCatalog.SetBuffDefs(loadedPacks.SelectMany(p => p.buffDefs).ToArray());
             ItemCatalog.SetItemDefs(loadedPacks.SelectMany(p => p.itemDefs).ToArray());
+            // No pack adds equipment; the game's own (the elite aspects) is indexed.
+            EquipmentCatalog.SetEquipmentDefs(Array.Empty<EquipmentDef>());
             EffectCatalog.SetEffectDefs(loadedPacks.SelectMany(p => p.effectDefs).ToArray());
             foreach (Type stateType in loadedPacks.SelectMany(p => p.entityStateTypes)) EntityStateCatalog.Register(stateType);
             foreach (UnlockableDef unlockableDef in loadedPacks.SelectMany(p => p.unlockableDefs)) UnlockableCatalog.Register(unlockableDef);
