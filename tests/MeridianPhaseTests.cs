@@ -105,8 +105,8 @@ namespace StormboundFalseSon.Tests
             {
                 EntityStateMachine machine = Event();
                 CombatSquad squad = machine.gameObject.AddComponent<CombatSquad>();
-                CharacterMaster boss = Game.Body().master;
-                squad.AddMember(boss);
+                CharacterBody boss = Game.Body();
+                squad.AddMember(boss.master);
                 var phase3 = new Phase3 { phaseScriptedCombatEncounter = machine.gameObject.AddComponent<ScriptedCombatEncounter>() };
                 machine.SetState(phase3);
                 StandIn.World.Run(1f);
@@ -114,7 +114,7 @@ namespace StormboundFalseSon.Tests
                 Assert.Same(phase3, machine.state);
 
                 // The end delay runs only once the encounter is 2 s old, however early the squad dies.
-                squad.RemoveMember(boss);
+                boss.healthComponent.Suicide();
                 StandIn.World.Run(2.5f);
                 Assert.Same(phase3, machine.state);
                 StandIn.World.Run(0.7f);

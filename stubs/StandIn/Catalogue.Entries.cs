@@ -181,6 +181,8 @@ namespace StandIn
                 GameObject head = Child(body.GetComponent<ModelLocator>().modelTransform.gameObject, "MuzzleLaser");
                 head.transform.localPosition = new Vector3(0f, 10f, 0f);
                 body.GetComponent<CharacterBody>().aimOriginTransform = head.transform;
+                // It rises through its spawn state, which sets its stats.
+                body.GetComponent<EntityStateMachine>().initialStateType = new SerializableEntityStateType(typeof(EntityStates.TitanMonster.SpawnState));
                 master.GetComponent<CharacterMaster>().bodyPrefab = body;
                 return master;
             });

@@ -125,6 +125,8 @@ namespace RoR2
         void Start()
         {
             RecalculateStats();
+            // A spawn state entered in the same frame may still write base stats; the first tick takes them up.
+            statsDirty = true;
         }
 
         void FixedUpdate()

@@ -284,13 +284,16 @@ namespace RoR2
         public void ExitTransitionIntoBossfight() { bossfightStarted = true; exitTransitionCalls++; }
     }
 
-    /// <summary>The members of a squad of masters (an encounter's monsters).</summary>
+    /// <summary>The members of a squad of masters (an encounter's monsters); a member whose body dies leaves it.</summary>
     public class CombatSquad : MonoBehaviour
     {
         readonly List<CharacterMaster> members = new List<CharacterMaster>();
         public ReadOnlyCollection<CharacterMaster> readOnlyMembersList => members.AsReadOnly();
         public int memberCount => members.Count;
         public event Action onDefeatedServer;
+        void OnEnable() => GlobalEventManager.onCharacterDeathGlobal += OnCharacterDeath;
+        void OnDisable() => GlobalEventManager.onCharacterDeathGlobal -= OnCharacterDeath;
+        void OnCharacterDeath(DamageReport report) { if (report.victimMaster) RemoveMember(report.victimMaster); }
         public void AddMember(CharacterMaster memberMaster) { if (memberMaster && !members.Contains(memberMaster)) members.Add(memberMaster); }
         public void RemoveMember(CharacterMaster memberMaster)
         {
