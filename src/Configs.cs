@@ -368,10 +368,8 @@ namespace StormboundFalseSon
             CFGrainEclipse = RegisterConfigBool(cfg, "False Son - Lunar Rain", "Use New Eclipse 7 Multiplier", true, "Enables the Eclipse 7 Multiplier Override for this skill.");
             CFGrainWindup = RegisterConfigFloat(cfg, "False Son - Lunar Rain", "Windup Time", rainWindup, "Windup time of Lunar Rain.", 1f, 15f);
             CFGcrystalCount = RegisterConfigInt(cfg, "False Son - Lunar Rain", "Crystal Count", crystalCount, "The number of crystals to spawn.", 5, 20);
-            // The true flag here is the percent argument, not restart. The slider shows the value
-            // rounded to a whole number with a "%" sign, even though the value is a time in
-            // seconds.
-            CFGcrystalDuration = RegisterConfigFloat(cfg, "False Son - Lunar Rain", "Crystal Duration", crystalDuration, "Time before each crystal automatically detonates.", 5f, 200f, true);
+            // The duration is written to the crystal prefab once, at load, so it needs a restart.
+            CFGcrystalDuration = RegisterConfigFloat(cfg, "False Son - Lunar Rain", "Crystal Duration", crystalDuration, "Time before each crystal automatically detonates.", 5f, 200f, false, true);
             CFGcrystalAutoDetonate = RegisterConfigBool(cfg, "False Son - Lunar Rain", "Auto-Detonate Crystals", crystalAutoDetonate, "Automatically detonate all remaining crystals each time Lunar Rain is used.");
             CFGcrystalTimer = RegisterConfigFloat(cfg, "False Son - Lunar Rain", "Crystal Detonation Timer", crystalTimer, "Warning time after a crystal begins detonating.", 0.5f, 4f);
             CFGcrystalDamage = RegisterConfigFloat(cfg, "False Son - Lunar Rain", "Crystal Damage", crystalDamage, "Base damage coefficient of the crystal explosions.", 0.5f, 10f);

@@ -12,7 +12,7 @@ namespace StormboundFalseSon.Tests
         /// <summary>Signs the local user in with a fresh profile; the returned one is put back afterwards.</summary>
         static UserProfile FreshProfile(out LocalUser user)
         {
-            user = LocalUserManager.GetFirstLocalUser();
+            user = LocalUserManager.GetFirstLocalUser() ?? LocalUserManager.SignIn();
             UserProfile old = user.userProfile;
             user.userProfile = new UserProfile();
             return old;
@@ -37,6 +37,18 @@ namespace StormboundFalseSon.Tests
                 user.userProfile = old;
                 ArtifactOfThunder.overlay?.Remove();
             }
+        }
+
+        [Fact]
+        public void TheMainMenuBeforeAnyProfileIsChosenKeepsThePlaceholder()
+        {
+            Game.Reset();
+            UnityEngine.Debug.logged.Clear();
+            LocalUserManager.ClearUsers();
+            new GameObject("MainMenu").AddComponent<MainMenuController>();
+            StandIn.World.Step();
+            Assert.DoesNotContain(UnityEngine.Debug.logged, l => l.StartsWith("[Exception]"));
+            Assert.Contains("Times Defeated: 0", Description);
         }
 
         [Fact]

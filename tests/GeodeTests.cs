@@ -45,6 +45,8 @@ namespace StormboundFalseSon.Tests
             StandIn.World.Run(1f);
         }
 
+        static int Golems() => DirectorCore.instance.spawnRequests.Count(r => r.request.spawnCard == GeodeChanges.geodeMain.golemSpawnCard);
+
         static GameObject[] Geodes() => new[] { GeodeChanges.geode1, GeodeChanges.geode2, GeodeChanges.geode3 };
 
         static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.001f, expected + " != " + actual);
@@ -86,6 +88,22 @@ namespace StormboundFalseSon.Tests
                 OpenGeodes();
                 EquipmentDef aspect = EquipmentCatalog.GetEquipmentDef(GeodeChanges.geodeMain.halcBody.inventory.currentEquipmentIndex);
                 Assert.Contains(aspect, new[] { RoR2Content.Elites.Ice, RoR2Content.Elites.Fire, RoR2Content.Elites.Lightning, DLC2Content.Elites.Aurelionite }.Select(e => e.eliteEquipmentDef));
+                Assert.Equal(2, Golems());
+            }
+            finally { Main.hardMode = false; }
+        }
+
+        [Fact]
+        public void InHardModeAHalcyoniteThatCannotSpawnBringsNoGolems()
+        {
+            StartEvent().HandleFSBFPhase1State();
+            GeodeChanges.geodeMain.halcyoniteSpawnCard = ScriptableObject.CreateInstance<SpawnCard>(); // nothing to place: every try fails
+            Main.hardMode = true;
+            try
+            {
+                OpenGeodes();
+                Assert.False(GeodeChanges.geodeMain.halcSpawned);
+                Assert.Equal(0, Golems());
             }
             finally { Main.hardMode = false; }
         }

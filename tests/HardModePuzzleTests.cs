@@ -67,7 +67,10 @@ namespace StormboundFalseSon.Tests
             try
             {
                 StartStage("meridian", 3, 0, 4, 0);
-                Use(Find<HardModeUnlock.ThunderReceiverController>());
+                GameObject receiver = Find<HardModeUnlock.ThunderReceiverController>();
+                // The empty slots show nothing: no object was ever made for them.
+                Assert.All(new[] { 1, 3 }, i => Assert.True(receiver.GetComponent<HardModeUnlock.ThunderReceiverController>().codeObjects[i] is null));
+                Use(receiver);
                 Assert.Contains(Chat.log, l => l.Contains("The Meridian rejects your incomplete code... 2 more pieces are required."));
                 Assert.False(HardModeUnlock.ThunderReceiverController.activated);
             }

@@ -63,6 +63,21 @@ namespace StormboundFalseSon.Tests
         }
 
         [Fact]
+        public void InHardModeEveryFissureColumnStandsOnACrystal()
+        {
+            CharacterBody boss = Stage();
+            Main.hardMode = true;
+            try
+            {
+                LunarRain rain = Cast(boss);
+                StandIn.World.Run(Configs.rainWindup + 1f);
+                Assert.Equal(Configs.thunderCrystalCount, rain.fissureLocs.Count);
+                Assert.Equal(rain.fissureLocs.Count, Crystals().Count);
+            }
+            finally { Main.hardMode = false; }
+        }
+
+        [Fact]
         public void ACrystalWarnsThenExplodesAfterItsTimerHurtingOnlyThePlayerInItsRadius()
         {
             Cast(Stage());

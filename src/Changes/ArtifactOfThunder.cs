@@ -54,9 +54,11 @@ namespace StormboundFalseSon.Changes
         public static void UpdateLang()
         {
             int defeatsCount = 0;
-            // Assumes a local user exists; the ulong is cast to int, so very large counts would
-            // wrap.
-            defeatsCount = (int)(RoR2.LocalUserManager.GetFirstLocalUser().userProfile.statSheet.GetStatValueULong(hardModeWins));
+            // Before a profile is chosen there is no local user, and the placeholder stays. The
+            // ulong is cast to int, so very large counts would wrap.
+            LocalUser localUser = RoR2.LocalUserManager.GetFirstLocalUser();
+            if (localUser == null) { return; }
+            defeatsCount = (int)(localUser.userProfile.statSheet.GetStatValueULong(hardModeWins));
             overlay = LanguageAPI.AddOverlay("ARTIFACT_OF_THUNDER_DESCRIPTION", $"<color=#73ffab>THROUGH THUNDER AND LIGHTNING, I WILL CARVE MY OWN LEGACY</color>\n\n<style=cDeath>Times Defeated: {defeatsCount}</style>");
         }
         public void CreateArtifact()

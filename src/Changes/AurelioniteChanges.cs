@@ -325,7 +325,7 @@ namespace StormboundFalseSon.Changes
 
         private void OnTitanFistAttack(On.EntityStates.TitanMonster.FireGoldFist.orig_PlacePredictedAttack orig, FireGoldFist self)
         {
-            Vector3 position = new Vector3();
+            Vector3 position = self.characterBody.footPosition;
             if (self.characterBody.master.TryGetComponent<BaseAI>(out var baseAI))
             {
                 BaseAI.Target currentEnemy = baseAI.currentEnemy;
@@ -335,6 +335,7 @@ namespace StormboundFalseSon.Changes
                     float randomOffsetX = currentEnemy.gameObject.transform.position.x + UnityEngine.Random.Range(-10f, 10f);
                     float randomOffsetY = currentEnemy.gameObject.transform.position.y + 5f;
                     float randomOffsetZ = currentEnemy.gameObject.transform.position.z + UnityEngine.Random.Range(-10f, 10f);
+                    position = currentEnemy.gameObject.transform.position;
                     if (Physics.Raycast(new Ray(currentEnemy.gameObject.transform.position + Vector3.up, Vector3.down), out RaycastHit raycastHit, 200f, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                     {
                         position = raycastHit.point;

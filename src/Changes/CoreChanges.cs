@@ -780,7 +780,7 @@ namespace StormboundFalseSon.Changes
         }
         /// <summary>
         /// After the final phase, players are cleansed again on the server. Hard-mode wins are
-        /// added to the first local user's stats.
+        /// added to the first local user's stats, where there is one.
         /// </summary>
         public void OnPhase3Finish(On.EntityStates.MeridianEvent.Phase3.orig_OnBossGroupDefeated orig, Phase3 self, BossGroup bossGroup) {
             orig(self, bossGroup);
@@ -792,7 +792,7 @@ namespace StormboundFalseSon.Changes
                     RoR2.Util.CleanseBody(body, removeDebuffs: true, removeBuffs: false, removeCooldownBuffs: false, removeDots: true, removeStun: false, removeNearbyProjectiles: false);
                 }
                 if (Main.hardMode) {
-                    LocalUserManager.GetFirstLocalUser().userProfile.statSheet.PushStatValue(ArtifactOfThunder.hardModeWins, 1uL);
+                    LocalUserManager.GetFirstLocalUser()?.userProfile.statSheet.PushStatValue(ArtifactOfThunder.hardModeWins, 1uL);
                     ArtifactOfThunder.UpdateLang();
                 }
                 if (!Configs.eyeEnable) {

@@ -974,8 +974,9 @@ namespace StormboundFalseSon.Changes
                 // baseDuration when it computes duration; the animator speed in
                 // OnFissureSlamTriggerAnimation is scaled by the same factors.
                 self.baseDuration *= Configs.slamWindup2;
-                // The warning effect fires at 80% of the scaled base duration, which is 1 / 1.25.
-                self.characterBody.StartCoroutine(SlamEffect(self.characterBody, self.baseDuration / 1.25f));
+                // The warning effect fires at 80% of the scaled base duration, which is 1 / 1.25,
+                // with the hard-mode multiplier below counted in.
+                self.characterBody.StartCoroutine(SlamEffect(self.characterBody, self.baseDuration * (Main.hardMode ? Configs.thunderSlamWindupMult : 1f) / 1.25f));
             }
             else
             {
@@ -1841,7 +1842,7 @@ namespace StormboundFalseSon.Changes
             // is set to warningDuration below.
             self.warningDuration = Configs.rainWindup * 0.7f;
             self.delayBetweenDrops = 0.1f;
-            self.totalLunarDrops = Configs.crystalCount;
+            self.totalLunarDrops = Main.hardMode ? Configs.thunderCrystalCount : Configs.crystalCount;
 
             // This writes the state's static charge duration and the shared prefab timers, so
             // every crystal uses the configured timer from now on.
@@ -1931,8 +1932,8 @@ namespace StormboundFalseSon.Changes
 
         public bool OnLunarRainGeneratePositions(On.EntityStates.FalseSonBoss.LunarRain.orig_TryGeneratePositionsFromStage orig, EntityStates.FalseSonBoss.LunarRain self)
         {
-            // The hard mode count is used here, while OnEnter's totalLunarDrops uses the normal
-            // count; the drops actually fired are limited by the smaller of the two.
+            // The hard mode count is used here as in OnEnter's totalLunarDrops, so every position
+            // found gets a crystal.
             int crystalCount = Main.hardMode ? Configs.thunderCrystalCount : Configs.crystalCount;
             List<Vector3> availableNodes = new List<Vector3>();
             if (!SceneInfo.instance || !SceneInfo.instance.groundNodes)
@@ -2264,9 +2265,9 @@ namespace StormboundFalseSon.Changes
                 int strikeCount = UnityEngine.Random.RandomRangeInt(min, max);
                 for (int j = 0; j < strikeCount; j++)
                 {
-                    // Each position is removed once used, so no point is struck twice. If the
-                    // total number of strikes exceeds the nodes available, Range returns 0 on an
-                    // empty list and the index access throws.
+                    // Each position is removed once used, so no point is struck twice. Once the
+                    // nodes run out, the cascade ends.
+                    if (possibleLightningPositions.Count == 0) { yield break; }
                     int randPos = UnityEngine.Random.RandomRangeInt(0, possibleLightningPositions.Count);
                     Vector3 pos = possibleLightningPositions[randPos];
                     possibleLightningPositions.RemoveAt(randPos);

@@ -212,15 +212,19 @@ namespace StormboundFalseSon.Changes
         {
             orig.Invoke(self);
 
-            GeodeHalcyoniteController geodeController3 = geode3.GetComponent<GeodeHalcyoniteController>();
-
-            // geode3 is about to be disabled. If it was counted already, meaning it is no longer
-            // active, and no boss has spawned yet, its count is taken back.
-            if (geodeController3 != null && !geodeController3.geodeActive && !geodeMain.halcSpawned)
+            // Only the server spawns geode3, so on a client the field is empty.
+            if (geode3 != null)
             {
-                geodeMain.geodeNumber--;
+                GeodeHalcyoniteController geodeController3 = geode3.GetComponent<GeodeHalcyoniteController>();
+
+                // geode3 is about to be disabled. If it was counted already, meaning it is no
+                // longer active, and no boss has spawned yet, its count is taken back.
+                if (geodeController3 != null && !geodeController3.geodeActive && !geodeMain.halcSpawned)
+                {
+                    geodeMain.geodeNumber--;
+                }
+                geode3.SetActive(false);
             }
-            geode3.SetActive(false);
 
             GeodeHalcyoniteMainController.geodeMax = 2;
         }
@@ -230,9 +234,15 @@ namespace StormboundFalseSon.Changes
             orig.Invoke(self);
 
             // The two geodes spawned at start are hidden, not destroyed, once the event is
-            // cleared.
-            geode1.SetActive(false);
-            geode2.SetActive(false);
+            // cleared. Only the server holds them.
+            if (geode1 != null)
+            {
+                geode1.SetActive(false);
+            }
+            if (geode2 != null)
+            {
+                geode2.SetActive(false);
+            }
 
             GeodeHalcyoniteMainController.geodeMax = 4;
 

@@ -35,10 +35,11 @@ namespace StormboundFalseSon.Changes
 
         private void OnEnable()
         {
+            On.RoR2.CharacterModel.Start += HalcChangeSize;
         }
 
         /// <summary>
-        /// CharacterModel.Start hook. It scales only models whose master object carries
+        /// CharacterModel.Start hook. It scales only models whose body carries
         /// StormboundHalcyonite: model 1.2x, aim origin offset 1.25x. For example, an aim origin at
         /// (0, 2, 0) moves to (0, 2.5, 0).
         /// </summary>
@@ -49,7 +50,7 @@ namespace StormboundFalseSon.Changes
             {
                 if (self.body.masterObject)
                 {
-                    StormboundHalcyonite halc = self.body.masterObject.GetComponent<StormboundHalcyonite>();
+                    StormboundHalcyonite halc = self.body.GetComponent<StormboundHalcyonite>();
                     if (halc != null)
                     {
                         self.transform.localScale *= 1.2f;
@@ -64,6 +65,7 @@ namespace StormboundFalseSon.Changes
 
         private void OnDisable()
         {
+            On.RoR2.CharacterModel.Start -= HalcChangeSize;
         }
 
         public void Start()
@@ -174,8 +176,9 @@ namespace StormboundFalseSon.Changes
             }
 
             // The two extra golems go to the two node points the guardian did not use. For
-            // example, lastGeode 2 puts them at the points for nodes 1 and 3.
-            if (Main.hardMode && Configs.thunderGeodeGolems)
+            // example, lastGeode 2 puts them at the points for nodes 1 and 3. They come only with
+            // a guardian, so a failed spawn retried on the next tick adds none.
+            if (halcSpawned && Main.hardMode && Configs.thunderGeodeGolems)
             {
                 Vector3 spawnGolemAt = spawnhere;
                 Vector3 spawnGolem2 = spawnhere;

@@ -103,7 +103,7 @@ namespace StormboundFalseSon.Changes
                 {
                     // Armour only applies while the buff is present: base armour plus a step per
                     // unlit beacon, e.g. 2 stacks give base + 2 * step.
-                    args.armorAdd = Configs.coastBaseArmor + Configs.coastBeaconArmor * beaconBuffCount;
+                    args.armorAdd += Configs.coastBaseArmor + Configs.coastBeaconArmor * beaconBuffCount;
                 }
             }
         }

@@ -554,8 +554,12 @@ namespace StormboundFalseSon.Changes
 
                 Vector3 spawnPosition = transform.FindChild("Spot Light").position;
                 spawnPosition.y += 2f;
-                crystalObject = GameObject.Instantiate(emptyCodePrefab, spawnPosition, transform.rotation);
-                NetworkServer.Spawn(crystalObject);
+                // Only the server spawns the crystal and the symbol; clients receive them.
+                if (NetworkServer.active)
+                {
+                    crystalObject = GameObject.Instantiate(emptyCodePrefab, spawnPosition, transform.rotation);
+                    NetworkServer.Spawn(crystalObject);
+                }
 
                 //Decide Args
                 string sceneName = SceneInfo.instance.sceneDef.cachedName;
@@ -568,7 +572,10 @@ namespace StormboundFalseSon.Changes
 
                 // If the pedestal was turned on an earlier visit, its stored symbol is restored.
                 // An entry of 0 shows only the crystal.
-                UpdateCodeObject();
+                if (NetworkServer.active)
+                {
+                    UpdateCodeObject();
+                }
 
                 // Hooks are static, so each live pedestal adds its own handler and removes it in
                 // OnDestroy.
@@ -726,7 +733,7 @@ namespace StormboundFalseSon.Changes
             /// </summary>
             public static bool activated;
             public static bool updateCodes;
-            public GameObject[] codeObjects = new GameObject[] { new GameObject(), new GameObject(), new GameObject(), new GameObject() };
+            public GameObject[] codeObjects = new GameObject[4];
             public int currentCode;
             /// <summary>
             /// Symbol values per slot: 3 = triangle, 2 = circle, 4 = diamond. The correct code is
@@ -739,7 +746,10 @@ namespace StormboundFalseSon.Changes
                 purchaseInteraction.onPurchase.AddListener(ActivateReceiver);
                 activated = false;
                 // Shows whatever was stored on earlier stages as soon as the receiver appears.
-                UpdateCodeObjects();
+                if (NetworkServer.active)
+                {
+                    UpdateCodeObjects();
+                }
 
                 On.EntityStates.MeridianEvent.Phase1.OnEnter += OnStartFight;
             }

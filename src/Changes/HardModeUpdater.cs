@@ -50,9 +50,9 @@ namespace StormboundFalseSon.Changes
         public override void OnStartClient()
         {
             base.OnStartClient();
-            // Applies the value received in the initial state to Main.hardMode on a joining
-            // client; on a pure client the [Server] check only logs a warning.
-            UpdateHardMode(this.hardModeActive);
+            // Applies the value received in the initial state to Main.hardMode and the skill
+            // drivers on a joining client, through the hook, which runs on any peer.
+            this.OnHardModeChanged(this.hardModeActive);
         }
 
         private void UNetVersion()

@@ -323,7 +323,7 @@ namespace StormboundFalseSon.Changes
             {
                 // The loop sound started on each aiming beam's end is stopped here, before both
                 // beams are destroyed.
-                Util.PlaySound(self.stopLoopSoundString, laserTargetInfo_.laserEffectEnd.gameObject);
+                Util.PlaySound(self.stopLoopSoundString, laserTargetInfo_.laserEffect.GetComponent<ChildLocator>().FindChild("LaserEnd").gameObject);
                 EntityStates.EntityState.Destroy(laserTargetInfo_.laserEffect);
                 EntityStates.EntityState.Destroy(laserTargetInfo_.laserEffect2);
             }

@@ -254,7 +254,7 @@ namespace StormboundFalseSon.Changes
             UpdateSkillDrivers();
 
             fs1MasterPrefab.GetComponent<BaseAI>().aimVectorMaxSpeed = 360f;
-            fs1MasterPrefab.GetComponent<BaseAI>().aimVectorMaxSpeed = 360f;
+            fs2MasterPrefab.GetComponent<BaseAI>().aimVectorMaxSpeed = 360f;
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace StormboundFalseSon.Changes
                 }
             }
             fs1MasterPrefab.GetComponent<BaseAI>().aimVectorMaxSpeed = 360f;
-            fs1MasterPrefab.GetComponent<BaseAI>().aimVectorMaxSpeed = 360f;
+            fs2MasterPrefab.GetComponent<BaseAI>().aimVectorMaxSpeed = 360f;
         }
 
         private void CreateBuffs()
@@ -719,6 +719,7 @@ namespace StormboundFalseSon.Changes
                                 break;
                             }
                         }
+                        CollectionPool<HurtBox, List<HurtBox>>.ReturnCollection(list);
                         // With no player in range the stopwatch drains instead of resetting. A
                         // brief exit delays the charge without losing all progress; the clamp at
                         // the end keeps the stopwatch from going negative.

@@ -141,10 +141,13 @@ namespace StormboundFalseSon.Changes
                         SpawnGeode(position, rotation);
                     }
                 }
-                Chat.SendBroadcastChat(new SimpleChatMessage
+                if (NetworkServer.active)
                 {
-                    baseToken = "PORTAL_STORM_WILL_OPEN",
-                });
+                    Chat.SendBroadcastChat(new SimpleChatMessage
+                    {
+                        baseToken = "PORTAL_STORM_WILL_OPEN",
+                    });
+                }
             }
             public void FixedUpdate()
             {

@@ -98,15 +98,18 @@ namespace RoR2
         public CharacterBody cachedBody => cachedMasterController && cachedMasterController.master ? cachedMasterController.master.GetBody() : null;
     }
 
-    /// <summary>The local users (one, made on first use).</summary>
+    /// <summary>The local users: none until a profile is chosen (SignIn), as on a first launch.</summary>
     public static class LocalUserManager
     {
         static readonly List<LocalUser> localUsers = new List<LocalUser>();
         public static ReadOnlyCollection<LocalUser> readOnlyLocalUsersList => localUsers.AsReadOnly();
-        public static LocalUser GetFirstLocalUser()
+        public static LocalUser GetFirstLocalUser() => localUsers.Count > 0 ? localUsers[0] : null;
+        /// <summary>What choosing a profile does: a local user with a fresh profile.</summary>
+        public static LocalUser SignIn()
         {
-            if (localUsers.Count == 0) localUsers.Add(new LocalUser());
-            return localUsers[0];
+            var user = new LocalUser();
+            localUsers.Add(user);
+            return user;
         }
         public static void ClearUsers() => localUsers.Clear();
     }
