@@ -78,17 +78,17 @@ namespace StormboundFalseSon.Changes
             [param: In]
             set
             {
-                uint num = 1U;
+                uint dirtyBit = 1U;
                 // syncVarHookGuard stops the hook from re-entering itself when a host runs it
                 // locally.
-                bool flag = NetworkServer.localClientActive && !base.syncVarHookGuard;
-                if (flag)
+                bool runHook = NetworkServer.localClientActive && !base.syncVarHookGuard;
+                if (runHook)
                 {
                     base.syncVarHookGuard = true;
                     this.OnHardModeChanged(value);
                     base.syncVarHookGuard = false;
                 }
-                base.SetSyncVar<bool>(value, ref this.hardModeActive, num);
+                base.SetSyncVar<bool>(value, ref this.hardModeActive, dirtyBit);
             }
         }
 
@@ -100,25 +100,25 @@ namespace StormboundFalseSon.Changes
                 return true;
             }
 
-            bool flag = false;
+            bool wroteChanges = false;
 
             // Bit 1 is the only synced field; the dirty mask is written once before any field data
             // so OnDeserialize can read it first.
             if ((base.syncVarDirtyBits & 1U) != 0U)
             {
-                if (!flag)
+                if (!wroteChanges)
                 {
                     writer.WritePackedUInt32(base.syncVarDirtyBits);
-                    flag = true;
+                    wroteChanges = true;
                 }
                 writer.Write(this.hardModeActive);
             }
 
-            if (!flag)
+            if (!wroteChanges)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
             }
-            return flag;
+            return wroteChanges;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -130,8 +130,8 @@ namespace StormboundFalseSon.Changes
             }
             // Must read the mask exactly as OnSerialize wrote it, or the stream falls out of
             // alignment.
-            int num = (int)reader.ReadPackedUInt32();
-            if ((num & 1) != 0)
+            int dirtyBits = (int)reader.ReadPackedUInt32();
+            if ((dirtyBits & 1) != 0)
             {
                 this.OnHardModeChanged(reader.ReadBoolean());
             }
