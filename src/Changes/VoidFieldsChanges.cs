@@ -62,15 +62,15 @@ namespace StormboundFalseSon.Changes
         }
         private static bool ValidateConditions()
         {
-            bool valid4 = !requiredExpansion || Run.instance.IsExpansionEnabled(requiredExpansion);
+            bool expansionEnabled = !requiredExpansion || Run.instance.IsExpansionEnabled(requiredExpansion);
             // The entitlement counts if any networked or local user holds it, or if the expansion
             // requires none.
-            bool valid3 = (!requiredExpansion.requiredEntitlement || EntitlementManager.networkUserEntitlementTracker.AnyUserHasEntitlement(requiredExpansion.requiredEntitlement))
+            bool entitlementHeld = (!requiredExpansion.requiredEntitlement || EntitlementManager.networkUserEntitlementTracker.AnyUserHasEntitlement(requiredExpansion.requiredEntitlement))
                 || EntitlementManager.localUserEntitlementTracker.AnyUserHasEntitlement(requiredExpansion.requiredEntitlement);
             // An empty flag name never blocks the spawn.
-            bool valid1 = !string.IsNullOrEmpty(bannedFalseSonBossCompleteEventFlag) && Run.instance.GetEventFlag(bannedFalseSonBossCompleteEventFlag);
+            bool bossAlreadyBeaten = !string.IsNullOrEmpty(bannedFalseSonBossCompleteEventFlag) && Run.instance.GetEventFlag(bannedFalseSonBossCompleteEventFlag);
 
-            return valid3 && valid4 && !valid1;
+            return entitlementHeld && expansionEnabled && !bossAlreadyBeaten;
         }
         public class VoidFieldsGeodeController : NetworkBehaviour
         {
