@@ -87,7 +87,7 @@ namespace StormboundFalseSon.Changes
             {
                 DamageTypeCombo dmgType = new DamageTypeCombo(DamageType.ApplyMercExpose, DamageTypeExtended.GenericUtility, DamageSource.NoneSpecified);
 
-                var bigdaddy = new BlastAttack
+                var blastAttack = new BlastAttack
                 {
                     attacker = this.body.gameObject,
                     baseDamage = Configs.eyeLightningDamage * this.body.damage,
@@ -97,7 +97,7 @@ namespace StormboundFalseSon.Changes
                     teamIndex = TeamIndex.Player
                 };
                 // Tags the blast with the item's modded damage type.
-                DamageAPI.AddModdedDamageType(ref bigdaddy.damageType, DamageTypes.stormboundEyeOfTheStormImmunity);
+                DamageAPI.AddModdedDamageType(ref blastAttack.damageType, DamageTypes.stormboundEyeOfTheStormImmunity);
                 Vector3 strikePosition = Vector3.zero;
                 int circleRetriesCount = 0;
 
@@ -123,9 +123,9 @@ namespace StormboundFalseSon.Changes
                     }
                 }
 
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(eyeLightningPrefab, strikePosition, body.transform.rotation);
-                LightningStrikeInstance component = gameObject.GetComponent<LightningStrikeInstance>();
-                component.Initialize(strikePosition, bigdaddy, Configs.eyeLightningDelay, true);
+                GameObject strikeObject = UnityEngine.Object.Instantiate<GameObject>(eyeLightningPrefab, strikePosition, body.transform.rotation);
+                LightningStrikeInstance strikeInstance = strikeObject.GetComponent<LightningStrikeInstance>();
+                strikeInstance.Initialize(strikePosition, blastAttack, Configs.eyeLightningDelay, true);
             }
         }
 
@@ -166,13 +166,13 @@ namespace StormboundFalseSon.Changes
             {
                 // Drops the item at the arena centre; assumes a Meridian event instance is
                 // present.
-                Vector3 vector = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.position;
+                Vector3 dropPosition = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.position;
                 Vector3 velocity = Vector3.zero;
                 RoR2.PickupDropletController.CreatePickupDroplet(new GenericPickupController.CreatePickupInfo
                 {
                     pickupIndex = PickupCatalog.FindPickupIndex(eyetemDef.itemIndex),
                     rotation = Quaternion.identity
-                }, vector, velocity);
+                }, dropPosition, velocity);
             }
         }
         
@@ -185,8 +185,8 @@ namespace StormboundFalseSon.Changes
                 // its internal name.
                 PickupDef pickupDef = PickupCatalog.GetPickupDef(context.controller.pickup.pickupIndex);
                 ItemIndex itemIndex = pickupDef != null ? pickupDef.itemIndex : ItemIndex.None;
-                ItemDef wrongItemDef = ItemCatalog.GetItemDef(itemIndex);
-                if (wrongItemDef != null && wrongItemDef.name == "EyeOfTheStorm_Stormbound")
+                ItemDef grantedItemDef = ItemCatalog.GetItemDef(itemIndex);
+                if (grantedItemDef != null && grantedItemDef.name == "EyeOfTheStorm_Stormbound")
                 {
                     foreach (PlayerCharacterMasterController pCMC in PlayerCharacterMasterController.instances)
                     {
@@ -197,16 +197,16 @@ namespace StormboundFalseSon.Changes
                             {
                                 if (body.inventory != null)
                                 {
-                                    int currentEyeCount = body.inventory.GetItemCountPermanent(wrongItemDef);
+                                    int currentEyeCount = body.inventory.GetItemCountPermanent(grantedItemDef);
                                     // Every player ends up with exactly one copy: missing copies
                                     // are added and extra stacks are trimmed back to one.
                                     if (currentEyeCount <= 0)
                                     {
-                                        body.inventory.GiveItemPermanent(wrongItemDef);
+                                        body.inventory.GiveItemPermanent(grantedItemDef);
                                     }
                                     if (currentEyeCount > 1)
                                     {
-                                        body.inventory.RemoveItemPermanent(wrongItemDef, currentEyeCount - 1);
+                                        body.inventory.RemoveItemPermanent(grantedItemDef, currentEyeCount - 1);
                                     }
                                 }
                             }
