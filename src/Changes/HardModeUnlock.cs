@@ -49,9 +49,9 @@ namespace StormboundFalseSon.Changes
         public static GameObject trianglePrefab3 = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>(RoR2_Base_ArtifactCompounds.ArtifactCompoundTriangleDisplay_prefab).WaitForCompletion(), "StormboundTriangleCodePrefab3", false);
         public static GameObject diamondPrefab3 = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>(RoR2_Base_ArtifactCompounds.ArtifactCompoundDiamondDisplay_prefab).WaitForCompletion(), "StormboundDiamondCodePrefab3", false);
 
-        public static Material material1 = Addressables.LoadAssetAsync<Material>(RoR2_DLC2_meridian_Assets.matPMGold_opt_mat).WaitForCompletion(); //Prime Meridian Gold Shiny
-        public static Material material2 = Addressables.LoadAssetAsync<Material>(RoR2_Base_limbo.matLimboTotem_mat).WaitForCompletion(); //Grey Stone
-        public static Material material3 = Addressables.LoadAssetAsync<Material>(RoR2_Base_moon2.matMoonbatteryGlassOverlay_mat).WaitForCompletion(); //Glass
+        public static Material goldMaterial = Addressables.LoadAssetAsync<Material>(RoR2_DLC2_meridian_Assets.matPMGold_opt_mat).WaitForCompletion(); //Prime Meridian Gold Shiny
+        public static Material stoneMaterial = Addressables.LoadAssetAsync<Material>(RoR2_Base_limbo.matLimboTotem_mat).WaitForCompletion(); //Grey Stone
+        public static Material glassMaterial = Addressables.LoadAssetAsync<Material>(RoR2_Base_moon2.matMoonbatteryGlassOverlay_mat).WaitForCompletion(); //Glass
 
         public static GameObject receiverPrefab;
         public static GameObject emptyCodePrefab;
@@ -96,8 +96,8 @@ namespace StormboundFalseSon.Changes
             pedestalPrefab = Assets.mainBundle.LoadAsset<GameObject>("Assets/mdlThunderPedestal.prefab");
 
             //Giving pillar proper texure
-            MeshRenderer mesh1 = pedestalPrefab.GetComponent<MeshRenderer>();
-            if(mesh1 != null) { mesh1.material = material1; }
+            MeshRenderer pillarMesh = pedestalPrefab.GetComponent<MeshRenderer>();
+            if(pillarMesh != null) { pillarMesh.material = goldMaterial; }
 
             Transform child = pedestalPrefab.transform.Find("Cylinder");
             // All interaction setup sits inside this check. If the model has no "Cylinder" child,
@@ -105,8 +105,8 @@ namespace StormboundFalseSon.Changes
             if (child != null)
             {
                 //Giving glowing cylinder proper texture
-                MeshRenderer mesh2 = child.GetComponent<MeshRenderer>();
-                if (mesh2 != null) { mesh2.material = material2; }
+                MeshRenderer cylinderMesh = child.GetComponent<MeshRenderer>();
+                if (cylinderMesh != null) { cylinderMesh.material = stoneMaterial; }
 
                 //Net ID so we can sync clients on events
                 pedestalPrefab.AddComponent<NetworkIdentity>();
@@ -192,11 +192,11 @@ namespace StormboundFalseSon.Changes
                 // material; every other part gets stone.
                 if (mesh.material.name.Contains("EyeOfTheStormMat1"))
                 {
-                    mesh.material = material1;
+                    mesh.material = goldMaterial;
                 }
                 else
                 {
-                    mesh.material = material2;
+                    mesh.material = stoneMaterial;
                 }
             }
 
@@ -276,22 +276,22 @@ namespace StormboundFalseSon.Changes
             MeshRenderer[] meshes = squarePrefab.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material2;
+                mesh.material = stoneMaterial;
             }
             meshes = circlePrefab.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material2;
+                mesh.material = stoneMaterial;
             }
             meshes = trianglePrefab.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material2;
+                mesh.material = stoneMaterial;
             }
             meshes = diamondPrefab.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material2;
+                mesh.material = stoneMaterial;
             }
 
             squarePrefab.AddComponent<NetworkIdentity>();
@@ -314,22 +314,22 @@ namespace StormboundFalseSon.Changes
             meshes = squarePrefab2.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material1;
+                mesh.material = goldMaterial;
             }
             meshes = circlePrefab2.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material1;
+                mesh.material = goldMaterial;
             }
             meshes = trianglePrefab2.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material1;
+                mesh.material = goldMaterial;
             }
             meshes = diamondPrefab2.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material1;
+                mesh.material = goldMaterial;
             }
 
             squarePrefab2.AddComponent<NetworkIdentity>();
@@ -352,22 +352,22 @@ namespace StormboundFalseSon.Changes
             meshes = squarePrefab3.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material2;
+                mesh.material = stoneMaterial;
             }
             meshes = circlePrefab3.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material2;
+                mesh.material = stoneMaterial;
             }
             meshes = trianglePrefab3.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material2;
+                mesh.material = stoneMaterial;
             }
             meshes = diamondPrefab3.GetComponentsInChildren<MeshRenderer>();
             foreach (MeshRenderer mesh in meshes)
             {
-                mesh.material = material2;
+                mesh.material = stoneMaterial;
             }
 
             squarePrefab3.AddComponent<NetworkIdentity>();
@@ -389,7 +389,7 @@ namespace StormboundFalseSon.Changes
             //Empty Prefab
             emptyCodePrefab = Assets.mainBundle.LoadAsset<GameObject>("Assets/mdlThunderEmptyCode.prefab");
             emptyCodePrefab.AddComponent<NetworkIdentity>();
-            emptyCodePrefab.GetComponent<MeshRenderer>().material = material3;
+            emptyCodePrefab.GetComponent<MeshRenderer>().material = glassMaterial;
             // This model is authored at a much smaller unit scale, hence the factor of 85.
             emptyCodePrefab.transform.localScale = new Vector3(85, 85, 85);
             PrefabAPI.RegisterNetworkPrefab(emptyCodePrefab);
