@@ -62,15 +62,15 @@ namespace StormboundFalseSon.Changes
         }
         private static bool ValidateConditions()
         {
-            bool expansionEnabled = !requiredExpansion || Run.instance.IsExpansionEnabled(requiredExpansion);
+            bool valid4 = !requiredExpansion || Run.instance.IsExpansionEnabled(requiredExpansion);
             // The entitlement counts if any networked or local user holds it, or if the expansion
             // requires none.
-            bool entitlementHeld = (!requiredExpansion.requiredEntitlement || EntitlementManager.networkUserEntitlementTracker.AnyUserHasEntitlement(requiredExpansion.requiredEntitlement))
+            bool valid3 = (!requiredExpansion.requiredEntitlement || EntitlementManager.networkUserEntitlementTracker.AnyUserHasEntitlement(requiredExpansion.requiredEntitlement))
                 || EntitlementManager.localUserEntitlementTracker.AnyUserHasEntitlement(requiredExpansion.requiredEntitlement);
             // An empty flag name never blocks the spawn.
-            bool bossAlreadyBeaten = !string.IsNullOrEmpty(bannedFalseSonBossCompleteEventFlag) && Run.instance.GetEventFlag(bannedFalseSonBossCompleteEventFlag);
+            bool valid1 = !string.IsNullOrEmpty(bannedFalseSonBossCompleteEventFlag) && Run.instance.GetEventFlag(bannedFalseSonBossCompleteEventFlag);
 
-            return entitlementHeld && expansionEnabled && !bossAlreadyBeaten;
+            return valid3 && valid4 && !valid1;
         }
         public class VoidFieldsGeodeController : NetworkBehaviour
         {
