@@ -124,19 +124,19 @@ namespace StormboundFalseSon.Changes
 
             Main.DumpComponents(lightningPredictionPrefab);
 
-            Color[] colorAssssaaas = new Color[1] { new Color(0f, 0f, 0f, 0f) };
-            lightningMat1.SetColorArray(0, colorAssssaaas);
-            lightningMat1.SetColorArray(1, colorAssssaaas);
-            lightningMat1.SetColorArray(2, colorAssssaaas);
-            lightningMat1.SetColorArray(3, colorAssssaaas);
+            Color[] clearColors = new Color[1] { new Color(0f, 0f, 0f, 0f) };
+            lightningMat1.SetColorArray(0, clearColors);
+            lightningMat1.SetColorArray(1, clearColors);
+            lightningMat1.SetColorArray(2, clearColors);
+            lightningMat1.SetColorArray(3, clearColors);
 
             Log.Message(lightningMat1.color);
             Log.Message(lightningMat2.color);
 
-            lightningMat2.SetColorArray(0, colorAssssaaas);
-            lightningMat2.SetColorArray(1, colorAssssaaas);
-            lightningMat2.SetColorArray(2, colorAssssaaas);
-            lightningMat2.SetColorArray(3, colorAssssaaas);
+            lightningMat2.SetColorArray(0, clearColors);
+            lightningMat2.SetColorArray(1, clearColors);
+            lightningMat2.SetColorArray(2, clearColors);
+            lightningMat2.SetColorArray(3, clearColors);
         }
 
         /// <summary>
@@ -280,8 +280,8 @@ namespace StormboundFalseSon.Changes
                         info.damage *= Configs.devastatorDebuffFSMult;
                         info.damageColorIndex = DamageColorIndex.Heal;
                     } else {
-                        var isHalcyonite = self.body.gameObject.GetComponent<StormboundHalcyonite>();
-                        if (isHalcyonite != null) {
+                        var halcyonite = self.body.gameObject.GetComponent<StormboundHalcyonite>();
+                        if (halcyonite != null) {
                             info.damage *= Configs.devastatorDebuffHalcMult;
                         }
                     }
@@ -367,13 +367,13 @@ namespace StormboundFalseSon.Changes
 
             // Replaces the value stored right after the lunar ruin stack count is read. The game's
             // own result for that local is overwritten with the damage bonus computed below.
-            int loc1 = -1;
+            int ruinBonusLocal = -1;
             if (c.TryGotoNext(after,
                 x => x.MatchLdsfld(typeof(RoR2.DLC2Content.Buffs), nameof(RoR2.DLC2Content.Buffs.lunarruin)),
                 x => x.MatchCallvirt<CharacterBody>(nameof(CharacterBody.GetBuffCount))
                    )) {
                 if (c.TryGotoNext(after,
-                    x => x.MatchStloc(out loc1)
+                    x => x.MatchStloc(out ruinBonusLocal)
                        )) {
                     c.Emit(OpCodes.Ldarg_0);
                     // Each ruin stack is worth 10%. With lunarRuinEnable on, the bonus fills in
@@ -397,7 +397,7 @@ namespace StormboundFalseSon.Changes
                         // With the config off, the linear 10% per stack is returned unchanged.
                         return Configs.lunarRuinEnable ? lunarRuinPercent : bonusLunarRuinPercent;
                     });
-                    c.Emit(OpCodes.Stloc, loc1);
+                    c.Emit(OpCodes.Stloc, ruinBonusLocal);
                 } else {
                     Log.Error(il.Method.Name + " Hook 2.2 failed!");
                 }
@@ -416,8 +416,8 @@ namespace StormboundFalseSon.Changes
                    )) {
                 c.Emit(OpCodes.Ldarg_0);
                 c.EmitDelegate<Func<HealthComponent, float>>((self) => {
-                    float critMult = 1 + ((self.itemCounts.adaptiveArmor - 1) * 0.25f);
-                    return critMult;
+                    float adaptiveArmorMult = 1 + ((self.itemCounts.adaptiveArmor - 1) * 0.25f);
+                    return adaptiveArmorMult;
                 });
                 c.Emit(OpCodes.Mul);
             } else {
@@ -426,28 +426,28 @@ namespace StormboundFalseSon.Changes
 
             // The first local copy after the armour step is treated as the damage amount, and it
             // is rewritten here.
-            int loc2 = -1;
+            int damageLocal = -1;
             if (c.TryGotoNext(after,
                 x => x.MatchLdloc(out _),
-                x => x.MatchStloc(out loc2)
+                x => x.MatchStloc(out damageLocal)
                    )) {
                 c.Emit(OpCodes.Ldarg_0);
-                c.Emit(OpCodes.Ldloc, loc2);
+                c.Emit(OpCodes.Ldloc, damageLocal);
                 // Burst cap on the boss. Damage above 15% of full health counts only half past
                 // that point. For example, with 10000 health, 2500 damage becomes 1500 + 1000 *
                 // 0.5 = 2000. In hard mode thunderHPBoost lowers the threshold: a value of 5
                 // divides it by 1.5, giving 1000.
                 c.EmitDelegate<Func<HealthComponent, float, float>>((self, damage) => {
                         float thunderMult = Main.hardMode && Configs.thunderHPBoost > 0 ? (1+((0.1f* Configs.thunderHPBoost))) : 1;
-                        float pieceOfHP100 = self.fullCombinedHealth * 0.15f / thunderMult;
-                    if (self.body.HasBuff(Main.FalseSonBossBuff) && Configs.damageCapEnable && damage >= pieceOfHP100) {
-                            float diff = damage - pieceOfHP100;
+                        float damageCapThreshold = self.fullCombinedHealth * 0.15f / thunderMult;
+                    if (self.body.HasBuff(Main.FalseSonBossBuff) && Configs.damageCapEnable && damage >= damageCapThreshold) {
+                            float diff = damage - damageCapThreshold;
                             diff *= 0.5f;
-                            damage = pieceOfHP100 + diff;
+                            damage = damageCapThreshold + diff;
                         }                      
                     return (float)damage;
                 });
-                c.Emit(OpCodes.Stloc, loc2);
+                c.Emit(OpCodes.Stloc, damageLocal);
             } else {
                 Log.Error(il.Method.Name + " Hook 4 failed!");
             }
@@ -460,12 +460,12 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         private void OnGeodeInteract(On.RoR2.GeodeController.orig_OnInteractionBegin orig, GeodeController self, Interactor activator) {
             if (Main.hardMode && NetworkServer.active) {
-                foreach (CharacterBody player in CharacterBody.instancesList) {
-                    if (player.HasBuff(Main.FalseSonBossBuff)) {
+                foreach (CharacterBody body in CharacterBody.instancesList) {
+                    if (body.HasBuff(Main.FalseSonBossBuff)) {
                         var barrierOrb = new StormboundGeodeBarrierOrb();
 
                         barrierOrb.origin = self.gameObject.transform.position;
-                        barrierOrb.target = player.mainHurtBox;
+                        barrierOrb.target = body.mainHurtBox;
 
                         OrbManager.instance.AddOrb(barrierOrb);
                     }
@@ -482,10 +482,10 @@ namespace StormboundFalseSon.Changes
                 NetworkServer.Spawn(spawnedObject);
                 var combatDirector = spawnedObject.GetComponent<CombatDirector>();
                 if (combatDirector && Stage.instance) {
-                    var scaling = (Configs.meridianGeodeCredits + (Configs.meridianGeodeScaling * (self.geodeSecretMissionController.geodeInteractionsTracker-1))) * Stage.instance.entryDifficultyCoefficient;
-                    DirectorCard directorCard = combatDirector.SelectMonsterCardForCombatShrine(scaling);
+                    var monsterCredit = (Configs.meridianGeodeCredits + (Configs.meridianGeodeScaling * (self.geodeSecretMissionController.geodeInteractionsTracker-1))) * Stage.instance.entryDifficultyCoefficient;
+                    DirectorCard directorCard = combatDirector.SelectMonsterCardForCombatShrine(monsterCredit);
                     if (directorCard != null) {
-                        combatDirector.CombatShrineActivation(activator, scaling, directorCard);
+                        combatDirector.CombatShrineActivation(activator, monsterCredit, directorCard);
                     } else {
                         NetworkServer.Destroy(spawnedObject);
                     }
@@ -521,7 +521,7 @@ namespace StormboundFalseSon.Changes
         /// config toggle is on. The fields are static and stay filled across runs, so cooldowns set
         /// in an earlier run do not stop a later run from finding them.
         /// </summary>
-        private void OnRunStart(Run obj) {
+        private void OnRunStart(Run run) {
             for (int i = 0; i < RoR2.Skills.SkillCatalog._allSkillDefs.Length; i++) {
                 var skill = RoR2.Skills.SkillCatalog._allSkillDefs[i];
                 switch (skill.skillName) {
@@ -572,7 +572,7 @@ namespace StormboundFalseSon.Changes
             // Eclipse 7 and above scale cooldowns by twice the eclipse multiplier, and only for
             // skills whose eclipse toggle is on. Lower difficulties use the plain config
             // cooldowns.
-            if (obj.selectedDifficulty >= DifficultyIndex.Eclipse7) {
+            if (run.selectedDifficulty >= DifficultyIndex.Eclipse7) {
                 var mult = Configs.eclipseCooldownMult * 2;
                 if (slamSkill != null && Configs.slamEclipse) {
                     slamSkill.baseRechargeInterval = Configs.slamCooldown * mult;
@@ -597,7 +597,7 @@ namespace StormboundFalseSon.Changes
             // Hard mode is decided here, after the cooldowns, so the skill drivers below are
             // updated with the final hard-mode value.
             if (Configs.forceHardMode) Main.hardMode = true;
-            if (obj.selectedDifficulty == DifficultyIndex.Eclipse8 && Configs.forceEclipse) Main.hardMode = true;
+            if (run.selectedDifficulty == DifficultyIndex.Eclipse8 && Configs.forceEclipse) Main.hardMode = true;
 
             Main.UpdateSkillDrivers();
 
@@ -607,7 +607,7 @@ namespace StormboundFalseSon.Changes
 
         }
 
-        private void OnRunEnd(Run obj) {
+        private void OnRunEnd(Run run) {
             Main.hardMode = false;
 
             if (Configs.artifactEnable) {
@@ -674,8 +674,8 @@ namespace StormboundFalseSon.Changes
                 search.mask = LayerIndex.entityPrecise.mask;
                 search.origin = MeridianEventTriggerInteraction.instance.arenaCenter.position;
                 search.radius = 500f;
-                HurtBox[] array = search.RefreshCandidates().GetHurtBoxes();
-                foreach (HurtBox hurtBox in array) {
+                HurtBox[] hurtBoxes = search.RefreshCandidates().GetHurtBoxes();
+                foreach (HurtBox hurtBox in hurtBoxes) {
                     if (hurtBox.healthComponent && hurtBox.healthComponent.body && hurtBox.healthComponent.body.baseNameToken.Contains("LUNARRAINSHARD") && hurtBox.healthComponent.health > 0) {
                         var statemachine = hurtBox.healthComponent.body.gameObject.GetComponent<EntityStateMachine>();
                         if (statemachine != null) {
@@ -815,17 +815,15 @@ namespace StormboundFalseSon.Changes
             }
             // The stage list is comma separated. A trailing comma is ignored, and names must match
             // the base scene name exactly, including any spaces.
-            string[] array = Configs.halcyonStages.Trim().TrimEnd(',').Split(new string[] { "," }, StringSplitOptions.None);
+            string[] stageNames = Configs.halcyonStages.Trim().TrimEnd(',').Split(new string[] { "," }, StringSplitOptions.None);
             for (int i = 0; i < interactableCardSelection.Count; i++) {
                 if (interactableCardSelection == null) {
                     continue;
                 }
-                var currentWightedSelec = interactableCardSelection.choices[i];
-                string str = interactableCardSelection.choices[i].value.spawnCard.name;
-                if (str.Contains("ShrineHalcyonite")) {
-                    string[] array2 = array;
-                    for (int j = 0; j < array2.Length; j++) {
-                        if (sceneName == array2[j]) {
+                string cardName = interactableCardSelection.choices[i].value.spawnCard.name;
+                if (cardName.Contains("ShrineHalcyonite")) {
+                    for (int j = 0; j < stageNames.Length; j++) {
+                        if (sceneName == stageNames[j]) {
                             DirectorCard directorCard = interactableCardSelection.choices[i].value;
                             if (directorCard.IsAvailable()) {
                                 self.interactableCredit -= directorCard.cost;
@@ -836,14 +834,14 @@ namespace StormboundFalseSon.Changes
                                     DirectorPlacementRule directorPlacementRule = new DirectorPlacementRule();
                                     directorPlacementRule.placementMode = DirectorPlacementRule.PlacementMode.Random;
 
-                                    GameObject gameObject = DirectorCore.instance.TrySpawnObject(new DirectorSpawnRequest(directorCard.GetSpawnCard(), directorPlacementRule, self.rng));
-                                    if (!gameObject) {
+                                    GameObject shrine = DirectorCore.instance.TrySpawnObject(new DirectorSpawnRequest(directorCard.GetSpawnCard(), directorPlacementRule, self.rng));
+                                    if (!shrine) {
                                         continue;
                                     }
-                                    Log.Message("Successfully guaranteed Halcyon Shrine on " + array2[j]);
-                                    PurchaseInteraction component = gameObject.GetComponent<PurchaseInteraction>();
-                                    if ((bool)component && component.costType == CostTypeIndex.Money) {
-                                        component.Networkcost = Run.instance.GetDifficultyScaledCost(component.cost);
+                                    Log.Message("Successfully guaranteed Halcyon Shrine on " + stageNames[j]);
+                                    PurchaseInteraction purchaseInteraction = shrine.GetComponent<PurchaseInteraction>();
+                                    if (purchaseInteraction && purchaseInteraction.costType == CostTypeIndex.Money) {
+                                        purchaseInteraction.Networkcost = Run.instance.GetDifficultyScaledCost(purchaseInteraction.cost);
                                         break;
                                     }
                                     break;
@@ -905,18 +903,16 @@ namespace StormboundFalseSon.Changes
                 Log.Info(SceneInfo.instance.sceneDef.baseSceneName);
                 sceneName = SceneInfo.instance.sceneDef.baseSceneName;
             }
-            string[] array = Configs.halcyonStages.Trim().TrimEnd(',').Split(new string[] { "," }, StringSplitOptions.None);
+            string[] stageNames = Configs.halcyonStages.Trim().TrimEnd(',').Split(new string[] { "," }, StringSplitOptions.None);
             for (int i = 0; i < interactableCardSelection.Count; i++) {
                 if (interactableCardSelection == null) {
                     continue;
                 }
-                var currentWightedSelec = interactableCardSelection.choices[i];
-                string str = interactableCardSelection.choices[i].value.spawnCard.name;
-                if (str.Contains("ShrineHalcyonite")) {
+                string cardName = interactableCardSelection.choices[i].value.spawnCard.name;
+                if (cardName.Contains("ShrineHalcyonite")) {
                     interactableCardSelection.choices[i].weight *= Configs.halcyonChanceMult;
-                    string[] array2 = array;
-                    for (int j = 0; j < array2.Length; j++) {
-                        if (sceneName == array2[j]) {
+                    for (int j = 0; j < stageNames.Length; j++) {
+                        if (sceneName == stageNames[j]) {
                             interactableCardSelection.choices[i].weight = 0f;
                         }
                     }
@@ -965,13 +961,13 @@ namespace StormboundFalseSon.Changes
                 orig(self);
             }else{
                 Chat.SendBroadcastChat(new Chat.SimpleChatMessage { baseToken = "PORTAL_VOID_OPEN" });
-                GameObject gameObject = DirectorCore.instance.TrySpawnObject(new DirectorSpawnRequest(voidPortalCard, new DirectorPlacementRule
+                GameObject voidPortal = DirectorCore.instance.TrySpawnObject(new DirectorSpawnRequest(voidPortalCard, new DirectorPlacementRule
                 {
                     placementMode = DirectorPlacementRule.PlacementMode.Direct,
                     position = self._shrineController.acPortalPosition.position,
                     spawnOnTarget = self._shrineController.acPortalPosition
                 }, Run.instance.stageRng));
-                gameObject.transform.rotation = self._shrineController.acPortalPosition.rotation;
+                voidPortal.transform.rotation = self._shrineController.acPortalPosition.rotation;
             }
         }
 
