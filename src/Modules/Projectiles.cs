@@ -82,14 +82,14 @@ namespace StormboundFalseSon.Modules
                     orbOwner = fsOrbList[i].AddComponent<ProjectileOwnerOrbiter>();
                 }
                 // Radius grows with the orb index while the first term shrinks. With 5 orbs,
-                // divisor is 13, and orb 1 gets 5/1 + 13 = 18, orb 2 gets 2.5 + 26 = 28.5, orb 5
+                // ringSpacing is 13, and orb 1 gets 5/1 + 13 = 18, orb 2 gets 2.5 + 26 = 28.5, orb 5
                 // gets 1 + 65 = 66. The last orb always ends at 1 + 65 = 66 whatever the count,
                 // and a count of zero skips the loop before dividing.
-                float divisor = 65f / Configs.devastatorOrbCount;
+                float ringSpacing = 65f / Configs.devastatorOrbCount;
                 float radius = (float)Configs.devastatorOrbCount / (i + 1);
-                orbOwner.radius = radius + (divisor * (i + 1));
+                orbOwner.radius = radius + (ringSpacing * (i + 1));
                 orbOwner.offset.y = 2f;
-                orbOwner.initialDegreesFromOwnerForward = (float)340;
+                orbOwner.initialDegreesFromOwnerForward = 340f;
                 // devastatorOrbSpeed is seconds per full turn: a value of 4 gives 90 degrees per
                 // second. A value of zero gives infinite speed.
                 orbOwner.degreesPerSecond = 360f / Configs.devastatorOrbSpeed;
@@ -147,11 +147,11 @@ namespace StormboundFalseSon.Modules
                 {
                     orbOwner = fsOrbList2[i].AddComponent<ProjectileOwnerOrbiter>();
                 }
-                float divisor = 65f / Configs.devastatorOrbCount;
+                float ringSpacing = 65f / Configs.devastatorOrbCount;
                 float radius = (float)Configs.devastatorOrbCount / (i + 1);
-                orbOwner.radius = radius + (divisor * (i + 1));
+                orbOwner.radius = radius + (ringSpacing * (i + 1));
                 orbOwner.offset.y = 2f;
-                orbOwner.initialDegreesFromOwnerForward = (float)160;
+                orbOwner.initialDegreesFromOwnerForward = 160f;
                 orbOwner.degreesPerSecond = 360f / Configs.devastatorOrbSpeed;
                 var destroyTimer = fsOrbList2[i].GetComponent<RoR2.DestroyOnTimer>();
                 if (destroyTimer == null)
@@ -216,13 +216,13 @@ namespace StormboundFalseSon.Modules
             // Removing the target finder and steering makes the beam fly straight instead of
             // homing. DestroyImmediate is used so the components are gone before the prefab is
             // registered; a deferred Destroy would leave them on the prefab.
-            if(auriBeam.TryGetComponent<ProjectileDirectionalTargetFinder>(out var dt))
+            if(auriBeam.TryGetComponent<ProjectileDirectionalTargetFinder>(out var targetFinder))
             {
-                UnityEngine.Object.DestroyImmediate(dt);
+                UnityEngine.Object.DestroyImmediate(targetFinder);
             }
-            if(auriBeam.TryGetComponent<ProjectileSteerTowardTarget>(out var st))
+            if(auriBeam.TryGetComponent<ProjectileSteerTowardTarget>(out var steerTowardTarget))
             {
-                UnityEngine.Object.DestroyImmediate(st);
+                UnityEngine.Object.DestroyImmediate(steerTowardTarget);
             }
             // Assumes the base prefab has a ProjectileController; there is no null check before it
             // is used.
