@@ -165,9 +165,8 @@ namespace StormboundFalseSon.Modules
                     GameObject.Destroy(flare);
                 }
             }
-            var soundReference = effect.GetComponent<EffectComponent>();
-            soundReference.soundName = "";
-            var shake = effect.GetComponent<RoR2.ShakeEmitter>();
+            var effectComponent = effect.GetComponent<EffectComponent>();
+            effectComponent.soundName = "";
 
             return effect;
         }
