@@ -18,7 +18,7 @@ namespace StormboundFalseSon.Modules
     {
         public string identifier
         {
-            get { return "com.Renvirix.StormboundFalseSon"; }
+            get { return StormboundFalseSonPlugin.PluginGUID; }
         }
 
         /// <summary>
