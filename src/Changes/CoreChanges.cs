@@ -316,7 +316,6 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         private void GlobalEventManager_onServerDamageDealt(DamageReport report) {
             HealthComponent victim = report.victim;
-            CharacterBody attacker = report.attackerBody;
             if (report.dotType == Main.devastatorDotIndex && victim != null) {
                 victim.body.AddTimedBuff(DLC2Content.Buffs.lunarruin, 420f);
                 RoR2.Util.PlaySound("Play_item_use_BFG_zaps", victim.gameObject);
@@ -445,7 +444,7 @@ namespace StormboundFalseSon.Changes
                             diff *= 0.5f;
                             damage = damageCapThreshold + diff;
                         }                      
-                    return (float)damage;
+                    return damage;
                 });
                 c.Emit(OpCodes.Stloc, damageLocal);
             } else {
@@ -621,8 +620,8 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         public void OnHandleWarning(On.RoR2.LightningStrikeInstance.orig_HandleWarning orig, LightningStrikeInstance self) {
             orig(self);
-            var timeToHide = Mathf.Max(self.workingImpactDelay / 2, self.workingImpactDelay - 0.75f);
-            self.StartCoroutine(HandleSecondaryWarning(self, timeToHide));
+            var secondWarningDelay = Mathf.Max(self.workingImpactDelay / 2, self.workingImpactDelay - 0.75f);
+            self.StartCoroutine(HandleSecondaryWarning(self, secondWarningDelay));
         }
         /// <summary>
         /// The effect is told how much time remains until impact, so it can finish exactly when the
@@ -874,9 +873,9 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         private void OnPrePopulateMeridian(SceneDirector director) {
             if (SceneInfo.instance && SceneInfo.instance.sceneDef != null && SceneInfo.instance.sceneDef.baseSceneName == "meridian") {
-                CombatDirector cd = director.GetComponent<CombatDirector>();
-                if (cd) {
-                    cd.creditMultiplier *= Configs.meridianSpawnMult;
+                CombatDirector combatDirector = director.GetComponent<CombatDirector>();
+                if (combatDirector) {
+                    combatDirector.creditMultiplier *= Configs.meridianSpawnMult;
                 }
                 director.monsterCredit = (int)Math.Ceiling(director.monsterCredit * Configs.meridianSpawnMult);
             }
