@@ -185,12 +185,12 @@ namespace StormboundFalseSon.Modules
             // colorMesh false leaves mesh materials unchanged.
             var effect = CloneObject("RoR2/DLC2/meridian/DisableSkillsLightning/LightningStrikePredictionEffect.prefab", "StormboundLightningPredictionEffect", new Color(1f, 0.4f, 0f, 0.5f), new Color(1f, 0.5f, 0f, 1f), 1f, 1000f, false);
 
-            foreach (var flare in effect.GetComponentsInChildren(typeof(Component)))
+            foreach (var component in effect.GetComponentsInChildren(typeof(Component)))
             {
                 // Destroys the whole child object, not just the matching component.
-                if (flare.ToString().Contains("LightningRibbon") || flare.ToString().Contains("GlowGradient"))
+                if (component.ToString().Contains("LightningRibbon") || component.ToString().Contains("GlowGradient"))
                 {
-                    GameObject.Destroy(flare.gameObject);
+                    GameObject.Destroy(component.gameObject);
                 }
             }
             return effect;
