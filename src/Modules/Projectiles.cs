@@ -8,7 +8,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
-using AddressableAssets = UnityEngine.AddressableAssets.Addressables;
 using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 using RoR2.Orbs;
 
@@ -24,10 +23,10 @@ namespace StormboundFalseSon.Modules
         /// Loaded synchronously at class initialisation, so the first touch of this class blocks
         /// until the addressable asset is ready.
         /// </summary>
-        public static GameObject baseBeam = AddressableAssets.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_Base_Titan.TitanRockProjectile_prefab).WaitForCompletion();
+        public static GameObject baseBeam = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_Base_Titan.TitanRockProjectile_prefab).WaitForCompletion();
         internal static GameObject auriBeam;
 
-        public static GameObject baseOrb = AddressableAssets.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.PrimeDevastatorProjectile_prefab).WaitForCompletion();
+        public static GameObject baseOrb = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.PrimeDevastatorProjectile_prefab).WaitForCompletion();
 
         /// <summary>
         /// Orbs of the first ring, starting at 340 degrees; only this list is registered with the
