@@ -95,9 +95,9 @@ namespace StormboundFalseSon.Modules
             effect.GetComponent<EffectComponent>().applyScale = true;
             // Removes DestroyOnParticleEnd from every child, not just the root.
             var destroyScripts = effect.GetComponentsInChildren<DestroyOnParticleEnd>();
-            foreach (var destroys in destroyScripts)
+            foreach (var destroyScript in destroyScripts)
             {
-                GameObject.Destroy(destroys);
+                GameObject.Destroy(destroyScript);
             }
             // CreateEffectFromObject already added a 6-second timer, so this normally reuses it
             // and shortens it to 1 second instead of adding a second timer.
