@@ -387,9 +387,9 @@ namespace StormboundFalseSon.Changes
                             float threshold = Configs.lunarRuinCap / 2;
                             int scaling = 1;
                             while (bonusLunarRuinPercent > 0) {
-                                float overCap = Mathf.Max(0, threshold - bonusLunarRuinPercent);
+                                float unfilled = Mathf.Max(0, threshold - bonusLunarRuinPercent);
                                 bonusLunarRuinPercent -= threshold;
-                                lunarRuinPercent += (threshold - overCap) / scaling;
+                                lunarRuinPercent += (threshold - unfilled) / scaling;
                                 scaling *= 2;
                             }
                         }
