@@ -95,9 +95,9 @@ namespace StormboundFalseSon.Modules
             effect.GetComponent<EffectComponent>().applyScale = true;
             // Removes DestroyOnParticleEnd from every child, not just the root.
             var destroyScripts = effect.GetComponentsInChildren<DestroyOnParticleEnd>();
-            foreach (var destroys in destroyScripts)
+            foreach (var destroyScript in destroyScripts)
             {
-                GameObject.Destroy(destroys);
+                GameObject.Destroy(destroyScript);
             }
             // CreateEffectFromObject already added a 6-second timer, so this normally reuses it
             // and shortens it to 1 second instead of adding a second timer.
@@ -165,9 +165,8 @@ namespace StormboundFalseSon.Modules
                     GameObject.Destroy(flare);
                 }
             }
-            var soundReference = effect.GetComponent<EffectComponent>();
-            soundReference.soundName = "";
-            var shake = effect.GetComponent<RoR2.ShakeEmitter>();
+            var effectComponent = effect.GetComponent<EffectComponent>();
+            effectComponent.soundName = "";
 
             return effect;
         }
@@ -186,12 +185,12 @@ namespace StormboundFalseSon.Modules
             // colorMesh false leaves mesh materials unchanged.
             var effect = CloneObject("RoR2/DLC2/meridian/DisableSkillsLightning/LightningStrikePredictionEffect.prefab", "StormboundLightningPredictionEffect", new Color(1f, 0.4f, 0f, 0.5f), new Color(1f, 0.5f, 0f, 1f), 1f, 1000f, false);
 
-            foreach (var flare in effect.GetComponentsInChildren(typeof(Component)))
+            foreach (var component in effect.GetComponentsInChildren(typeof(Component)))
             {
                 // Destroys the whole child object, not just the matching component.
-                if (flare.ToString().Contains("LightningRibbon") || flare.ToString().Contains("GlowGradient"))
+                if (component.ToString().Contains("LightningRibbon") || component.ToString().Contains("GlowGradient"))
                 {
-                    GameObject.Destroy(flare.gameObject);
+                    GameObject.Destroy(component.gameObject);
                 }
             }
             return effect;

@@ -8,7 +8,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
-using AddressableAssets = UnityEngine.AddressableAssets.Addressables;
 using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 using RoR2.Orbs;
 
@@ -24,10 +23,10 @@ namespace StormboundFalseSon.Modules
         /// Loaded synchronously at class initialisation, so the first touch of this class blocks
         /// until the addressable asset is ready.
         /// </summary>
-        public static GameObject baseBeam = AddressableAssets.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_Base_Titan.TitanRockProjectile_prefab).WaitForCompletion();
+        public static GameObject baseBeam = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_Base_Titan.TitanRockProjectile_prefab).WaitForCompletion();
         internal static GameObject auriBeam;
 
-        public static GameObject baseOrb = AddressableAssets.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.PrimeDevastatorProjectile_prefab).WaitForCompletion();
+        public static GameObject baseOrb = Addressables.LoadAssetAsync<GameObject>(GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.PrimeDevastatorProjectile_prefab).WaitForCompletion();
 
         /// <summary>
         /// Orbs of the first ring, starting at 340 degrees; only this list is registered with the
@@ -82,14 +81,14 @@ namespace StormboundFalseSon.Modules
                     orbOwner = fsOrbList[i].AddComponent<ProjectileOwnerOrbiter>();
                 }
                 // Radius grows with the orb index while the first term shrinks. With 5 orbs,
-                // divisor is 13, and orb 1 gets 5/1 + 13 = 18, orb 2 gets 2.5 + 26 = 28.5, orb 5
+                // ringSpacing is 13, and orb 1 gets 5/1 + 13 = 18, orb 2 gets 2.5 + 26 = 28.5, orb 5
                 // gets 1 + 65 = 66. The last orb always ends at 1 + 65 = 66 whatever the count,
                 // and a count of zero skips the loop before dividing.
-                float divisor = 65f / Configs.devastatorOrbCount;
+                float ringSpacing = 65f / Configs.devastatorOrbCount;
                 float radius = (float)Configs.devastatorOrbCount / (i + 1);
-                orbOwner.radius = radius + (divisor * (i + 1));
+                orbOwner.radius = radius + (ringSpacing * (i + 1));
                 orbOwner.offset.y = 2f;
-                orbOwner.initialDegreesFromOwnerForward = (float)340;
+                orbOwner.initialDegreesFromOwnerForward = 340f;
                 // devastatorOrbSpeed is seconds per full turn: a value of 4 gives 90 degrees per
                 // second. A value of zero gives infinite speed.
                 orbOwner.degreesPerSecond = 360f / Configs.devastatorOrbSpeed;
@@ -147,11 +146,11 @@ namespace StormboundFalseSon.Modules
                 {
                     orbOwner = fsOrbList2[i].AddComponent<ProjectileOwnerOrbiter>();
                 }
-                float divisor = 65f / Configs.devastatorOrbCount;
+                float ringSpacing = 65f / Configs.devastatorOrbCount;
                 float radius = (float)Configs.devastatorOrbCount / (i + 1);
-                orbOwner.radius = radius + (divisor * (i + 1));
+                orbOwner.radius = radius + (ringSpacing * (i + 1));
                 orbOwner.offset.y = 2f;
-                orbOwner.initialDegreesFromOwnerForward = (float)160;
+                orbOwner.initialDegreesFromOwnerForward = 160f;
                 orbOwner.degreesPerSecond = 360f / Configs.devastatorOrbSpeed;
                 var destroyTimer = fsOrbList2[i].GetComponent<RoR2.DestroyOnTimer>();
                 if (destroyTimer == null)
@@ -216,13 +215,13 @@ namespace StormboundFalseSon.Modules
             // Removing the target finder and steering makes the beam fly straight instead of
             // homing. DestroyImmediate is used so the components are gone before the prefab is
             // registered; a deferred Destroy would leave them on the prefab.
-            if(auriBeam.TryGetComponent<ProjectileDirectionalTargetFinder>(out var dt))
+            if(auriBeam.TryGetComponent<ProjectileDirectionalTargetFinder>(out var targetFinder))
             {
-                UnityEngine.Object.DestroyImmediate(dt);
+                UnityEngine.Object.DestroyImmediate(targetFinder);
             }
-            if(auriBeam.TryGetComponent<ProjectileSteerTowardTarget>(out var st))
+            if(auriBeam.TryGetComponent<ProjectileSteerTowardTarget>(out var steerTowardTarget))
             {
-                UnityEngine.Object.DestroyImmediate(st);
+                UnityEngine.Object.DestroyImmediate(steerTowardTarget);
             }
             // Assumes the base prefab has a ProjectileController; there is no null check before it
             // is used.
