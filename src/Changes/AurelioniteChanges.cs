@@ -73,7 +73,7 @@ namespace StormboundFalseSon.Changes
                 On.EntityStates.TitanMonster.ChargeMegaLaser.OnEnter += OnTitanChargeEnter;
                 On.EntityStates.TitanMonster.FireMegaLaser.OnEnter += OnTitanLaserEnter;
                 On.EntityStates.TitanMonster.ChargeGoldMegaLaser.FixedUpdate += OnTitanChargeUpdate;
-                On.EntityStates.TitanMonster.ChargeMegaLaser.Update += OnTitanChargeUpdate2;
+                On.EntityStates.TitanMonster.ChargeMegaLaser.Update += OnTitanChargeAimUpdate;
                 On.EntityStates.TitanMonster.FireGoldMegaLaser.FixedUpdate += OnTitanLaserUpdate;
                 On.EntityStates.TitanMonster.ChargeMegaLaser.OnExit += OnTitanChargeExit;
                 On.EntityStates.TitanMonster.FireMegaLaser.OnExit += OnTitanLaserExit;
@@ -143,10 +143,10 @@ namespace StormboundFalseSon.Changes
                     if (NetworkServer.active && Configs.auriAdaptiveArmor)
                     {
                         //add new one
-                        int itemCount2 = self.characterBody.inventory.GetItemCountEffective(RoR2Content.Items.AdaptiveArmor);
+                        int itemCount = self.characterBody.inventory.GetItemCountEffective(RoR2Content.Items.AdaptiveArmor);
                         // Gives the item only if none is already held, so a respawn never stacks
                         // it.
-                        if (itemCount2 == 0)
+                        if (itemCount == 0)
                         {
                             self.characterBody.inventory.GiveItemPermanent(RoR2Content.Items.AdaptiveArmor, 1);
                         }
@@ -189,11 +189,11 @@ namespace StormboundFalseSon.Changes
                 {
                     // Spread narrows as the charge goes on; a negative result mirrors the spread
                     // range rather than clamping it.
-                    float caluclatedAccuracy = Configs.auriBeamProjectileSpread - self.fixedAge * Configs.auriBeamProjectileAccuracy;
+                    float currentSpread = Configs.auriBeamProjectileSpread - self.fixedAge * Configs.auriBeamProjectileAccuracy;
                     Ray aimRay = self.GetAimRay();
                     aimRay.direction = laserController.laserDirection;
                     aimRay.origin = self.laserEffect.transform.parent.position;
-                    aimRay.direction = Util.ApplySpread(aimRay.direction, -caluclatedAccuracy, caluclatedAccuracy, 1f, 1f, 0f, 0f);
+                    aimRay.direction = Util.ApplySpread(aimRay.direction, -currentSpread, currentSpread, 1f, 1f, 0f, 0f);
 
                     laserController.projectileStopwatch -= 1f / laserController.projectileFireFrequency;
                     ProjectileManager.instance.FireProjectileWithoutDamageType(StormboundFalseSon.Modules.Projectiles.auriBeam, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), self.gameObject, self.damageStat * Configs.auriBeamProjectileDamage, 0f, Util.CheckRoll(self.critStat, self.characterBody.master), DamageColorIndex.Default, speedOverride: Configs.auriBeamProjectileSpeed);
@@ -213,7 +213,7 @@ namespace StormboundFalseSon.Changes
             }
         }
 
-        private void OnTitanChargeUpdate2(On.EntityStates.TitanMonster.ChargeMegaLaser.orig_Update orig, ChargeMegaLaser self)
+        private void OnTitanChargeAimUpdate(On.EntityStates.TitanMonster.ChargeMegaLaser.orig_Update orig, ChargeMegaLaser self)
         {
             // On the non-authority side, or for other titans, the original update runs instead.
             if (self.isAuthority && self.gameObject.TryGetComponent<AurelioniteLaserController>(out var laserController) && self.characterBody.name.Contains("Gold"))
@@ -222,7 +222,7 @@ namespace StormboundFalseSon.Changes
                 self.age += Time.deltaTime;
                 if ((bool)self.laserEffect && (bool)self.laserLineComponent)
                 {
-                    float num = 1000f;
+                    float maxDistance = 1000f;
                     Ray aimRay = self.GetAimRay();
                     self.enemyFinder.RefreshCandidates();
                     self.lockedOnHurtBox = self.enemyFinder.GetResults().FirstOrDefault();
@@ -231,23 +231,23 @@ namespace StormboundFalseSon.Changes
                         aimRay.direction = self.lockedOnHurtBox.transform.position - aimRay.origin;
                     }
                     Vector3 position = self.laserEffect.transform.parent.position; //1st node
-                    Vector3 point = aimRay.GetPoint(num);
+                    Vector3 point = aimRay.GetPoint(maxDistance);
                     // Direction from the muzzle node toward the point 1000 units along the aim
                     // ray, after the sign flip.
                     laserController.laserDirection = position - point;
                     laserController.laserDirection *= -1f;
-                    if (Physics.Raycast(aimRay, out var hitInfo, num, (int)LayerIndex.world.mask | (int)LayerIndex.CommonMasks.characterBodiesOrDefault))
+                    if (Physics.Raycast(aimRay, out var hitInfo, maxDistance, (int)LayerIndex.world.mask | (int)LayerIndex.CommonMasks.characterBodiesOrDefault))
                     {
                         point = hitInfo.point;
                     }
                     self.laserLineComponent.SetPosition(0, position);
                     self.laserLineComponent.SetPosition(1, point);
-                    float num2;
+                    float laserWidth;
                     // The beam widens until the last 0.5 s, then flickers at roughly 30 Hz as a
                     // warning.
                     if ((float)self.duration - self.age > 0.5f)
                     {
-                        num2 = self.age / (float)self.duration;
+                        laserWidth = self.age / (float)self.duration;
                     }
                     else
                     {
@@ -257,11 +257,11 @@ namespace StormboundFalseSon.Changes
                             self.laserOn = !self.laserOn;
                             self.flashTimer = 0.033333335f;
                         }
-                        num2 = (self.laserOn ? 1f : 0f);
+                        laserWidth = (self.laserOn ? 1f : 0f);
                     }
-                    num2 *= ChargeMegaLaser.laserMaxWidth;
-                    self.laserLineComponent.startWidth = num2;
-                    self.laserLineComponent.endWidth = num2;
+                    laserWidth *= ChargeMegaLaser.laserMaxWidth;
+                    self.laserLineComponent.startWidth = laserWidth;
+                    self.laserLineComponent.endWidth = laserWidth;
                 }
             }
             else
@@ -345,7 +345,7 @@ namespace StormboundFalseSon.Changes
                 }
             }
             bool firedBlast = false;
-            float initialWaitOffset = UnityEngine.Random.Range(0f, 360f);
+            float yawOffset = UnityEngine.Random.Range(0f, 360f);
             Vector3 randomOffsetForward = Quaternion.Euler(0f, UnityEngine.Random.Range(0f, 360f), 0f) * Vector3.forward;
             // Index 0 fires first, 1-4 one interval later, 5-8 two intervals later, so the ring
             // expands outward.
@@ -363,9 +363,9 @@ namespace StormboundFalseSon.Changes
                 // Subtracts the base fist windup so the configured delay counts from the moment
                 // the fist lands.
                 predictedFireTime += Configs.auriSwordDelay - (FireFist.entryDuration - FireFist.trackingDuration);
-                Vector3 vector = goldFistPattern[i];
+                Vector3 patternOffset = goldFistPattern[i];
                 // The whole cross pattern is turned by one random yaw per cast.
-                Vector3 point = Quaternion.AngleAxis(initialWaitOffset, Vector3.up) * vector;
+                Vector3 point = Quaternion.AngleAxis(yawOffset, Vector3.up) * patternOffset;
                 Vector3 blast = point + position;
                 self.PlaceSingleDelayBlast(blast, predictedFireTime);
             }
@@ -395,18 +395,18 @@ namespace StormboundFalseSon.Changes
                 Animator modelAnimator = self.GetModelAnimator();
                 if (modelTransform)
                 {
-                    ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                    if ((bool)component)
+                    ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                    if ((bool)childLocator)
                     {
-                        Transform transform = component.FindChild("LeftFist");
+                        Transform transform = childLocator.FindChild("LeftFist");
                         if ((bool)transform && (bool)RechargeRocks.effectPrefab)
                         {
                             self.chargeEffect = UnityEngine.Object.Instantiate<GameObject>(RechargeRocks.effectPrefab, transform.position, transform.rotation);
                             self.chargeEffect.transform.parent = transform;
-                            ScaleParticleSystemDuration component2 = self.chargeEffect.GetComponent<ScaleParticleSystemDuration>();
-                            if ((bool)component2)
+                            ScaleParticleSystemDuration scaleDuration = self.chargeEffect.GetComponent<ScaleParticleSystemDuration>();
+                            if (scaleDuration)
                             {
-                                component2.newDuration = self.duration * 1.5f;
+                                scaleDuration.newDuration = self.duration * 1.5f;
                             }
                         }
                     }
@@ -418,9 +418,9 @@ namespace StormboundFalseSon.Changes
                 {
                     // Only the server spawns the rock controller, and it is networked to the
                     // clients.
-                    GameObject obj = UnityEngine.Object.Instantiate<GameObject>(RechargeRocks.rockControllerPrefab);
-                    obj.GetComponent<TitanRockController>().SetOwner(self.gameObject);
-                    NetworkServer.Spawn(obj);
+                    GameObject rockControllerObject = UnityEngine.Object.Instantiate<GameObject>(RechargeRocks.rockControllerPrefab);
+                    rockControllerObject.GetComponent<TitanRockController>().SetOwner(self.gameObject);
+                    NetworkServer.Spawn(rockControllerObject);
                 }
             }
             else
@@ -448,10 +448,10 @@ namespace StormboundFalseSon.Changes
                             Transform modelTransform = self.GetModelTransform();
                             if (modelTransform)
                             {
-                                ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                                if ((bool)component)
+                                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                                if ((bool)childLocator)
                                 {
-                                    Transform transform = component.FindChild("LeftFist");
+                                    Transform transform = childLocator.FindChild("LeftFist");
                                     if (transform != null)
                                     {
                                         EffectData effectData = new EffectData
@@ -552,15 +552,15 @@ namespace StormboundFalseSon.Changes
                 else if (self.foundOwner)
                 {
                     self.foundOwner = false;
-                    ParticleSystem[] components = self.GetComponentsInChildren<ParticleSystem>();
-                    for (int j = 0; j < components.Length; j++)
+                    ParticleSystem[] particleSystems = self.GetComponentsInChildren<ParticleSystem>();
+                    for (int j = 0; j < particleSystems.Length; j++)
                     {
-                        UnityEngine.Object.Destroy(components[j]);
+                        UnityEngine.Object.Destroy(particleSystems[j]);
                     }
-                    Light[] componentsInChildren = self.GetComponentsInChildren<Light>();
-                    for (int i = 0; i < componentsInChildren.Length; i++)
+                    Light[] lights = self.GetComponentsInChildren<Light>();
+                    for (int i = 0; i < lights.Length; i++)
                     {
-                        componentsInChildren[i].enabled = false;
+                        lights[i].enabled = false;
                     }
 
                     Util.PlaySound("Stop_titanboss_shift_loop", self.gameObject);
@@ -611,10 +611,10 @@ namespace StormboundFalseSon.Changes
                 modelTransform = self.GetModelTransform();
                 if ((bool)modelTransform)
                 {
-                    ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                    if ((bool)component)
+                    ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                    if ((bool)childLocator)
                     {
-                        muzzleTransform = component.FindChild("MuzzleLaser");
+                        muzzleTransform = childLocator.FindChild("MuzzleLaser");
                     }
                 }
             }
@@ -680,7 +680,7 @@ namespace StormboundFalseSon.Changes
                 // startDelay and the damage delay are measured from the moment the rock controller
                 // first updates.
                 stopwatch += Time.fixedDeltaTime;
-                bool num = false;
+                bool fireThisTick = false;
 
                 if (stopwatch >= startDelay)
                 {
@@ -695,7 +695,7 @@ namespace StormboundFalseSon.Changes
                         // laser fires a bullet every second tick.
                         if (self.fireTimer <= 0f)
                         {
-                            num = true;
+                            fireThisTick = true;
                             self.fireTimer += laserInterval;
                         }
                     }
@@ -786,7 +786,7 @@ namespace StormboundFalseSon.Changes
                     }
                     // Every laser shares this base tilt and differs only by its yaw offset around
                     // the vertical axis.
-                    Quaternion baseRot2 = Util.QuaternionSafeLookRotation(aimDirection);
+                    Quaternion currentBaseRot = Util.QuaternionSafeLookRotation(aimDirection);
                     //inaccurate instruments are not feared of danger
                     for (int i = 0; i < laserCount; i++)
                     {
@@ -794,7 +794,7 @@ namespace StormboundFalseSon.Changes
                         // model.
                         lasers[i].transform.position = gun1Pos;
                         float positionOffset = eqAngleGap * i + currentAngle;
-                        Quaternion iterRot = Quaternion.AngleAxis(positionOffset, Vector3.up) * baseRot2;
+                        Quaternion iterRot = Quaternion.AngleAxis(positionOffset, Vector3.up) * currentBaseRot;
                         Ray laserRay = new Ray(gun1Pos, iterRot * Vector3.forward);
                         lasers[i].transform.rotation = iterRot;
                         // The visible beam end stops at the first world or hurtbox hit within 2000
@@ -807,7 +807,7 @@ namespace StormboundFalseSon.Changes
                         {
                             laserEnds[i].position = laserRay.GetPoint(2000f);
                         }
-                        if (num) //can we do it?
+                        if (fireThisTick) //can we do it?
                         {
                             // All lasers fire on the same tick, so with n lasers each damage tick
                             // produces n bullets.
