@@ -220,13 +220,13 @@ namespace StormboundFalseSon.Changes
             {
                 self.duration = Configs.auriBeamDuration;
                 self.age += Time.deltaTime;
-                if ((bool)self.laserEffect && (bool)self.laserLineComponent)
+                if (self.laserEffect && self.laserLineComponent)
                 {
                     float maxDistance = 1000f;
                     Ray aimRay = self.GetAimRay();
                     self.enemyFinder.RefreshCandidates();
                     self.lockedOnHurtBox = self.enemyFinder.GetResults().FirstOrDefault();
-                    if ((bool)self.lockedOnHurtBox)
+                    if (self.lockedOnHurtBox)
                     {
                         aimRay.direction = self.lockedOnHurtBox.transform.position - aimRay.origin;
                     }
@@ -236,7 +236,7 @@ namespace StormboundFalseSon.Changes
                     // ray, after the sign flip.
                     laserController.laserDirection = position - point;
                     laserController.laserDirection *= -1f;
-                    if (Physics.Raycast(aimRay, out var hitInfo, maxDistance, (int)LayerIndex.world.mask | (int)LayerIndex.CommonMasks.characterBodiesOrDefault))
+                    if (Physics.Raycast(aimRay, out var hitInfo, maxDistance, LayerIndex.world.mask | LayerIndex.CommonMasks.characterBodiesOrDefault))
                     {
                         point = hitInfo.point;
                     }
@@ -245,14 +245,14 @@ namespace StormboundFalseSon.Changes
                     float laserWidth;
                     // The beam widens until the last 0.5 s, then flickers at roughly 30 Hz as a
                     // warning.
-                    if ((float)self.duration - self.age > 0.5f)
+                    if (self.duration - self.age > 0.5f)
                     {
-                        laserWidth = self.age / (float)self.duration;
+                        laserWidth = self.age / self.duration;
                     }
                     else
                     {
                         self.flashTimer -= Time.deltaTime;
-                        if ((double)self.flashTimer <= 0.0)
+                        if (self.flashTimer <= 0f)
                         {
                             self.laserOn = !self.laserOn;
                             self.flashTimer = 0.033333335f;
@@ -336,7 +336,7 @@ namespace StormboundFalseSon.Changes
                     float randomOffsetY = currentEnemy.gameObject.transform.position.y + 5f;
                     float randomOffsetZ = currentEnemy.gameObject.transform.position.z + UnityEngine.Random.Range(-10f, 10f);
                     position = currentEnemy.gameObject.transform.position;
-                    if (Physics.Raycast(new Ray(currentEnemy.gameObject.transform.position + Vector3.up, Vector3.down), out RaycastHit raycastHit, 200f, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+                    if (Physics.Raycast(new Ray(currentEnemy.gameObject.transform.position + Vector3.up, Vector3.down), out RaycastHit raycastHit, 200f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                     {
                         position = raycastHit.point;
                         position.x += UnityEngine.Random.Range(-1f, 1f);
@@ -396,10 +396,10 @@ namespace StormboundFalseSon.Changes
                 if (modelTransform)
                 {
                     ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
-                    if ((bool)childLocator)
+                    if (childLocator)
                     {
                         Transform transform = childLocator.FindChild("LeftFist");
-                        if ((bool)transform && (bool)RechargeRocks.effectPrefab)
+                        if (transform && RechargeRocks.effectPrefab)
                         {
                             self.chargeEffect = UnityEngine.Object.Instantiate<GameObject>(RechargeRocks.effectPrefab, transform.position, transform.rotation);
                             self.chargeEffect.transform.parent = transform;
@@ -411,7 +411,7 @@ namespace StormboundFalseSon.Changes
                         }
                     }
                 }
-                if ((bool)modelAnimator)
+                if (modelAnimator)
                 {
                 }
                 if (NetworkServer.active)
@@ -449,7 +449,7 @@ namespace StormboundFalseSon.Changes
                             if (modelTransform)
                             {
                                 ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
-                                if ((bool)childLocator)
+                                if (childLocator)
                                 {
                                     Transform transform = childLocator.FindChild("LeftFist");
                                     if (transform != null)
@@ -498,7 +498,7 @@ namespace StormboundFalseSon.Changes
             if (self.characterBody && self.characterBody.name.Contains("Gold"))
             {
                 Animator modelAnimator = self.GetModelAnimator();
-                if ((bool)modelAnimator)
+                if (modelAnimator)
                 {
                     modelAnimator.speed = 1f;
                 }
@@ -507,7 +507,7 @@ namespace StormboundFalseSon.Changes
             if (self.characterBody.name.Contains("Gold"))
             {
                 Animator modelAnimator = self.GetModelAnimator();
-                if ((bool)modelAnimator)
+                if (modelAnimator)
                 {
                     modelAnimator.speed = 1f;
                 }
@@ -543,7 +543,7 @@ namespace StormboundFalseSon.Changes
         {
             if (self.ownerCharacterBody && self.ownerCharacterBody.name.Contains("Gold"))
             {
-                if ((bool)self.targetTransform)
+                if (self.targetTransform)
                 {
                     self.foundOwner = true;
                     self.transform.position = Vector3.SmoothDamp(self.transform.position, self.targetTransform.TransformPoint(targetGoldPosition), ref self.velocity, 1f);
@@ -609,10 +609,10 @@ namespace StormboundFalseSon.Changes
             {
                 projectileFireFrequency = Configs.auriBeamFrequency;
                 modelTransform = self.GetModelTransform();
-                if ((bool)modelTransform)
+                if (modelTransform)
                 {
                     ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
-                    if ((bool)childLocator)
+                    if (childLocator)
                     {
                         muzzleTransform = childLocator.FindChild("MuzzleLaser");
                     }
@@ -851,7 +851,7 @@ namespace StormboundFalseSon.Changes
                         smartCollision = true,
                         radius = 0.5f,
                         maxDistance = 2000f,
-                        stopperMask = (int)LayerIndex.world.mask | (int)LayerIndex.entityPrecise.mask,
+                        stopperMask = LayerIndex.world.mask | LayerIndex.entityPrecise.mask,
                         hitMask = LayerIndex.CommonMasks.bullet,
                     };
                     bulletAttack.Fire();
