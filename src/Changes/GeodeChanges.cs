@@ -323,11 +323,11 @@ namespace StormboundFalseSon.Changes
         {
             // Any death of a StormboundHalcyonite, or of the tracked boss body, resets the geode
             // count to zero.
-            GameObject obj = report.victim.body.gameObject;
+            GameObject victimObject = report.victim.body.gameObject;
 
-            if (obj != null && geodeMain != null)
+            if (victimObject != null && geodeMain != null)
             {
-                StormboundHalcyonite hal = obj.GetComponent<StormboundHalcyonite>();
+                StormboundHalcyonite hal = victimObject.GetComponent<StormboundHalcyonite>();
                 if (hal != null)
                 {
                     geodeMain.geodeNumber = 0;
