@@ -42,7 +42,7 @@ namespace StormboundFalseSon.Changes
         /// Holds the net id read in the initial state until PreStartClient can resolve it to a
         /// GameObject.
         /// </summary>
-        private NetworkInstanceId ___geodeNetId;
+        private NetworkInstanceId geodeNetId;
 
         public GameObject Networkgeode
         {
@@ -55,7 +55,7 @@ namespace StormboundFalseSon.Changes
             {
                 // Stores the GameObject and its net id and marks bit 1 dirty. The net id lets the
                 // reference travel over the network.
-                base.SetSyncVarGameObject(value, ref this.geode, 1U, ref this.___geodeNetId);
+                base.SetSyncVarGameObject(value, ref this.geode, 1U, ref this.geodeNetId);
             }
         }
 
@@ -119,8 +119,7 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         public void AddTetherOrigin()
         {
-            GameObject gameObject = base.gameObject;
-            TetherVfxOrigin tetherVfxOrigin = gameObject.AddComponent<TetherVfxOrigin>();
+            TetherVfxOrigin tetherVfxOrigin = base.gameObject.AddComponent<TetherVfxOrigin>();
             tetherVfxOrigin.tetherPrefab = this.tether;
         }
 
@@ -132,12 +131,12 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         public void TetherToTarget(Transform target)
         {
-            TetherVfxOrigin component = base.gameObject.GetComponent<TetherVfxOrigin>();
-            if (component != null)
+            TetherVfxOrigin tetherVfxOrigin = base.gameObject.GetComponent<TetherVfxOrigin>();
+            if (tetherVfxOrigin != null)
             {
                 List<Transform> list = new List<Transform>();
                 list.Add(target);
-                component.SetTetheredTransforms(list);
+                tetherVfxOrigin.SetTetheredTransforms(list);
             }
         }
 
@@ -147,10 +146,10 @@ namespace StormboundFalseSon.Changes
         public void Untether()
         {
             List<Transform> list = new List<Transform>();
-            TetherVfxOrigin component = base.gameObject.GetComponent<TetherVfxOrigin>();
-            if (component != null)
+            TetherVfxOrigin tetherVfxOrigin = base.gameObject.GetComponent<TetherVfxOrigin>();
+            if (tetherVfxOrigin != null)
             {
-                component.SetTetheredTransforms(list);
+                tetherVfxOrigin.SetTetheredTransforms(list);
             }
         }
 
@@ -204,11 +203,11 @@ namespace StormboundFalseSon.Changes
             base.OnStartClient();
             OnNumChanged(num);
 
-            TetherVfxOrigin component = base.gameObject.GetComponent<TetherVfxOrigin>();
-            if (component == null)
+            TetherVfxOrigin tetherVfxOrigin = base.gameObject.GetComponent<TetherVfxOrigin>();
+            if (tetherVfxOrigin == null)
             {
-                component = base.gameObject.AddComponent<TetherVfxOrigin>();
-                component.tetherPrefab = tether;
+                tetherVfxOrigin = base.gameObject.AddComponent<TetherVfxOrigin>();
+                tetherVfxOrigin.tetherPrefab = tether;
             }
         }
 
@@ -290,7 +289,7 @@ namespace StormboundFalseSon.Changes
             {
                 // Only the net id is available here; the object may not be spawned yet, so it is
                 // looked up later in PreStartClient.
-                this.___geodeNetId = reader.ReadNetworkId();
+                this.geodeNetId = reader.ReadNetworkId();
                 this.regenerating = reader.ReadBoolean();
                 this.geodeActive = reader.ReadBoolean();
                 this.num = (int)reader.ReadPackedUInt32();
@@ -324,9 +323,9 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         public override void PreStartClient()
         {
-            if (!this.___geodeNetId.IsEmpty())
+            if (!this.geodeNetId.IsEmpty())
             {
-                this.Networkgeode = ClientScene.FindLocalObject(this.___geodeNetId);
+                this.Networkgeode = ClientScene.FindLocalObject(this.geodeNetId);
             }
         }
     }
