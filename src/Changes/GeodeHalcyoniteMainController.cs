@@ -135,15 +135,15 @@ namespace StormboundFalseSon.Changes
 
             if (gameobject != null)
             {
-                RoR2.CharacterMaster component = gameobject.GetComponent<RoR2.CharacterMaster>();
+                RoR2.CharacterMaster master = gameobject.GetComponent<RoR2.CharacterMaster>();
 
-                if ((bool)component)
+                if (master)
                 {
                     Log.Message("HIII!! it me (:");
                     // halcSpawned is set only when a master was obtained. If the spawn fails,
                     // FixedUpdate tries again on the next tick.
                     halcSpawned = true;
-                    CharacterBody body = component.GetBody();
+                    CharacterBody body = master.GetBody();
 
                     StormboundHalcyonite halc = body.gameObject.AddComponent<StormboundHalcyonite>();
                     halc.halcBody = body;
@@ -209,7 +209,7 @@ namespace StormboundFalseSon.Changes
                 directorSpawnRequestGolem.teamIndexOverride = new TeamIndex?(TeamIndex.Void);
                 directorSpawnRequestGolem.ignoreTeamMemberLimit = true;
                 directorSpawnRequestGolem.onSpawnedServer += new System.Action<SpawnCard.SpawnResult>(this.OnGolemSpawn);
-                GameObject gameobjectGolem = DirectorCore.instance.TrySpawnObject(directorSpawnRequestGolem);
+                DirectorCore.instance.TrySpawnObject(directorSpawnRequestGolem);
                 DirectorPlacementRule ruleGolem2 = new DirectorPlacementRule
                 {
                     placementMode = DirectorPlacementRule.PlacementMode.NearestNode,
@@ -222,7 +222,7 @@ namespace StormboundFalseSon.Changes
                 directorSpawnRequestGolem2.teamIndexOverride = new TeamIndex?(TeamIndex.Void);
                 directorSpawnRequestGolem2.ignoreTeamMemberLimit = true;
                 directorSpawnRequestGolem2.onSpawnedServer += new System.Action<SpawnCard.SpawnResult>(this.OnGolemSpawn);
-                GameObject gameobjectGolem2 = DirectorCore.instance.TrySpawnObject(directorSpawnRequestGolem2);
+                DirectorCore.instance.TrySpawnObject(directorSpawnRequestGolem2);
             }
         }
 
@@ -234,13 +234,13 @@ namespace StormboundFalseSon.Changes
         {
             if (result.success == true)
             {
-                RoR2.CharacterMaster component = result.spawnedInstance.GetComponent<RoR2.CharacterMaster>();
+                RoR2.CharacterMaster master = result.spawnedInstance.GetComponent<RoR2.CharacterMaster>();
 
-                if ((bool)component)
+                if (master)
                 {
-                    Inventory inv = component.inventory;
+                    Inventory inv = master.inventory;
 
-                    if ((bool)inv)
+                    if (inv)
                     {
                         inv.GiveItemPermanent(RoR2Content.Items.TeleportWhenOob, 1);
                         inv.GiveItemPermanent(RoR2Content.Items.UseAmbientLevel, 1);
@@ -248,7 +248,7 @@ namespace StormboundFalseSon.Changes
                         {
                             if (Configs.thunderGeodeElite)
                             {
-                                List<EquipmentIndex> bruh = new List<EquipmentIndex>
+                                List<EquipmentIndex> eliteEquipments = new List<EquipmentIndex>
                                 {
                                     RoR2Content.Elites.Ice.eliteEquipmentDef.equipmentIndex,
                                     RoR2Content.Elites.Fire.eliteEquipmentDef.equipmentIndex,
@@ -257,8 +257,8 @@ namespace StormboundFalseSon.Changes
                                 };
                                 // The upper bound is exclusive, so the index is 0 through 3, one
                                 // of the four elite equipments.
-                                int num = UnityEngine.Random.RandomRangeInt(0, bruh.Count);
-                                inv.SetEquipmentIndex(bruh[num], true);
+                                int eliteIndex = UnityEngine.Random.RandomRangeInt(0, eliteEquipments.Count);
+                                inv.SetEquipmentIndex(eliteEquipments[eliteIndex], true);
                             }
                             if (Configs.thunderGeodeArmor)
                             {
@@ -273,7 +273,7 @@ namespace StormboundFalseSon.Changes
                         inv.GiveItemPermanent(RoR2Content.Items.BoostDamage, giveThisManyDamageBoosts);
                     }
 
-                    CharacterBody body = component.GetBody();
+                    CharacterBody body = master.GetBody();
 
                     if (body != null)
                     {
@@ -295,13 +295,13 @@ namespace StormboundFalseSon.Changes
         {
             if (result.success == true)
             {
-                RoR2.CharacterMaster component = result.spawnedInstance.GetComponent<RoR2.CharacterMaster>();
+                RoR2.CharacterMaster master = result.spawnedInstance.GetComponent<RoR2.CharacterMaster>();
 
-                if ((bool)component)
+                if (master)
                 {
-                    Inventory inv = component.inventory;
+                    Inventory inv = master.inventory;
 
-                    if ((bool)inv)
+                    if (inv)
                     {
                         inv.GiveItemPermanent(RoR2Content.Items.BoostHp, Configs.thunderGeodeGolemHP);
                     }
@@ -377,8 +377,7 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool result = default(bool);
-            return result;
+            return false;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
