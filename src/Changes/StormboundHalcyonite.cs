@@ -40,8 +40,7 @@ namespace StormboundFalseSon.Changes
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool result = default(bool);
-            return result;
+            return false;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
