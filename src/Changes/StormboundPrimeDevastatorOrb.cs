@@ -16,14 +16,14 @@ namespace StormboundFalseSon.Changes
             // Travel time from a speed of 120 units per second; 60 m takes 0.5 s.
             base.duration = base.distanceToTarget / 120f;
             // The effect is given the same duration so the visual lands when the orb arrives.
-            GameObject lightningProjectilePrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/DLC2/FalseSonBoss/PrimeDevastatorLightningOrbEffect.prefab").WaitForCompletion();
+            GameObject orbEffectPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/DLC2/FalseSonBoss/PrimeDevastatorLightningOrbEffect.prefab").WaitForCompletion();
             EffectData effectData = new EffectData
             {
                 origin = this.origin,
                 genericFloat = this.duration,
             };
             effectData.SetHurtBoxReference(this.target);
-            EffectManager.SpawnEffect(lightningProjectilePrefab, effectData, true);
+            EffectManager.SpawnEffect(orbEffectPrefab, effectData, true);
         }
 
         public override void OnArrival()
