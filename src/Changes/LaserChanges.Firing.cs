@@ -43,10 +43,10 @@ namespace StormboundFalseSon.Changes
             IEnumerable<HurtBox> hurtBoxes;
             if ((bool)self.meridianStatueHeadTransform)
             {
-                ChildLocator component = self.meridianStatueHeadTransform.GetComponent<ChildLocator>();
-                if ((bool)component)
+                ChildLocator childLocator = self.meridianStatueHeadTransform.GetComponent<ChildLocator>();
+                if ((bool)childLocator)
                 {
-                    self.muzzleTransform = component.FindChild("HeadMuzzleLaser");
+                    self.muzzleTransform = childLocator.FindChild("HeadMuzzleLaser");
                 }
             }
             if ((bool)self.burstEffectPrefab)
@@ -89,15 +89,15 @@ namespace StormboundFalseSon.Changes
 
             hurtBoxes = self.enemyFinder.GetResults();
 
-            laserTargets = new List<LaserTargetInfo2>();
-            foreach (HurtBox item in hurtBoxes)
+            laserTargets = new List<LaserTargetInfo>();
+            foreach (HurtBox hurtBox in hurtBoxes)
             {
-                if (!item.healthComponent)
+                if (!hurtBox.healthComponent)
                 {
                     continue;
                 }
 
-                CharacterBody targetBody = item.healthComponent.gameObject.GetComponent<CharacterBody>();
+                CharacterBody targetBody = hurtBox.healthComponent.gameObject.GetComponent<CharacterBody>();
 
                 if (!targetBody)
                 {
@@ -108,28 +108,28 @@ namespace StormboundFalseSon.Changes
                 // prefabs exist before anything is instantiated.
                 if (targetBody.isPlayerControlled && (bool)self.muzzleTransform && (bool)self.laserPrefab && (bool)laserAimPrefab)
                 {
-                    LaserTargetInfo2 laserTargetInfo = new LaserTargetInfo2();
+                    LaserTargetInfo laserTargetInfo = new LaserTargetInfo();
 
                     // decent laser
                     laserTargetInfo.laserEffect = GameObject.Instantiate(laserAimPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation);
                     Main.SetAlpha(laserTargetInfo.laserEffect, 0.5f);
                     // actual laser
-                    laserTargetInfo.laserEffect2 = GameObject.Instantiate((GameObject)self.laserPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation);
+                    laserTargetInfo.damagingLaserEffect = GameObject.Instantiate((GameObject)self.laserPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation);
 
                     // Both effects are parented to the muzzle so they follow the head's movement.
                     laserTargetInfo.laserEffect.transform.parent = self.muzzleTransform;
-                    laserTargetInfo.laserEffect2.transform.parent = self.muzzleTransform;
+                    laserTargetInfo.damagingLaserEffect.transform.parent = self.muzzleTransform;
 
-                    ChildLocator componentInChildren2 = laserTargetInfo.laserEffect.GetComponent<ChildLocator>();
-                    laserTargetInfo.laserEffectEnd = componentInChildren2.FindChild("LaserEnd");
+                    ChildLocator childLocator = laserTargetInfo.laserEffect.GetComponent<ChildLocator>();
+                    laserTargetInfo.laserEffectEnd = childLocator.FindChild("LaserEnd");
 
                     Util.PlaySound(self.playLoopSoundString, laserTargetInfo.laserEffectEnd.gameObject);
 
                     // Each target starts on the aiming beam. The damaging laser stays hidden until
                     // ten stacks.
-                    laserTargetInfo.laserEffect2.SetActive(false);
+                    laserTargetInfo.damagingLaserEffect.SetActive(false);
                     laserTargetInfo.laserActive = false;
-                    laserTargetInfo.hurtbox = item;
+                    laserTargetInfo.hurtbox = hurtBox;
                     laserTargetInfo.body = targetBody;
                     // The lock-on lerp starts from the arena centre, so beams sweep out from there
                     // toward each player.
@@ -141,7 +141,7 @@ namespace StormboundFalseSon.Changes
             }
         }
 
-        private void ModdedFireBullet(LunarGazeLaserFire self, LaserTargetInfo2 laserTargetInfo, Transform modelTransform, Ray aimRay, string targetMuzzle, float maxDistance, Vector3 vector)
+        private void ModdedFireBullet(LunarGazeLaserFire self, LaserTargetInfo laserTargetInfo, Transform modelTransform, Ray aimRay, string targetMuzzle, float maxDistance, Vector3 endPosition)
         {
             DamageTypeCombo combo = default;
             combo.damageType = DamageType.Generic;
@@ -202,7 +202,7 @@ namespace StormboundFalseSon.Changes
                 blastAttack.procCoefficient = EntityStates.Destructible.LunarRainDeathState.explosionProcCoefficient;
                 blastAttack.teamIndex = TeamIndex.Monster;
                 blastAttack.damageType = DamageType.AOE;
-                blastAttack.position = vector;
+                blastAttack.position = endPosition;
                 blastAttack.baseForce = 0f;
                 blastAttack.attackerFiltering = AttackerFiltering.NeverHitSelf;
                 blastAttack.AddModdedDamageType(Modules.DamageTypes.stormboundLaserCrystal);

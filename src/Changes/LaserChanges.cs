@@ -27,7 +27,7 @@ namespace StormboundFalseSon.Changes
         BuffDef LaserTargetDebuff = Main.LaserTargetDebuff;
         public int laserDisables = 0;
 
-        List<LaserTargetInfo2> laserTargets;
+        List<LaserTargetInfo> laserTargets;
 
         public static Light statueLight;
         public static GameObject lightObject;
@@ -35,10 +35,10 @@ namespace StormboundFalseSon.Changes
         /// <summary>
         /// Per-player beam state for one firing, rebuilt on each fire OnEnter.
         /// </summary>
-        private class LaserTargetInfo2
+        private class LaserTargetInfo
         {
             public GameObject laserEffect;
-            public GameObject laserEffect2;
+            public GameObject damagingLaserEffect;
             public Transform laserEffectEnd;
             public HurtBox hurtbox;
             public CharacterBody body;
@@ -228,40 +228,40 @@ namespace StormboundFalseSon.Changes
                 }
             }
 
-            foreach (LaserTargetInfo2 laserTargetInfo_ in laserTargets)
+            foreach (LaserTargetInfo laserTargetInfo in laserTargets)
             {
-                if (laserTargetInfo_.laserEffect && laserTargetInfo_.laserEffect2 && laserTargetInfo_.body)
+                if (laserTargetInfo.laserEffect && laserTargetInfo.damagingLaserEffect && laserTargetInfo.body)
                 {
-                    if (!laserTargetInfo_.isLockOnDelayComplete)
+                    if (!laserTargetInfo.isLockOnDelayComplete)
                     {
                         // This fade uses the state's stopwatch, not the per-target one. At 0 s
                         // alpha is 0.5, at 0.25 s it is 0.25, and from 0.75 s on it stays at the
                         // 0.05 floor.
                         float alpha = Mathf.Max(0.05f, 0.5f - self.stopwatch / (self.stopwatch + 0.75f));
-                        Main.SetAlpha(laserTargetInfo_.laserEffect, alpha);
+                        Main.SetAlpha(laserTargetInfo.laserEffect, alpha);
                     }
-                    else if (laserTargetInfo_.debuffTracker != laserTargetInfo_.body.GetBuffCount(LaserTargetDebuff))
+                    else if (laserTargetInfo.debuffTracker != laserTargetInfo.body.GetBuffCount(LaserTargetDebuff))
                     {
-                        laserTargetInfo_.debuffTracker = laserTargetInfo_.body.GetBuffCount(LaserTargetDebuff);
+                        laserTargetInfo.debuffTracker = laserTargetInfo.body.GetBuffCount(LaserTargetDebuff);
                         
-                        if (!laserTargetInfo_.laserActive)
+                        if (!laserTargetInfo.laserActive)
                         {
                             // Alpha grows with the square of the stacks: 0 stacks gives 0.05, 5
                             // gives 0.30 and 9 gives 0.86.
-                            float alpha = 0.05f + (laserTargetInfo_.debuffTracker * laserTargetInfo_.debuffTracker * 0.01f);
-                            Main.SetAlpha(laserTargetInfo_.laserEffect, alpha);
+                            float alpha = 0.05f + (laserTargetInfo.debuffTracker * laserTargetInfo.debuffTracker * 0.01f);
+                            Main.SetAlpha(laserTargetInfo.laserEffect, alpha);
                         }
 
                         // Ten stacks is the trigger. A parrying player gets a zero-damage parry
                         // proc and loses all stacks, and the beam stays in aiming mode. Anyone
                         // else gets switched to the damaging beam.
-                        if (!laserTargetInfo_.laserActive && laserTargetInfo_.body.HasBuff(LaserTargetDebuff) && laserTargetInfo_.body.GetBuffCount(LaserTargetDebuff) >= 10)
+                        if (!laserTargetInfo.laserActive && laserTargetInfo.body.HasBuff(LaserTargetDebuff) && laserTargetInfo.body.GetBuffCount(LaserTargetDebuff) >= 10)
                         {
-                            if(laserTargetInfo_.body.HasBuff(DLC3Content.Buffs.Parrying))
+                            if(laserTargetInfo.body.HasBuff(DLC3Content.Buffs.Parrying))
                             {
-                                var damageInfo1 = new DamageInfo
+                                var damageInfo = new DamageInfo
                                 {
-                                    position = laserTargetInfo_.body.transform.position,
+                                    position = laserTargetInfo.body.transform.position,
                                     attacker = self.gameObject,
                                     inflictor = self.gameObject,
                                     damage = 0f,
@@ -271,38 +271,38 @@ namespace StormboundFalseSon.Changes
                                     procChainMask = default(ProcChainMask),
                                     procCoefficient = 0f
                                 };
-                                laserTargetInfo_.body.healthComponent.ProcParry(damageInfo1);
+                                laserTargetInfo.body.healthComponent.ProcParry(damageInfo);
 
-                                laserTargetInfo_.body.SetBuffCount(LaserTargetDebuff.buffIndex, 0);
+                                laserTargetInfo.body.SetBuffCount(LaserTargetDebuff.buffIndex, 0);
                             }
                             else
                             {
-                                laserTargetInfo_.laserActive = true;
+                                laserTargetInfo.laserActive = true;
 
-                                laserTargetInfo_.laserEffect2.SetActive(true);
-                                laserTargetInfo_.laserEffect2.transform.position = laserTargetInfo_.laserEffect.transform.position;
-                                laserTargetInfo_.laserEffect2.transform.rotation = laserTargetInfo_.laserEffect.transform.rotation;
+                                laserTargetInfo.damagingLaserEffect.SetActive(true);
+                                laserTargetInfo.damagingLaserEffect.transform.position = laserTargetInfo.laserEffect.transform.position;
+                                laserTargetInfo.damagingLaserEffect.transform.rotation = laserTargetInfo.laserEffect.transform.rotation;
 
                                 // laserEffectEnd must point at the visible beam's end, because the
                                 // targeting code moves whatever it points to. The pose is copied
                                 // before the old beam is hidden.
-                                ChildLocator childLocator = laserTargetInfo_.laserEffect2.GetComponent<ChildLocator>();
-                                laserTargetInfo_.laserEffectEnd = childLocator.FindChild("LaserEnd");
-                                laserTargetInfo_.laserEffect.SetActive(false);
+                                ChildLocator childLocator = laserTargetInfo.damagingLaserEffect.GetComponent<ChildLocator>();
+                                laserTargetInfo.laserEffectEnd = childLocator.FindChild("LaserEnd");
+                                laserTargetInfo.laserEffect.SetActive(false);
                             }
                         }
-                        else if (laserTargetInfo_.laserActive && laserTargetInfo_.body.GetBuffCount(LaserTargetDebuff) < 10)
+                        else if (laserTargetInfo.laserActive && laserTargetInfo.body.GetBuffCount(LaserTargetDebuff) < 10)
                         {
-                            laserTargetInfo_.laserActive = false;
+                            laserTargetInfo.laserActive = false;
 
-                            laserTargetInfo_.laserEffect.SetActive(true);
-                            laserTargetInfo_.laserEffect.transform.position = laserTargetInfo_.laserEffect2.transform.position;
-                            laserTargetInfo_.laserEffect.transform.rotation = laserTargetInfo_.laserEffect2.transform.rotation;
+                            laserTargetInfo.laserEffect.SetActive(true);
+                            laserTargetInfo.laserEffect.transform.position = laserTargetInfo.damagingLaserEffect.transform.position;
+                            laserTargetInfo.laserEffect.transform.rotation = laserTargetInfo.damagingLaserEffect.transform.rotation;
 
                             // Same handover in reverse once stacks fall below ten.
-                            ChildLocator childLocator = laserTargetInfo_.laserEffect.GetComponent<ChildLocator>();
-                            laserTargetInfo_.laserEffectEnd = childLocator.FindChild("LaserEnd");
-                            laserTargetInfo_.laserEffect2.SetActive(false);
+                            ChildLocator childLocator = laserTargetInfo.laserEffect.GetComponent<ChildLocator>();
+                            laserTargetInfo.laserEffectEnd = childLocator.FindChild("LaserEnd");
+                            laserTargetInfo.damagingLaserEffect.SetActive(false);
                         }
                     }
                 }
@@ -319,13 +319,13 @@ namespace StormboundFalseSon.Changes
                 statueLight.enabled = false;
             }
 
-            foreach (LaserTargetInfo2 laserTargetInfo_ in laserTargets)
+            foreach (LaserTargetInfo laserTargetInfo in laserTargets)
             {
                 // The loop sound started on each aiming beam's end is stopped here, before both
                 // beams are destroyed.
-                Util.PlaySound(self.stopLoopSoundString, laserTargetInfo_.laserEffect.GetComponent<ChildLocator>().FindChild("LaserEnd").gameObject);
-                EntityStates.EntityState.Destroy(laserTargetInfo_.laserEffect);
-                EntityStates.EntityState.Destroy(laserTargetInfo_.laserEffect2);
+                Util.PlaySound(self.stopLoopSoundString, laserTargetInfo.laserEffect.GetComponent<ChildLocator>().FindChild("LaserEnd").gameObject);
+                EntityStates.EntityState.Destroy(laserTargetInfo.laserEffect);
+                EntityStates.EntityState.Destroy(laserTargetInfo.damagingLaserEffect);
             }
         }
 
@@ -353,137 +353,134 @@ namespace StormboundFalseSon.Changes
             }
 
 
-            List<LaserTargetInfo2> laserOldBegin = laserTargets;
             float deltaTime = self.GetDeltaTime();
 
-            foreach (LaserTargetInfo2 laserTargetInfo_ in laserTargets)
+            foreach (LaserTargetInfo laserTargetInfo in laserTargets)
             {
-                Vector3 vector2;
+                Vector3 endPosition;
                 // When the target is not visible, lock-on restarts from wherever the beam end
                 // currently is, so the beam sweeps back onto the target once it is seen again.
-                if (laserTargetInfo_.body && laserTargetInfo_.body.GetVisibilityLevel(self.characterBody) >= VisibilityLevel.Visible)
+                if (laserTargetInfo.body && laserTargetInfo.body.GetVisibilityLevel(self.characterBody) >= VisibilityLevel.Visible)
                 {
-                    vector2 = laserTargetInfo_.hurtbox.transform.position;
+                    endPosition = laserTargetInfo.hurtbox.transform.position;
                 }
                 else
                 {
-                    laserTargetInfo_.lastLockedOnPosition = laserTargetInfo_.laserEffectEnd.transform.position;
-                    laserTargetInfo_.isLockOnDelayComplete = false;
-                    laserTargetInfo_.lockOnStopwatch = 0f;
-                    vector2 = laserTargetInfo_.lastLockedOnPosition;
+                    laserTargetInfo.lastLockedOnPosition = laserTargetInfo.laserEffectEnd.transform.position;
+                    laserTargetInfo.isLockOnDelayComplete = false;
+                    laserTargetInfo.lockOnStopwatch = 0f;
+                    endPosition = laserTargetInfo.lastLockedOnPosition;
                 }
                 
-                if (!laserTargetInfo_.isLockOnDelayComplete)
+                if (!laserTargetInfo.isLockOnDelayComplete)
                 {
-                    laserTargetInfo_.lockOnStopwatch += deltaTime;
+                    laserTargetInfo.lockOnStopwatch += deltaTime;
                     // Quadratic ease. With a 1 s delay, after 0.5 s the end has covered 0.25 of
                     // the way from the last locked position.
-                    float num = laserTargetInfo_.lockOnStopwatch / self.lockOnDelayDuration;
-                    float num2 = num * num;
-                    vector2 = Vector3.Lerp(laserTargetInfo_.lastLockedOnPosition, vector2, Mathf.Min(num2, 1f));
-                    laserTargetInfo_.isLockOnDelayComplete = (num >= 1f);
+                    float progress = laserTargetInfo.lockOnStopwatch / self.lockOnDelayDuration;
+                    float easedProgress = progress * progress;
+                    endPosition = Vector3.Lerp(laserTargetInfo.lastLockedOnPosition, endPosition, Mathf.Min(easedProgress, 1f));
+                    laserTargetInfo.isLockOnDelayComplete = (progress >= 1f);
                 }
                 else
                 {
-                    laserTargetInfo_.lastLockedOnPosition = vector2;
+                    laserTargetInfo.lastLockedOnPosition = endPosition;
                 }
-                Vector3 direction = vector2 - self.muzzleTransform.position;
+                Vector3 direction = endPosition - self.muzzleTransform.position;
                 Ray ray = new Ray(self.muzzleTransform.position, direction);
-                if (!laserTargetInfo_.laserActive && laserTargetInfo_.laserEffect && laserTargetInfo_.body && laserTargetInfo_.body.transform)
+                if (!laserTargetInfo.laserActive && laserTargetInfo.laserEffect && laserTargetInfo.body && laserTargetInfo.body.transform)
                 {
                     RaycastHit raycastHit;
                     if (Util.CharacterRaycast(self.meridianStatueHeadObject, ray, out raycastHit, self.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
                     {
-                        vector2 = raycastHit.point;
+                        endPosition = raycastHit.point;
                     }
                     else
                     {
-                        vector2 = laserTargetInfo_.body.transform.position;
+                        endPosition = laserTargetInfo.body.transform.position;
                     }
 
-                    float distanceToTarget = (vector2 - self.muzzleTransform.position).magnitude;
+                    float distanceToTarget = (endPosition - self.muzzleTransform.position).magnitude;
 
-                    float distanceToRealTarget = (laserTargetInfo_.body.transform.position - self.muzzleTransform.position).magnitude;
+                    float distanceToRealTarget = (laserTargetInfo.body.transform.position - self.muzzleTransform.position).magnitude;
 
                     // If the ray hits something more than 2 units beyond the player's distance,
                     // the end snaps to the player instead. This only compares lengths, not
                     // direction.
                     if(distanceToTarget - distanceToRealTarget > 2)
                     {
-                        vector2 = laserTargetInfo_.body.transform.position;
+                        endPosition = laserTargetInfo.body.transform.position;
                     }
 
-                    laserTargetInfo_.laserEffect.transform.rotation = Util.QuaternionSafeLookRotation(vector2 - self.muzzleTransform.position);
-                    laserTargetInfo_.laserEffectEnd.transform.position = vector2;
+                    laserTargetInfo.laserEffect.transform.rotation = Util.QuaternionSafeLookRotation(endPosition - self.muzzleTransform.position);
+                    laserTargetInfo.laserEffectEnd.transform.position = endPosition;
                 }
                 
-                if (laserTargetInfo_.laserActive && laserTargetInfo_.laserEffect2 && laserTargetInfo_.body && laserTargetInfo_.body.transform)
+                if (laserTargetInfo.laserActive && laserTargetInfo.damagingLaserEffect && laserTargetInfo.body && laserTargetInfo.body.transform)
                 {
-                    RaycastHit raycastHit2;
-                    if (Util.CharacterRaycast(self.meridianStatueHeadObject, ray, out raycastHit2, self.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
+                    RaycastHit raycastHit;
+                    if (Util.CharacterRaycast(self.meridianStatueHeadObject, ray, out raycastHit, self.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
                     {
-                        vector2 = raycastHit2.point;
+                        endPosition = raycastHit.point;
                     }
                     else
                     {
-                        vector2 = laserTargetInfo_.body.transform.position;
+                        endPosition = laserTargetInfo.body.transform.position;
                     }
 
-                    laserTargetInfo_.laserEffect2.transform.rotation = Util.QuaternionSafeLookRotation(vector2 - self.muzzleTransform.position);
-                    laserTargetInfo_.laserEffectEnd.transform.position = vector2;
+                    laserTargetInfo.damagingLaserEffect.transform.rotation = Util.QuaternionSafeLookRotation(endPosition - self.muzzleTransform.position);
+                    laserTargetInfo.laserEffectEnd.transform.position = endPosition;
                 }
                 if (self.fireStopwatch > 1f / self.fireFrequency)
                 {
                     string targetMuzzle = "HeadMuzzleLaser";
                     // The extra 0.1 lets the bullet reach the end point instead of stopping just
                     // short of it.
-                    ModdedFireBullet(self, laserTargetInfo_, self.meridianStatueHeadTransform, ray, targetMuzzle, (vector2 - ray.origin).magnitude + 0.1f, vector2);
+                    ModdedFireBullet(self, laserTargetInfo, self.meridianStatueHeadTransform, ray, targetMuzzle, (endPosition - ray.origin).magnitude + 0.1f, endPosition);
                 }
             }
         }
 
         private void OnLaserFireRetract(On.EntityStates.PrimeMeridian.LunarGazeLaserFire.orig_RetractLasers orig, LunarGazeLaserFire self)
         {
-            List<LaserTargetInfo2> laserOldBegin = laserTargets;
-            foreach (LaserTargetInfo2 laserTargetInfo_ in laserTargets)
+            foreach (LaserTargetInfo laserTargetInfo in laserTargets)
             {
                 // Cubic ease toward the muzzle. Halfway through the wind-down, the end moves 0.125
                 // of the remaining distance each frame.
-                float num = self.windDownStopwatch / self.windDownDuration;
-                float num2 = num * num * num;
-                laserTargetInfo_.laserEffectEnd.transform.position = Vector3.Lerp(laserTargetInfo_.laserEffectEnd.transform.position, self.muzzleTransform.position, Mathf.Min(num2, 1f));
-                Vector3 direction = laserTargetInfo_.laserEffectEnd.transform.position - self.muzzleTransform.position;
+                float progress = self.windDownStopwatch / self.windDownDuration;
+                float easedProgress = progress * progress * progress;
+                laserTargetInfo.laserEffectEnd.transform.position = Vector3.Lerp(laserTargetInfo.laserEffectEnd.transform.position, self.muzzleTransform.position, Mathf.Min(easedProgress, 1f));
+                Vector3 direction = laserTargetInfo.laserEffectEnd.transform.position - self.muzzleTransform.position;
 
-                Vector3 vector2;
-                vector2 = laserTargetInfo_.laserEffectEnd.transform.position;
+                Vector3 endPosition = laserTargetInfo.laserEffectEnd.transform.position;
                 Ray ray = new Ray(self.muzzleTransform.position, direction);
 
-                if (!laserTargetInfo_.laserActive && laserTargetInfo_.laserEffect)
+                if (!laserTargetInfo.laserActive && laserTargetInfo.laserEffect)
                 {
                     RaycastHit raycastHit;
                     // The ray is limited to the current beam length, so a retracting beam never
                     // reaches past its own end.
-                    if (Util.CharacterRaycast(self.meridianStatueHeadObject, ray, out raycastHit, (vector2 - self.muzzleTransform.position).magnitude, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
+                    if (Util.CharacterRaycast(self.meridianStatueHeadObject, ray, out raycastHit, (endPosition - self.muzzleTransform.position).magnitude, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
                     {
-                        vector2 = raycastHit.point;
+                        endPosition = raycastHit.point;
                     }
-                    laserTargetInfo_.laserEffect.transform.rotation = Util.QuaternionSafeLookRotation(vector2 - self.muzzleTransform.position);
-                    laserTargetInfo_.laserEffectEnd.transform.position = vector2;
+                    laserTargetInfo.laserEffect.transform.rotation = Util.QuaternionSafeLookRotation(endPosition - self.muzzleTransform.position);
+                    laserTargetInfo.laserEffectEnd.transform.position = endPosition;
                 }
-                else if (laserTargetInfo_.laserActive && laserTargetInfo_.laserEffect2)
+                else if (laserTargetInfo.laserActive && laserTargetInfo.damagingLaserEffect)
                 {
-                    RaycastHit raycastHit2;
-                    if (Util.CharacterRaycast(self.meridianStatueHeadObject, ray, out raycastHit2, (vector2 - self.muzzleTransform.position).magnitude, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
+                    RaycastHit raycastHit;
+                    if (Util.CharacterRaycast(self.meridianStatueHeadObject, ray, out raycastHit, (endPosition - self.muzzleTransform.position).magnitude, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
                     {
-                        vector2 = raycastHit2.point;
+                        endPosition = raycastHit.point;
                     }
-                    laserTargetInfo_.laserEffect2.transform.rotation = Util.QuaternionSafeLookRotation(vector2 - self.muzzleTransform.position);
-                    laserTargetInfo_.laserEffectEnd.transform.position = vector2;
+                    laserTargetInfo.damagingLaserEffect.transform.rotation = Util.QuaternionSafeLookRotation(endPosition - self.muzzleTransform.position);
+                    laserTargetInfo.laserEffectEnd.transform.position = endPosition;
                 }
                 if (self.fireStopwatch > 1f / self.fireFrequency)
                 {
                     string targetMuzzle = "HeadMuzzleLaser";
-                    ModdedFireBullet(self, laserTargetInfo_, self.meridianStatueHeadTransform, ray, targetMuzzle, (vector2 - ray.origin).magnitude + 0.1f, vector2);
+                    ModdedFireBullet(self, laserTargetInfo, self.meridianStatueHeadTransform, ray, targetMuzzle, (endPosition - ray.origin).magnitude + 0.1f, endPosition);
                 }
             }
         }
