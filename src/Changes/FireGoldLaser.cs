@@ -39,21 +39,21 @@ namespace StormboundFalseSon.Changes
             // flash and sound and never deal damage twice.
             if (base.isAuthority)
             {
-                // num is the reach of the raycast; num2 is the tracer length, which stays at full
-                // reach when nothing is hit.
-                float num = 2000f;
-                float num2 = 2000f;
-                Vector3 point = this.modifiedAimRay.origin + this.modifiedAimRay.direction * num;
+                // range is the reach of the raycast; tracerLength is the length of the tracer,
+                // which stays at full reach when nothing is hit.
+                float range = 2000f;
+                float tracerLength = 2000f;
+                Vector3 point = this.modifiedAimRay.origin + this.modifiedAimRay.direction * range;
                 RaycastHit raycastHit;
-                if (Physics.Raycast(this.modifiedAimRay, out raycastHit, num, LayerIndex.CommonMasks.bullet))
+                if (Physics.Raycast(this.modifiedAimRay, out raycastHit, range, LayerIndex.CommonMasks.bullet))
                 {
                     point = raycastHit.point;
-                    num2 = raycastHit.distance;
+                    tracerLength = raycastHit.distance;
                     // A hit closer than 10 units still places the blast there, but the tracer is
                     // drawn at full 2000 length so it shows past the near surface.
-                    if(num2 < 10f)
+                    if(tracerLength < 10f)
                     {
-                        num2 = 2000f;
+                        tracerLength = 2000f;
                     }
                 }
 
@@ -104,7 +104,7 @@ namespace StormboundFalseSon.Changes
                         HitEffectNormal = false,
                         tracerEffectPrefab = tracerEffectPrefab,
                         radius = 0f,
-                        maxDistance = num2
+                        maxDistance = tracerLength
                     }.Fire();
                 }
                 Util.PlaySound(LaserFatherBurst.attackSoundString, base.gameObject);
