@@ -90,31 +90,31 @@ namespace StormboundFalseSon.Changes
             CreateBuffs();
             SetupAIFixes();
 
-            Sprite settingS = Modules.Assets.mainBundle.LoadAsset<Sprite>("Assets/texPrimeDevastatorIconAlt.png");
-            if (settingS == null)
+            Sprite modIcon = Modules.Assets.mainBundle.LoadAsset<Sprite>("Assets/texPrimeDevastatorIconAlt.png");
+            if (modIcon == null)
             {
                 Log.Error("Asset Load Failed!");
             }
             else
             {
-                ModSettingsManager.SetModIcon(settingS);
+                ModSettingsManager.SetModIcon(modIcon);
             }
 
-            foreach (Material obj in Modules.Assets.mainBundle.LoadAllAssets<Material>())
+            foreach (Material material in Modules.Assets.mainBundle.LoadAllAssets<Material>())
             {
                 // Bundle materials carry stub shaders. The real shader is looked up by renaming
                 // the stub and loading it through Addressables.
-                if (!obj.shader.name.StartsWith("StubbedRoR2")) continue;
+                if (!material.shader.name.StartsWith("StubbedRoR2")) continue;
 
-                string text = obj.shader.name.Replace("StubbedRoR2", "RoR2") + ".shader";
-                Shader shader = Addressables.LoadAssetAsync<Shader>(text).WaitForCompletion();
+                string shaderPath = material.shader.name.Replace("StubbedRoR2", "RoR2") + ".shader";
+                Shader shader = Addressables.LoadAssetAsync<Shader>(shaderPath).WaitForCompletion();
                 if (shader)
                 {
                     // Assigning a shader resets the material's render queue, so the queue is saved
                     // first and restored afterwards.
-                    int renderQueue = obj.renderQueue;
-                    obj.shader = shader;
-                    obj.renderQueue = renderQueue;
+                    int renderQueue = material.renderQueue;
+                    material.shader = shader;
+                    material.renderQueue = renderQueue;
                 }
             }
 
@@ -497,15 +497,15 @@ namespace StormboundFalseSon.Changes
                 ParticleSystem.TrailModule trails = particles.trails;
                 if (trails.enabled)
                 {
-                    Color color2 = trails.colorOverLifetime.colorMin;
-                    color2.a = alpha;
-                    trails.colorOverLifetime = new ParticleSystem.MinMaxGradient(color2);
+                    Color trailColor = trails.colorOverLifetime.colorMin;
+                    trailColor.a = alpha;
+                    trails.colorOverLifetime = new ParticleSystem.MinMaxGradient(trailColor);
                 }
             }
             foreach (Light lights in thingToColor.GetComponentsInChildren<Light>())
             {
-                Color color3 = lights.color;
-                color3.a = alpha;
+                Color lightColor = lights.color;
+                lightColor.a = alpha;
             }
         }
 
