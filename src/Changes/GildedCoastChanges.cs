@@ -136,11 +136,11 @@ namespace StormboundFalseSon.Changes
 
                     GameObject goldOrb = UnityEngine.Object.Instantiate(LegacyResourcesAPI.Load<GameObject>("Prefabs/NetworkedObjects/BonusMoneyPack"), dropPosition, UnityEngine.Random.rotation);
 
-                    TeamFilter component2 = goldOrb.GetComponent<TeamFilter>();
-                    if ((bool)component2)
+                    TeamFilter teamFilter = goldOrb.GetComponent<TeamFilter>();
+                    if (teamFilter)
                     {
                         // The pack is set to the attacker's team.
-                        component2.teamIndex = report.attackerTeamIndex;
+                        teamFilter.teamIndex = report.attackerTeamIndex;
                     }
 
                     MoneyPickup moneyPickup = goldOrb.GetComponentInChildren<MoneyPickup>();
