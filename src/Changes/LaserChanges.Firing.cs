@@ -106,7 +106,7 @@ namespace StormboundFalseSon.Changes
 
                 // Only player-controlled bodies get lasers. The checks ensure the muzzle and both
                 // prefabs exist before anything is instantiated.
-                if (targetBody.isPlayerControlled && (bool)self.muzzleTransform && (bool)self.laserPrefab && (bool)laserAimPrefab)
+                if (targetBody.isPlayerControlled && self.muzzleTransform && self.laserPrefab && laserAimPrefab)
                 {
                     LaserTargetInfo laserTargetInfo = new LaserTargetInfo();
 
@@ -114,7 +114,7 @@ namespace StormboundFalseSon.Changes
                     laserTargetInfo.laserEffect = GameObject.Instantiate(laserAimPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation);
                     Main.SetAlpha(laserTargetInfo.laserEffect, 0.5f);
                     // actual laser
-                    laserTargetInfo.damagingLaserEffect = GameObject.Instantiate((GameObject)self.laserPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation);
+                    laserTargetInfo.damagingLaserEffect = GameObject.Instantiate(self.laserPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation);
 
                     // Both effects are parented to the muzzle so they follow the head's movement.
                     laserTargetInfo.laserEffect.transform.parent = self.muzzleTransform;
