@@ -1116,7 +1116,7 @@ namespace StormboundFalseSon.Changes
                 // sit on the arena floor even when the club tip is raised or lowered.
                 float arenaY = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.position.y;
                 float arenaZ = slamPos.z;
-                Vector3 arenaCenter = new Vector3(arenaX, arenaY, arenaZ);
+                Vector3 slamCenter = new Vector3(arenaX, arenaY, arenaZ);
                 Vector3 centerDirection = new Vector3(self.transform.position.x, arenaY, self.transform.position.z);
 
                 Quaternion rotation = Util.QuaternionSafeLookRotation(self.modelLocator.modelTransform.forward);
@@ -1139,7 +1139,7 @@ namespace StormboundFalseSon.Changes
                 {
                     Vector3 pos = pattern[i];
                     Vector3 rotatedPos = Quaternion.AngleAxis(aimTargetY, Vector3.up) * pos;
-                    Vector3 finalPos = rotatedPos + arenaCenter;
+                    Vector3 finalPos = rotatedPos + slamCenter;
                     // The downward raycast starts 5 units above the point and reaches 12 units, so
                     // a strike spawns only where ground lies within 7 units below the arena
                     // height; points off the platform are skipped, but their 0.01 second delay
@@ -1166,7 +1166,7 @@ namespace StormboundFalseSon.Changes
                     {
                         Vector3 pos = pattern2[i];
                         Vector3 rotatedPos = Quaternion.AngleAxis(aimTargetY, Vector3.up) * pos;
-                        Vector3 finalPos = arenaCenter + rotatedPos;
+                        Vector3 finalPos = slamCenter + rotatedPos;
                         if (Physics.Raycast(new Ray(finalPos + Vector3.up * 5.0f, Vector3.down), out var raycastHit, 12f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                         {
                             UnityEngine.Object.Instantiate(EntityStates.FalseSonBoss.LunarGazeExitLeap.lightningPrefab, finalPos, rotation).GetComponent<LightningStrikeInstance>().Initialize(finalPos, _blastInfo, delayDelta2, true);
@@ -1186,14 +1186,14 @@ namespace StormboundFalseSon.Changes
                     {
                         arenaX = target.gameObject.transform.position.x;
                         arenaZ = target.gameObject.transform.position.z;
-                        Vector3 heroHomePosition = new Vector3(arenaX, arenaY, arenaZ);
+                        Vector3 targetPos = new Vector3(arenaX, arenaY, arenaZ);
 
                         // A fissure count of zero or less fires no column at the target's
                         // position.
                         int fissures = Main.hardMode ? Configs.thunderSlamFissures : Configs.slamFissures;
                         if (fissures > 0)
                         {
-                            self.characterBody.StartCoroutine(FireFissureColumn(heroHomePosition, centerDirection, self.characterBody, strikeSpeed, fissures, true));
+                            self.characterBody.StartCoroutine(FireFissureColumn(targetPos, centerDirection, self.characterBody, strikeSpeed, fissures, true));
                         }
                     }
                 }
@@ -1238,21 +1238,21 @@ namespace StormboundFalseSon.Changes
                     timer.duration = delay;
                 }
 
-                EffectData effectData = new EffectData
+                EffectData outerCircleData = new EffectData
                 {
                     scale = 5f / EntityStates.Destructible.LunarRainDeathState.explosionRadius,
                     networkSoundEventIndex = 0,
                     origin = warningPos,
                 };
-                EffectManager.SpawnEffect(fissureCirclePrefab, effectData, true);
+                EffectManager.SpawnEffect(fissureCirclePrefab, outerCircleData, true);
 
-                EffectData effectData2 = new EffectData
+                EffectData innerCircleData = new EffectData
                 {
                     scale = 3.5f / EntityStates.Destructible.LunarRainDeathState.explosionRadius,
                     networkSoundEventIndex = 0,
                     origin = warningPos,
                 };
-                EffectManager.SpawnEffect(fissureCirclePrefab, effectData2, true);
+                EffectManager.SpawnEffect(fissureCirclePrefab, innerCircleData, true);
 
             }
 
@@ -1410,13 +1410,13 @@ namespace StormboundFalseSon.Changes
                 self.characterBody.RemoveBuff(DLC3Content.Buffs.Parrying);
                 if (self.characterBody.HasBuff(DLC3Content.Buffs.SureProc))
                 {
-                    EffectData data3 = new EffectData
+                    EffectData sureProcData = new EffectData
                     {
                         origin = self.characterBody.corePosition,
                         start = self.characterBody.corePosition,
                         rotation = self.characterBody.coreTransform.rotation
                     };
-                    EffectManager.SpawnEffect(GlobalEventManager.CommonAssets.sureProcPrefab, data3, transmit: true);
+                    EffectManager.SpawnEffect(GlobalEventManager.CommonAssets.sureProcPrefab, sureProcData, transmit: true);
                 }
             }
             else if (Main.hardMode && Configs.thunderDashParry && self.stopwatch < prepTime && self.stopwatch > prepTime - Configs.thunderDashParryDuration && !self.characterBody.HasBuff(DLC3Content.Buffs.Parrying) && !self.characterBody.HasBuff(DLC3Content.Buffs.SureProc))
@@ -1426,12 +1426,12 @@ namespace StormboundFalseSon.Changes
                     self.characterBody.AddTimedBuff(DLC3Content.Buffs.Parrying, Configs.thunderDashParryDuration);
                     if ((bool)self.characterBody.modelLocator)
                     {
-                        ChildLocator component = self.characterBody.modelLocator.modelTransform.GetComponent<ChildLocator>();
-                        if ((bool)component)
+                        ChildLocator childLocator = self.characterBody.modelLocator.modelTransform.GetComponent<ChildLocator>();
+                        if ((bool)childLocator)
                         {
-                            Vector3 result = self.characterBody.corePosition;
-                            int num = -1;
-                            string[] array = new string[4]
+                            Vector3 effectPosition = self.characterBody.corePosition;
+                            int childIndex = -1;
+                            string[] childNames = new string[4]
                             {
                                 "Head",
                                 "HeadCenter",
@@ -1439,25 +1439,25 @@ namespace StormboundFalseSon.Changes
                                 "Root"
                             };
                             // The first child name found in this order places the parry effect.
-                            for (int i = 0; i < array.Length; i++)
+                            for (int i = 0; i < childNames.Length; i++)
                             {
-                                num = component.FindChildIndex(array[i]);
-                                if (num >= 0)
+                                childIndex = childLocator.FindChildIndex(childNames[i]);
+                                if (childIndex >= 0)
                                 {
                                     break;
                                 }
                             }
-                            if (num > -1)
+                            if (childIndex > -1)
                             {
-                                result = component.FindChild(num).position;
+                                effectPosition = childLocator.FindChild(childIndex).position;
                                 EffectData effectData = new EffectData
                                 {
-                                    origin = result,
-                                    start = result,
+                                    origin = effectPosition,
+                                    start = effectPosition,
                                     rotation = Quaternion.identity,
                                     scale = self.characterBody.radius
                                 };
-                                effectData.SetChildLocatorTransformReference(self.characterBody.gameObject, num);
+                                effectData.SetChildLocatorTransformReference(self.characterBody.gameObject, childIndex);
                                 EffectManager.SpawnEffect(CharacterBody.CommonAssets.parryActivateEffect, effectData, transmit: true);
                             }
                         }
@@ -1493,13 +1493,13 @@ namespace StormboundFalseSon.Changes
                         // After a parry in hard mode, each trail strike also fires two pillars at
                         // right angles to the dash, using a bonus rotation of 90 degrees.
                         self.characterBody.StartCoroutine(FireFissureColumn(pos, pos + self.dashVector, self.characterBody, fissureDelay, 2, false, false, 90));
-                        EffectData data3 = new EffectData
+                        EffectData sureProcData = new EffectData
                         {
                             origin = self.characterBody.corePosition,
                             start = self.characterBody.corePosition,
                             rotation = self.characterBody.coreTransform.rotation
                         };
-                        EffectManager.SpawnEffect(GlobalEventManager.CommonAssets.sureProcPrefab, data3, transmit: true);
+                        EffectManager.SpawnEffect(GlobalEventManager.CommonAssets.sureProcPrefab, sureProcData, transmit: true);
                     }
 
                 }
@@ -1672,9 +1672,9 @@ namespace StormboundFalseSon.Changes
                 self.firedProjectile = true;
                 // Either 9 or 5 projectiles are fired, with i counting down from 9. With 5 the
                 // cases 9 down to 5 run, so the centre shot and four from the chosen ring layout.
-                int num = !Configs.offeringProjectiles || (Main.hardMode && Configs.thunderOfferingProjectiles) ? 9 : 5;
+                int projectileCount = !Configs.offeringProjectiles || (Main.hardMode && Configs.thunderOfferingProjectiles) ? 9 : 5;
 
-                for (int i = 9; i > 9 - num; i--)
+                for (int i = 9; i > 9 - projectileCount; i--)
                 {
                     bool chargedStake = false;
                     switch (i)
@@ -1867,8 +1867,8 @@ namespace StormboundFalseSon.Changes
                 search.origin = self.characterBody.transform.position;
                 search.radius = 500;
                     
-                var hurtbox = search.RefreshCandidates().GetHurtBoxes();
-                foreach (var currentBox in hurtbox)
+                var hurtboxes = search.RefreshCandidates().GetHurtBoxes();
+                foreach (var currentBox in hurtboxes)
                 {
                     if (currentBox.healthComponent && currentBox.healthComponent.body && currentBox.healthComponent.body.baseNameToken.Contains("LUNARRAINSHARD") && currentBox.healthComponent.health > 0)
                     {
@@ -1948,9 +1948,9 @@ namespace StormboundFalseSon.Changes
             // Ground nodes between 7.5 and 70 units from the arena centre are candidates; nodes at
             // y of 146 or above are dropped.
             List<NodeGraph.NodeIndex> nodes = groundNodes.FindNodesInRange(arenaPos, 7.5f, distanceAwayFromArena, HullMask.Human);
-            foreach (var currentPos in nodes)
+            foreach (var nodeIndex in nodes)
             {
-                if (groundNodes.GetNodePosition(currentPos, out var position))
+                if (groundNodes.GetNodePosition(nodeIndex, out var position))
                 {
                     if (position.y < 146)
                     {
@@ -1975,9 +1975,9 @@ namespace StormboundFalseSon.Changes
                     if (availableNodes.Count > j)
                     {
                         bool available = true;
-                        foreach (var availableNode in self.fissureLocs)
+                        foreach (var chosenPos in self.fissureLocs)
                         {
-                            if ((availableNode - availableNodes[j]).magnitude < 15)
+                            if ((chosenPos - availableNodes[j]).magnitude < 15)
                             {
                                 available = false;
                             }
@@ -2268,9 +2268,9 @@ namespace StormboundFalseSon.Changes
                     // Each position is removed once used, so no point is struck twice. Once the
                     // nodes run out, the cascade ends.
                     if (possibleLightningPositions.Count == 0) { yield break; }
-                    int randPos = UnityEngine.Random.RandomRangeInt(0, possibleLightningPositions.Count);
-                    Vector3 pos = possibleLightningPositions[randPos];
-                    possibleLightningPositions.RemoveAt(randPos);
+                    int randIndex = UnityEngine.Random.RandomRangeInt(0, possibleLightningPositions.Count);
+                    Vector3 pos = possibleLightningPositions[randIndex];
+                    possibleLightningPositions.RemoveAt(randIndex);
                     UnityEngine.Object.Instantiate(EntityStates.FalseSonBoss.LunarGazeExitLeap.lightningPrefab, pos, arenaCenter.rotation).GetComponent<LightningStrikeInstance>().Initialize(pos, _blastInfo, delay, true);
                 }
 
@@ -2371,13 +2371,13 @@ namespace StormboundFalseSon.Changes
             Vector3 newPos = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position;
             newPos.y += -1;
             RoR2.Navigation.NodeGraph groundNodes = RoR2.SceneInfo.instance.GetNodeGraph(RoR2.Navigation.MapNodeGroup.GraphType.Ground);
-            List<RoR2.Navigation.NodeGraph.NodeIndex> testNodes = groundNodes.FindNodesInRange(newPos, 0, 3, RoR2.HullMask.Human);
+            List<RoR2.Navigation.NodeGraph.NodeIndex> centerNodes = groundNodes.FindNodesInRange(newPos, 0, 3, RoR2.HullMask.Human);
             // First throws if no ground node lies within 3 units of the point just below the arena
             // centre.
-            groundNodes.GetNodePosition(testNodes.First(), out Vector3 _testPos);
+            groundNodes.GetNodePosition(centerNodes.First(), out Vector3 teleportPos);
 
             EffectManager.SpawnEffect(meridianTeleportEffect1, new EffectData { origin = self.transform.position }, true);
-            TeleportHelper.TeleportBody(self.characterBody, _testPos, false);
+            TeleportHelper.TeleportBody(self.characterBody, teleportPos, false);
             EffectManager.SpawnEffect(meridianTeleportEffect2, new EffectData { origin = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position }, true);
 
             EntityStateMachine automaticWeaponMachine = EntityStateMachine.FindByCustomName(self.characterBody.gameObject, "Weapon");
@@ -2398,10 +2398,10 @@ namespace StormboundFalseSon.Changes
             Util.PlaySound(EntityStates.FalseSonBoss.PrimeDevastator.chargeSoundString, self.gameObject);
 
             self.modelTransform = self.GetModelTransform();
-            ChildLocator component = self.modelTransform.GetComponent<ChildLocator>();
-            if ((bool)component)
+            ChildLocator childLocator = self.modelTransform.GetComponent<ChildLocator>();
+            if ((bool)childLocator)
             {
-                self.clubSlamMuzzleTransform = component.FindChild("WeaponTipMuzzle");
+                self.clubSlamMuzzleTransform = childLocator.FindChild("WeaponTipMuzzle");
             }
 
             self.originalLayer = self.gameObject.layer;
@@ -2433,9 +2433,9 @@ namespace StormboundFalseSon.Changes
                     // The animation slows after half the normal slam delay so the slam lines up
                     // with the longer shockwave delay. With a slam delay of 1 and a shockwave
                     // delay of 2, it plays at 0.25 speed from 0.5 seconds for 1.5 seconds.
-                    float velocityMultiplier = EntityStates.FalseSonBoss.PrimeDevastator.slamEffectDelay / Configs.thunderShockwaveDelay * 0.5f;
-                    float velocityDelay = EntityStates.FalseSonBoss.PrimeDevastator.slamEffectDelay * 0.5f;
-                    self.characterBody.StartCoroutine(AdjustAnimationSpeed(animator, velocityMultiplier, velocityDelay, Configs.thunderShockwaveDelay - velocityDelay));
+                    float speedMultiplier = EntityStates.FalseSonBoss.PrimeDevastator.slamEffectDelay / Configs.thunderShockwaveDelay * 0.5f;
+                    float slowDelay = EntityStates.FalseSonBoss.PrimeDevastator.slamEffectDelay * 0.5f;
+                    self.characterBody.StartCoroutine(AdjustAnimationSpeed(animator, speedMultiplier, slowDelay, Configs.thunderShockwaveDelay - slowDelay));
                 }
 
                 GameObject warningParticles = UnityEngine.Object.Instantiate(shockwaveWarningParticles, RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position, Quaternion.identity);
@@ -2504,12 +2504,12 @@ namespace StormboundFalseSon.Changes
             self.projectileRay = self.GetAimRay();
             if ((bool)self.modelTransform)
             {
-                ChildLocator component = self.modelTransform.GetComponent<ChildLocator>();
-                if ((bool)component)
+                ChildLocator childLocator = self.modelTransform.GetComponent<ChildLocator>();
+                if ((bool)childLocator)
                 {
-                    Transform transform = component.FindChild(targetMuzzle);
-                    Vector3 position = transform.position;
-                    if ((bool)transform)
+                    Transform muzzleTransform = childLocator.FindChild(targetMuzzle);
+                    Vector3 position = muzzleTransform.position;
+                    if ((bool)muzzleTransform)
                     {
                         self.projectileRay.origin = position;
                     }
@@ -2520,27 +2520,27 @@ namespace StormboundFalseSon.Changes
             float offsetValue = 9f + (self.orbNumber * 9f);
             if (self.isAuthority)
             {
-                FireProjectileInfo fireProjectileInfo4 = default(FireProjectileInfo);
-                fireProjectileInfo4.projectilePrefab = StormboundFalseSon.Modules.Projectiles.fsOrbList[self.orbNumber];
-                fireProjectileInfo4.position = self.gameObject.transform.position + new Vector3(offsetValue, 0, 0);
-                fireProjectileInfo4.rotation = Quaternion.identity;
-                fireProjectileInfo4.owner = self.gameObject;
-                fireProjectileInfo4.damage = self.damageStat * Configs.devastatorOrbDamage;
-                fireProjectileInfo4.force = 0f;
-                fireProjectileInfo4.crit = Util.CheckRoll(self.critStat, self.characterBody.master);
-                ProjectileManager.instance.FireProjectile(fireProjectileInfo4);
+                FireProjectileInfo orbInfo = default(FireProjectileInfo);
+                orbInfo.projectilePrefab = StormboundFalseSon.Modules.Projectiles.fsOrbList[self.orbNumber];
+                orbInfo.position = self.gameObject.transform.position + new Vector3(offsetValue, 0, 0);
+                orbInfo.rotation = Quaternion.identity;
+                orbInfo.owner = self.gameObject;
+                orbInfo.damage = self.damageStat * Configs.devastatorOrbDamage;
+                orbInfo.force = 0f;
+                orbInfo.crit = Util.CheckRoll(self.critStat, self.characterBody.master);
+                ProjectileManager.instance.FireProjectile(orbInfo);
 
                 if (Main.hardMode && Configs.thunderDevastatorOrbs)
                 {
-                    FireProjectileInfo fireProjectileInfo5 = default(FireProjectileInfo);
-                    fireProjectileInfo5.projectilePrefab = StormboundFalseSon.Modules.Projectiles.fsOrbList2[self.orbNumber];
-                    fireProjectileInfo5.position = self.gameObject.transform.position + new Vector3(offsetValue, 0, 0);
-                    fireProjectileInfo5.rotation = Quaternion.identity;
-                    fireProjectileInfo5.owner = self.gameObject;
-                    fireProjectileInfo5.damage = self.damageStat * Configs.devastatorOrbDamage;
-                    fireProjectileInfo5.force = 0f;
-                    fireProjectileInfo5.crit = Util.CheckRoll(self.critStat, self.characterBody.master);
-                    ProjectileManager.instance.FireProjectile(fireProjectileInfo5);
+                    FireProjectileInfo thunderOrbInfo = default(FireProjectileInfo);
+                    thunderOrbInfo.projectilePrefab = StormboundFalseSon.Modules.Projectiles.fsOrbList2[self.orbNumber];
+                    thunderOrbInfo.position = self.gameObject.transform.position + new Vector3(offsetValue, 0, 0);
+                    thunderOrbInfo.rotation = Quaternion.identity;
+                    thunderOrbInfo.owner = self.gameObject;
+                    thunderOrbInfo.damage = self.damageStat * Configs.devastatorOrbDamage;
+                    thunderOrbInfo.force = 0f;
+                    thunderOrbInfo.crit = Util.CheckRoll(self.critStat, self.characterBody.master);
+                    ProjectileManager.instance.FireProjectile(thunderOrbInfo);
                 }
             }
             self.characterBody.AddSpreadBloom(EntityStates.FalseSonBoss.PrimeDevastator.spreadBloomValue);
@@ -2574,7 +2574,7 @@ namespace StormboundFalseSon.Changes
         {
             // Devastator orbs orbit the arena centre in place of their owner. Removing the handler
             // stops it from running again on initialization.
-            if (self.gameObject.TryGetComponent<PrimeDevastatorProjectileController>(out var componennt))
+            if (self.gameObject.TryGetComponent<PrimeDevastatorProjectileController>(out _))
             {
                 self.ownerTransform = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter;
                 controller.onInitialized -= self.AcquireOwner;
