@@ -505,8 +505,7 @@ namespace StormboundFalseSon.Changes
             /// </summary>
             public bool CheckDistance(Vector3 currentPos)
             {
-                Vector3 oldPos = lastPos;
-                if ((currentPos - oldPos).magnitude > 3.5f)
+                if ((currentPos - lastPos).magnitude > 3.5f)
                 {
                     lastPos = currentPos;
                     return true;
@@ -1016,7 +1015,7 @@ namespace StormboundFalseSon.Changes
                         // reaching 15 units down, so only ground up to 3 units below the boss's
                         // feet counts as a hit.
                         Vector3 spawnPos = new Vector3(self.transform.position.x + offset.x, self.transform.position.y + 10, self.transform.position.z + offset.y);
-                        if (Physics.Raycast(new Ray(spawnPos + Vector3.up * 2.0f, Vector3.down), out var raycastHit, 15, LayerIndex.world.mask | (int)LayerIndex.CommonMasks.characterBodiesOrDefault, QueryTriggerInteraction.Ignore))
+                        if (Physics.Raycast(new Ray(spawnPos + Vector3.up * 2.0f, Vector3.down), out var raycastHit, 15, LayerIndex.world.mask | LayerIndex.CommonMasks.characterBodiesOrDefault, QueryTriggerInteraction.Ignore))
                         {
                             UnityEngine.Object.Instantiate(EntityStates.FalseSonBoss.LunarGazeExitLeap.lightningPrefab, raycastHit.point, Quaternion.identity).GetComponent<LightningStrikeInstance>().Initialize(raycastHit.point, _blastInfo, delay, true);
                         }
@@ -1424,10 +1423,10 @@ namespace StormboundFalseSon.Changes
                 if (NetworkServer.active)
                 {
                     self.characterBody.AddTimedBuff(DLC3Content.Buffs.Parrying, Configs.thunderDashParryDuration);
-                    if ((bool)self.characterBody.modelLocator)
+                    if (self.characterBody.modelLocator)
                     {
                         ChildLocator childLocator = self.characterBody.modelLocator.modelTransform.GetComponent<ChildLocator>();
-                        if ((bool)childLocator)
+                        if (childLocator)
                         {
                             Vector3 effectPosition = self.characterBody.corePosition;
                             int childIndex = -1;
@@ -1545,7 +1544,7 @@ namespace StormboundFalseSon.Changes
                         // Movement per tick is 10 × speed coefficient × delta time, which matches
                         // the 0.1 factor in the duration formula: a dash lasting distance × 0.1 /
                         // coefficient seconds covers about the target's distance.
-                        self.characterMotor.rootMotion += self.dashVector * 10 * EntityStates.FalseSonBoss.CorruptedPathsDash.speedCoefficient * self.GetDeltaTime(); ;
+                        self.characterMotor.rootMotion += self.dashVector * 10 * EntityStates.FalseSonBoss.CorruptedPathsDash.speedCoefficient * self.GetDeltaTime();
                     }
                 }
                 else
@@ -1571,7 +1570,7 @@ namespace StormboundFalseSon.Changes
 
         public void OnProcParry(On.RoR2.HealthComponent.orig_ProcParry orig, HealthComponent self, DamageInfo damageInfo)
         {
-            if ((bool)self.body && self.body.HasBuff(Main.FalseSonBossBuff))
+            if (self.body && self.body.HasBuff(Main.FalseSonBossBuff))
             {
                 damageInfo.rejected = true;
                 if (ParryCheck(damageInfo))
@@ -1806,10 +1805,9 @@ namespace StormboundFalseSon.Changes
             {
                 Ray aimRay = self.GetAimRay();
                 aimRay.origin = self.modelLocator.modelTransform.GetComponent<ChildLocator>().FindChild("MuzzleRight").position;
-                var rotated = aimRay.direction;
                 // The pitch is lowered by 1.5 degrees, which aims every projectile slightly lower
                 // than the ring offsets alone.
-                Vector3 forward = Util.ApplySpread(rotated, self.minSpread, self.maxSpread, 1f, 1f, self.projectileYawBonus, self.projectilePitchBonus - 1.5f);
+                Vector3 forward = Util.ApplySpread(aimRay.direction, self.minSpread, self.maxSpread, 1f, 1f, self.projectileYawBonus, self.projectilePitchBonus - 1.5f);
 
                 float speed = 0;
                 if (chargedStake)
@@ -1938,7 +1936,7 @@ namespace StormboundFalseSon.Changes
             List<Vector3> availableNodes = new List<Vector3>();
             if (!SceneInfo.instance || !SceneInfo.instance.groundNodes)
             {
-                UnityEngine.Debug.LogWarning((object)"No ground nodes available");
+                UnityEngine.Debug.LogWarning("No ground nodes available");
                 return true;
             }
             NodeGraph groundNodes = SceneInfo.instance.groundNodes;
@@ -2078,7 +2076,7 @@ namespace StormboundFalseSon.Changes
             }
 
             FlashEmission flashEmission = self.modelLocator.modelTransform.GetComponent<FlashEmission>();
-            if ((bool)flashEmission)
+            if (flashEmission)
             {
                 flashEmission.StartFlash();
             }
@@ -2102,16 +2100,16 @@ namespace StormboundFalseSon.Changes
 
             if (self.modelLocator)
             {
-                if ((bool)self.modelLocator.modelBaseTransform)
+                if (self.modelLocator.modelBaseTransform)
                 {
                     EntityState.Destroy(self.modelLocator.modelBaseTransform.gameObject);
                 }
-                if ((bool)self.modelLocator.modelTransform)
+                if (self.modelLocator.modelTransform)
                 {
                     EntityState.Destroy(self.modelLocator.modelTransform.gameObject);
                 }
             }
-            if ((bool)LunarRainDeathState.explosionEffectPrefab)
+            if (LunarRainDeathState.explosionEffectPrefab)
             {
                 EffectManager.SpawnEffect(LunarRainDeathState.explosionEffectPrefab, new EffectData
                 {
@@ -2207,9 +2205,8 @@ namespace StormboundFalseSon.Changes
                 {
                     entityState = new EntityStates.PrimeMeridian.LunarGazeLaserChargePlus();
                 }
-                EntityState state = entityState;
                 // The laser runs on the colossus head's state machine, not on the boss.
-                colossusHead.GetComponent<EntityStateMachine>().SetInterruptState(state, InterruptPriority.Any);
+                colossusHead.GetComponent<EntityStateMachine>().SetInterruptState(entityState, InterruptPriority.Any);
                 if (NetworkServer.active)
                 {
                     self.characterBody.AddTimedBuff(RoR2Content.Buffs.ArmorBoost, LunarGazeLeap.duration);
@@ -2399,7 +2396,7 @@ namespace StormboundFalseSon.Changes
 
             self.modelTransform = self.GetModelTransform();
             ChildLocator childLocator = self.modelTransform.GetComponent<ChildLocator>();
-            if ((bool)childLocator)
+            if (childLocator)
             {
                 self.clubSlamMuzzleTransform = childLocator.FindChild("WeaponTipMuzzle");
             }
@@ -2502,14 +2499,14 @@ namespace StormboundFalseSon.Changes
         public void OnDevastatorFire(On.EntityStates.FalseSonBoss.PrimeDevastator.orig_FireDevastator orig, EntityStates.FalseSonBoss.PrimeDevastator self, string targetMuzzle)
         {
             self.projectileRay = self.GetAimRay();
-            if ((bool)self.modelTransform)
+            if (self.modelTransform)
             {
                 ChildLocator childLocator = self.modelTransform.GetComponent<ChildLocator>();
-                if ((bool)childLocator)
+                if (childLocator)
                 {
                     Transform muzzleTransform = childLocator.FindChild(targetMuzzle);
                     Vector3 position = muzzleTransform.position;
-                    if ((bool)muzzleTransform)
+                    if (muzzleTransform)
                     {
                         self.projectileRay.origin = position;
                     }
