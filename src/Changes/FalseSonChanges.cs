@@ -39,10 +39,10 @@ namespace StormboundFalseSon.Changes
         public static GameObject warningPrefab;
         public static GameObject devastatorProjectile = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.PrimeDevastatorProjectile_prefab).WaitForCompletion();
         public static GameObject fissureCirclePrefab;
-        public static GameObject meridianTeleportEffect1 = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLightningNovaSpawn_prefab).WaitForCompletion();
-        public static GameObject meridianTeleportEffect2 = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSon.MeridiansWillSecondaryLightningImpact_prefab).WaitForCompletion();
+        public static GameObject meridianTeleportOutEffect = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLightningNovaSpawn_prefab).WaitForCompletion();
+        public static GameObject meridianTeleportInEffect = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSon.MeridiansWillSecondaryLightningImpact_prefab).WaitForCompletion();
         public static GameObject impactPrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeImpactEffect_prefab).WaitForCompletion();
-        public static GameObject impactPrefab2 = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.FalseSonLightningStrikeImpactEffect_prefab).WaitForCompletion();
+        public static GameObject falseSonImpactPrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.FalseSonLightningStrikeImpactEffect_prefab).WaitForCompletion();
         public static GameObject wavePrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_Brother.BrotherSunderWave__Energized_prefab).WaitForCompletion();
         public static GameObject lunarRainPrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.LunarRain_prefab).WaitForCompletion();
         public static GameObject lunarSpikeExplosion;
@@ -754,8 +754,8 @@ namespace StormboundFalseSon.Changes
                 On.EntityStates.FalseSonBoss.FissureSlam.OnExit += OnFissureSlamExit;
                 On.EntityStates.FalseSonBoss.SwatAwayPlayersWindup.OnEnter += OnSwatEnter;
                 On.EntityStates.FalseSonBoss.SwatAwayPlayersWindup.GetNextStateAuthority += OnSwatState;
-                On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.OnEnter += OnSwatEnter2;
-                On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.OnExit += OnSwatExit2;
+                On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.OnEnter += OnSwatSlamEnter;
+                On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.OnExit += OnSwatSlamExit;
             }
 
             //Dash T1+
@@ -816,10 +816,10 @@ namespace StormboundFalseSon.Changes
                 {
                     shake.enabled = false;
                 }
-                ShakeEmitter shake2 = impactPrefab2.GetComponent<ShakeEmitter>();
-                if (shake2 != null)
+                ShakeEmitter falseSonShake = falseSonImpactPrefab.GetComponent<ShakeEmitter>();
+                if (falseSonShake != null)
                 {
-                    shake2.enabled = false;
+                    falseSonShake.enabled = false;
                 }
             }
         }
@@ -938,13 +938,13 @@ namespace StormboundFalseSon.Changes
             }
         }
 
-        public void OnSwatEnter2(On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.orig_OnEnter orig, EntityStates.FalseSonBoss.SwatAwayPlayersSlam self)
+        public void OnSwatSlamEnter(On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.orig_OnEnter orig, EntityStates.FalseSonBoss.SwatAwayPlayersSlam self)
         {
             orig(self);
             self.baseDuration *= 0.8f;
         }
 
-        public void OnSwatExit2(On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.orig_OnExit orig, EntityStates.FalseSonBoss.SwatAwayPlayersSlam self)
+        public void OnSwatSlamExit(On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.orig_OnExit orig, EntityStates.FalseSonBoss.SwatAwayPlayersSlam self)
         {
             orig(self);
             var target = self.characterBody.master.GetComponent<RoR2.CharacterAI.BaseAI>().currentEnemy;
@@ -2373,9 +2373,9 @@ namespace StormboundFalseSon.Changes
             // centre.
             groundNodes.GetNodePosition(centerNodes.First(), out Vector3 teleportPos);
 
-            EffectManager.SpawnEffect(meridianTeleportEffect1, new EffectData { origin = self.transform.position }, true);
+            EffectManager.SpawnEffect(meridianTeleportOutEffect, new EffectData { origin = self.transform.position }, true);
             TeleportHelper.TeleportBody(self.characterBody, teleportPos, false);
-            EffectManager.SpawnEffect(meridianTeleportEffect2, new EffectData { origin = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position }, true);
+            EffectManager.SpawnEffect(meridianTeleportInEffect, new EffectData { origin = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position }, true);
 
             EntityStateMachine automaticWeaponMachine = EntityStateMachine.FindByCustomName(self.characterBody.gameObject, "Weapon");
             if (automaticWeaponMachine != null)
