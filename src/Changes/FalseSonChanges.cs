@@ -39,10 +39,10 @@ namespace StormboundFalseSon.Changes
         public static GameObject warningPrefab;
         public static GameObject devastatorProjectile = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.PrimeDevastatorProjectile_prefab).WaitForCompletion();
         public static GameObject fissureCirclePrefab;
-        public static GameObject meridianTeleportEffect1 = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLightningNovaSpawn_prefab).WaitForCompletion();
-        public static GameObject meridianTeleportEffect2 = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSon.MeridiansWillSecondaryLightningImpact_prefab).WaitForCompletion();
+        public static GameObject meridianTeleportOutEffect = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.FalseSonBossLightningNovaSpawn_prefab).WaitForCompletion();
+        public static GameObject meridianTeleportInEffect = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSon.MeridiansWillSecondaryLightningImpact_prefab).WaitForCompletion();
         public static GameObject impactPrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.LightningStrikeImpactEffect_prefab).WaitForCompletion();
-        public static GameObject impactPrefab2 = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.FalseSonLightningStrikeImpactEffect_prefab).WaitForCompletion();
+        public static GameObject falseSonImpactPrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_meridian_DisableSkillsLightning.FalseSonLightningStrikeImpactEffect_prefab).WaitForCompletion();
         public static GameObject wavePrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_Brother.BrotherSunderWave__Energized_prefab).WaitForCompletion();
         public static GameObject lunarRainPrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_FalseSonBoss.LunarRain_prefab).WaitForCompletion();
         public static GameObject lunarSpikeExplosion;
@@ -505,8 +505,7 @@ namespace StormboundFalseSon.Changes
             /// </summary>
             public bool CheckDistance(Vector3 currentPos)
             {
-                Vector3 oldPos = lastPos;
-                if ((currentPos - oldPos).magnitude > 3.5f)
+                if ((currentPos - lastPos).magnitude > 3.5f)
                 {
                     lastPos = currentPos;
                     return true;
@@ -755,8 +754,8 @@ namespace StormboundFalseSon.Changes
                 On.EntityStates.FalseSonBoss.FissureSlam.OnExit += OnFissureSlamExit;
                 On.EntityStates.FalseSonBoss.SwatAwayPlayersWindup.OnEnter += OnSwatEnter;
                 On.EntityStates.FalseSonBoss.SwatAwayPlayersWindup.GetNextStateAuthority += OnSwatState;
-                On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.OnEnter += OnSwatEnter2;
-                On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.OnExit += OnSwatExit2;
+                On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.OnEnter += OnSwatSlamEnter;
+                On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.OnExit += OnSwatSlamExit;
             }
 
             //Dash T1+
@@ -817,10 +816,10 @@ namespace StormboundFalseSon.Changes
                 {
                     shake.enabled = false;
                 }
-                ShakeEmitter shake2 = impactPrefab2.GetComponent<ShakeEmitter>();
-                if (shake2 != null)
+                ShakeEmitter falseSonShake = falseSonImpactPrefab.GetComponent<ShakeEmitter>();
+                if (falseSonShake != null)
                 {
-                    shake2.enabled = false;
+                    falseSonShake.enabled = false;
                 }
             }
         }
@@ -939,13 +938,13 @@ namespace StormboundFalseSon.Changes
             }
         }
 
-        public void OnSwatEnter2(On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.orig_OnEnter orig, EntityStates.FalseSonBoss.SwatAwayPlayersSlam self)
+        public void OnSwatSlamEnter(On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.orig_OnEnter orig, EntityStates.FalseSonBoss.SwatAwayPlayersSlam self)
         {
             orig(self);
             self.baseDuration *= 0.8f;
         }
 
-        public void OnSwatExit2(On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.orig_OnExit orig, EntityStates.FalseSonBoss.SwatAwayPlayersSlam self)
+        public void OnSwatSlamExit(On.EntityStates.FalseSonBoss.SwatAwayPlayersSlam.orig_OnExit orig, EntityStates.FalseSonBoss.SwatAwayPlayersSlam self)
         {
             orig(self);
             var target = self.characterBody.master.GetComponent<RoR2.CharacterAI.BaseAI>().currentEnemy;
@@ -1016,7 +1015,7 @@ namespace StormboundFalseSon.Changes
                         // reaching 15 units down, so only ground up to 3 units below the boss's
                         // feet counts as a hit.
                         Vector3 spawnPos = new Vector3(self.transform.position.x + offset.x, self.transform.position.y + 10, self.transform.position.z + offset.y);
-                        if (Physics.Raycast(new Ray(spawnPos + Vector3.up * 2.0f, Vector3.down), out var raycastHit, 15, LayerIndex.world.mask | (int)LayerIndex.CommonMasks.characterBodiesOrDefault, QueryTriggerInteraction.Ignore))
+                        if (Physics.Raycast(new Ray(spawnPos + Vector3.up * 2.0f, Vector3.down), out var raycastHit, 15, LayerIndex.world.mask | LayerIndex.CommonMasks.characterBodiesOrDefault, QueryTriggerInteraction.Ignore))
                         {
                             UnityEngine.Object.Instantiate(EntityStates.FalseSonBoss.LunarGazeExitLeap.lightningPrefab, raycastHit.point, Quaternion.identity).GetComponent<LightningStrikeInstance>().Initialize(raycastHit.point, _blastInfo, delay, true);
                         }
@@ -1116,7 +1115,7 @@ namespace StormboundFalseSon.Changes
                 // sit on the arena floor even when the club tip is raised or lowered.
                 float arenaY = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.position.y;
                 float arenaZ = slamPos.z;
-                Vector3 arenaCenter = new Vector3(arenaX, arenaY, arenaZ);
+                Vector3 slamCenter = new Vector3(arenaX, arenaY, arenaZ);
                 Vector3 centerDirection = new Vector3(self.transform.position.x, arenaY, self.transform.position.z);
 
                 Quaternion rotation = Util.QuaternionSafeLookRotation(self.modelLocator.modelTransform.forward);
@@ -1139,7 +1138,7 @@ namespace StormboundFalseSon.Changes
                 {
                     Vector3 pos = pattern[i];
                     Vector3 rotatedPos = Quaternion.AngleAxis(aimTargetY, Vector3.up) * pos;
-                    Vector3 finalPos = rotatedPos + arenaCenter;
+                    Vector3 finalPos = rotatedPos + slamCenter;
                     // The downward raycast starts 5 units above the point and reaches 12 units, so
                     // a strike spawns only where ground lies within 7 units below the arena
                     // height; points off the platform are skipped, but their 0.01 second delay
@@ -1166,7 +1165,7 @@ namespace StormboundFalseSon.Changes
                     {
                         Vector3 pos = pattern2[i];
                         Vector3 rotatedPos = Quaternion.AngleAxis(aimTargetY, Vector3.up) * pos;
-                        Vector3 finalPos = arenaCenter + rotatedPos;
+                        Vector3 finalPos = slamCenter + rotatedPos;
                         if (Physics.Raycast(new Ray(finalPos + Vector3.up * 5.0f, Vector3.down), out var raycastHit, 12f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                         {
                             UnityEngine.Object.Instantiate(EntityStates.FalseSonBoss.LunarGazeExitLeap.lightningPrefab, finalPos, rotation).GetComponent<LightningStrikeInstance>().Initialize(finalPos, _blastInfo, delayDelta2, true);
@@ -1186,14 +1185,14 @@ namespace StormboundFalseSon.Changes
                     {
                         arenaX = target.gameObject.transform.position.x;
                         arenaZ = target.gameObject.transform.position.z;
-                        Vector3 heroHomePosition = new Vector3(arenaX, arenaY, arenaZ);
+                        Vector3 targetPos = new Vector3(arenaX, arenaY, arenaZ);
 
                         // A fissure count of zero or less fires no column at the target's
                         // position.
                         int fissures = Main.hardMode ? Configs.thunderSlamFissures : Configs.slamFissures;
                         if (fissures > 0)
                         {
-                            self.characterBody.StartCoroutine(FireFissureColumn(heroHomePosition, centerDirection, self.characterBody, strikeSpeed, fissures, true));
+                            self.characterBody.StartCoroutine(FireFissureColumn(targetPos, centerDirection, self.characterBody, strikeSpeed, fissures, true));
                         }
                     }
                 }
@@ -1238,27 +1237,27 @@ namespace StormboundFalseSon.Changes
                     timer.duration = delay;
                 }
 
-                EffectData effectData = new EffectData
+                EffectData outerCircleData = new EffectData
                 {
                     scale = 5f / EntityStates.Destructible.LunarRainDeathState.explosionRadius,
                     networkSoundEventIndex = 0,
                     origin = warningPos,
                 };
-                EffectManager.SpawnEffect(fissureCirclePrefab, effectData, true);
+                EffectManager.SpawnEffect(fissureCirclePrefab, outerCircleData, true);
 
-                EffectData effectData2 = new EffectData
+                EffectData innerCircleData = new EffectData
                 {
                     scale = 3.5f / EntityStates.Destructible.LunarRainDeathState.explosionRadius,
                     networkSoundEventIndex = 0,
                     origin = warningPos,
                 };
-                EffectManager.SpawnEffect(fissureCirclePrefab, effectData2, true);
+                EffectManager.SpawnEffect(fissureCirclePrefab, innerCircleData, true);
 
             }
 
             yield return new WaitForSeconds(delay);
 
-            DamageTypeCombo overrideDamageType = new DamageTypeCombo(DamageType.AOE, (DamageTypeExtended)8192, DamageSource.Equipment);
+            DamageTypeCombo overrideDamageType = new DamageTypeCombo(DamageType.AOE, DamageTypeExtended.GenericUtility, DamageSource.Equipment);
             DamageAPI.AddModdedDamageType(ref overrideDamageType, Modules.DamageTypes.stormboundLunarRuin);
             Quaternion angle = Quaternion.LookRotation(origin - position);
             // LookRotation points from the column toward origin; the 180 degree turn makes the
@@ -1410,13 +1409,13 @@ namespace StormboundFalseSon.Changes
                 self.characterBody.RemoveBuff(DLC3Content.Buffs.Parrying);
                 if (self.characterBody.HasBuff(DLC3Content.Buffs.SureProc))
                 {
-                    EffectData data3 = new EffectData
+                    EffectData sureProcData = new EffectData
                     {
                         origin = self.characterBody.corePosition,
                         start = self.characterBody.corePosition,
                         rotation = self.characterBody.coreTransform.rotation
                     };
-                    EffectManager.SpawnEffect(GlobalEventManager.CommonAssets.sureProcPrefab, data3, transmit: true);
+                    EffectManager.SpawnEffect(GlobalEventManager.CommonAssets.sureProcPrefab, sureProcData, transmit: true);
                 }
             }
             else if (Main.hardMode && Configs.thunderDashParry && self.stopwatch < prepTime && self.stopwatch > prepTime - Configs.thunderDashParryDuration && !self.characterBody.HasBuff(DLC3Content.Buffs.Parrying) && !self.characterBody.HasBuff(DLC3Content.Buffs.SureProc))
@@ -1424,14 +1423,14 @@ namespace StormboundFalseSon.Changes
                 if (NetworkServer.active)
                 {
                     self.characterBody.AddTimedBuff(DLC3Content.Buffs.Parrying, Configs.thunderDashParryDuration);
-                    if ((bool)self.characterBody.modelLocator)
+                    if (self.characterBody.modelLocator)
                     {
-                        ChildLocator component = self.characterBody.modelLocator.modelTransform.GetComponent<ChildLocator>();
-                        if ((bool)component)
+                        ChildLocator childLocator = self.characterBody.modelLocator.modelTransform.GetComponent<ChildLocator>();
+                        if (childLocator)
                         {
-                            Vector3 result = self.characterBody.corePosition;
-                            int num = -1;
-                            string[] array = new string[4]
+                            Vector3 effectPosition = self.characterBody.corePosition;
+                            int childIndex = -1;
+                            string[] childNames = new string[4]
                             {
                                 "Head",
                                 "HeadCenter",
@@ -1439,25 +1438,25 @@ namespace StormboundFalseSon.Changes
                                 "Root"
                             };
                             // The first child name found in this order places the parry effect.
-                            for (int i = 0; i < array.Length; i++)
+                            for (int i = 0; i < childNames.Length; i++)
                             {
-                                num = component.FindChildIndex(array[i]);
-                                if (num >= 0)
+                                childIndex = childLocator.FindChildIndex(childNames[i]);
+                                if (childIndex >= 0)
                                 {
                                     break;
                                 }
                             }
-                            if (num > -1)
+                            if (childIndex > -1)
                             {
-                                result = component.FindChild(num).position;
+                                effectPosition = childLocator.FindChild(childIndex).position;
                                 EffectData effectData = new EffectData
                                 {
-                                    origin = result,
-                                    start = result,
+                                    origin = effectPosition,
+                                    start = effectPosition,
                                     rotation = Quaternion.identity,
                                     scale = self.characterBody.radius
                                 };
-                                effectData.SetChildLocatorTransformReference(self.characterBody.gameObject, num);
+                                effectData.SetChildLocatorTransformReference(self.characterBody.gameObject, childIndex);
                                 EffectManager.SpawnEffect(CharacterBody.CommonAssets.parryActivateEffect, effectData, transmit: true);
                             }
                         }
@@ -1493,13 +1492,13 @@ namespace StormboundFalseSon.Changes
                         // After a parry in hard mode, each trail strike also fires two pillars at
                         // right angles to the dash, using a bonus rotation of 90 degrees.
                         self.characterBody.StartCoroutine(FireFissureColumn(pos, pos + self.dashVector, self.characterBody, fissureDelay, 2, false, false, 90));
-                        EffectData data3 = new EffectData
+                        EffectData sureProcData = new EffectData
                         {
                             origin = self.characterBody.corePosition,
                             start = self.characterBody.corePosition,
                             rotation = self.characterBody.coreTransform.rotation
                         };
-                        EffectManager.SpawnEffect(GlobalEventManager.CommonAssets.sureProcPrefab, data3, transmit: true);
+                        EffectManager.SpawnEffect(GlobalEventManager.CommonAssets.sureProcPrefab, sureProcData, transmit: true);
                     }
 
                 }
@@ -1545,7 +1544,7 @@ namespace StormboundFalseSon.Changes
                         // Movement per tick is 10 × speed coefficient × delta time, which matches
                         // the 0.1 factor in the duration formula: a dash lasting distance × 0.1 /
                         // coefficient seconds covers about the target's distance.
-                        self.characterMotor.rootMotion += self.dashVector * 10 * EntityStates.FalseSonBoss.CorruptedPathsDash.speedCoefficient * self.GetDeltaTime(); ;
+                        self.characterMotor.rootMotion += self.dashVector * 10 * EntityStates.FalseSonBoss.CorruptedPathsDash.speedCoefficient * self.GetDeltaTime();
                     }
                 }
                 else
@@ -1571,7 +1570,7 @@ namespace StormboundFalseSon.Changes
 
         public void OnProcParry(On.RoR2.HealthComponent.orig_ProcParry orig, HealthComponent self, DamageInfo damageInfo)
         {
-            if ((bool)self.body && self.body.HasBuff(Main.FalseSonBossBuff))
+            if (self.body && self.body.HasBuff(Main.FalseSonBossBuff))
             {
                 damageInfo.rejected = true;
                 if (ParryCheck(damageInfo))
@@ -1619,7 +1618,7 @@ namespace StormboundFalseSon.Changes
                     return false;
                 }
 
-                if (damageInfo.damageType.damageType == (DamageType)67108864 || damageInfo.damageType.damageType == (DamageType)2048)
+                if (damageInfo.damageType.damageType == DamageType.ApplyMercExpose || damageInfo.damageType.damageType == (DamageType)2048)
                 {
                     return false;
                 }
@@ -1672,9 +1671,9 @@ namespace StormboundFalseSon.Changes
                 self.firedProjectile = true;
                 // Either 9 or 5 projectiles are fired, with i counting down from 9. With 5 the
                 // cases 9 down to 5 run, so the centre shot and four from the chosen ring layout.
-                int num = !Configs.offeringProjectiles || (Main.hardMode && Configs.thunderOfferingProjectiles) ? 9 : 5;
+                int projectileCount = !Configs.offeringProjectiles || (Main.hardMode && Configs.thunderOfferingProjectiles) ? 9 : 5;
 
-                for (int i = 9; i > 9 - num; i--)
+                for (int i = 9; i > 9 - projectileCount; i--)
                 {
                     bool chargedStake = false;
                     switch (i)
@@ -1806,10 +1805,9 @@ namespace StormboundFalseSon.Changes
             {
                 Ray aimRay = self.GetAimRay();
                 aimRay.origin = self.modelLocator.modelTransform.GetComponent<ChildLocator>().FindChild("MuzzleRight").position;
-                var rotated = aimRay.direction;
                 // The pitch is lowered by 1.5 degrees, which aims every projectile slightly lower
                 // than the ring offsets alone.
-                Vector3 forward = Util.ApplySpread(rotated, self.minSpread, self.maxSpread, 1f, 1f, self.projectileYawBonus, self.projectilePitchBonus - 1.5f);
+                Vector3 forward = Util.ApplySpread(aimRay.direction, self.minSpread, self.maxSpread, 1f, 1f, self.projectileYawBonus, self.projectilePitchBonus - 1.5f);
 
                 float speed = 0;
                 if (chargedStake)
@@ -1867,8 +1865,8 @@ namespace StormboundFalseSon.Changes
                 search.origin = self.characterBody.transform.position;
                 search.radius = 500;
                     
-                var hurtbox = search.RefreshCandidates().GetHurtBoxes();
-                foreach (var currentBox in hurtbox)
+                var hurtboxes = search.RefreshCandidates().GetHurtBoxes();
+                foreach (var currentBox in hurtboxes)
                 {
                     if (currentBox.healthComponent && currentBox.healthComponent.body && currentBox.healthComponent.body.baseNameToken.Contains("LUNARRAINSHARD") && currentBox.healthComponent.health > 0)
                     {
@@ -1938,7 +1936,7 @@ namespace StormboundFalseSon.Changes
             List<Vector3> availableNodes = new List<Vector3>();
             if (!SceneInfo.instance || !SceneInfo.instance.groundNodes)
             {
-                UnityEngine.Debug.LogWarning((object)"No ground nodes available");
+                UnityEngine.Debug.LogWarning("No ground nodes available");
                 return true;
             }
             NodeGraph groundNodes = SceneInfo.instance.groundNodes;
@@ -1948,9 +1946,9 @@ namespace StormboundFalseSon.Changes
             // Ground nodes between 7.5 and 70 units from the arena centre are candidates; nodes at
             // y of 146 or above are dropped.
             List<NodeGraph.NodeIndex> nodes = groundNodes.FindNodesInRange(arenaPos, 7.5f, distanceAwayFromArena, HullMask.Human);
-            foreach (var currentPos in nodes)
+            foreach (var nodeIndex in nodes)
             {
-                if (groundNodes.GetNodePosition(currentPos, out var position))
+                if (groundNodes.GetNodePosition(nodeIndex, out var position))
                 {
                     if (position.y < 146)
                     {
@@ -1975,9 +1973,9 @@ namespace StormboundFalseSon.Changes
                     if (availableNodes.Count > j)
                     {
                         bool available = true;
-                        foreach (var availableNode in self.fissureLocs)
+                        foreach (var chosenPos in self.fissureLocs)
                         {
-                            if ((availableNode - availableNodes[j]).magnitude < 15)
+                            if ((chosenPos - availableNodes[j]).magnitude < 15)
                             {
                                 available = false;
                             }
@@ -2011,7 +2009,7 @@ namespace StormboundFalseSon.Changes
             info.baseDamage = 0f;
             info.baseForce = 0f;
             info.crit = false;
-            info.damageType.damageTypeExtended = (DamageTypeExtended)8192;
+            info.damageType.damageTypeExtended = DamageTypeExtended.GenericUtility;
             info.falloffModel = BlastAttack.FalloffModel.None;
             info.procCoefficient = 0f;
             info.radius = 0;
@@ -2078,7 +2076,7 @@ namespace StormboundFalseSon.Changes
             }
 
             FlashEmission flashEmission = self.modelLocator.modelTransform.GetComponent<FlashEmission>();
-            if ((bool)flashEmission)
+            if (flashEmission)
             {
                 flashEmission.StartFlash();
             }
@@ -2102,16 +2100,16 @@ namespace StormboundFalseSon.Changes
 
             if (self.modelLocator)
             {
-                if ((bool)self.modelLocator.modelBaseTransform)
+                if (self.modelLocator.modelBaseTransform)
                 {
                     EntityState.Destroy(self.modelLocator.modelBaseTransform.gameObject);
                 }
-                if ((bool)self.modelLocator.modelTransform)
+                if (self.modelLocator.modelTransform)
                 {
                     EntityState.Destroy(self.modelLocator.modelTransform.gameObject);
                 }
             }
-            if ((bool)LunarRainDeathState.explosionEffectPrefab)
+            if (LunarRainDeathState.explosionEffectPrefab)
             {
                 EffectManager.SpawnEffect(LunarRainDeathState.explosionEffectPrefab, new EffectData
                 {
@@ -2131,7 +2129,7 @@ namespace StormboundFalseSon.Changes
             blastAttack.procCoefficient = LunarRainDeathState.explosionProcCoefficient;
             blastAttack.teamIndex = TeamIndex.Monster;
             blastAttack.damageType = DamageType.AOE;
-            blastAttack.damageType.damageTypeExtended = (DamageTypeExtended)8192;
+            blastAttack.damageType.damageTypeExtended = DamageTypeExtended.GenericUtility;
             blastAttack.position = self.transform.position;
             blastAttack.baseForce = LunarRainDeathState.explosionForce;
             blastAttack.canRejectForce = LunarRainDeathState.canRejectForce;
@@ -2207,9 +2205,8 @@ namespace StormboundFalseSon.Changes
                 {
                     entityState = new EntityStates.PrimeMeridian.LunarGazeLaserChargePlus();
                 }
-                EntityState state = entityState;
                 // The laser runs on the colossus head's state machine, not on the boss.
-                colossusHead.GetComponent<EntityStateMachine>().SetInterruptState(state, InterruptPriority.Any);
+                colossusHead.GetComponent<EntityStateMachine>().SetInterruptState(entityState, InterruptPriority.Any);
                 if (NetworkServer.active)
                 {
                     self.characterBody.AddTimedBuff(RoR2Content.Buffs.ArmorBoost, LunarGazeLeap.duration);
@@ -2268,9 +2265,9 @@ namespace StormboundFalseSon.Changes
                     // Each position is removed once used, so no point is struck twice. Once the
                     // nodes run out, the cascade ends.
                     if (possibleLightningPositions.Count == 0) { yield break; }
-                    int randPos = UnityEngine.Random.RandomRangeInt(0, possibleLightningPositions.Count);
-                    Vector3 pos = possibleLightningPositions[randPos];
-                    possibleLightningPositions.RemoveAt(randPos);
+                    int randIndex = UnityEngine.Random.RandomRangeInt(0, possibleLightningPositions.Count);
+                    Vector3 pos = possibleLightningPositions[randIndex];
+                    possibleLightningPositions.RemoveAt(randIndex);
                     UnityEngine.Object.Instantiate(EntityStates.FalseSonBoss.LunarGazeExitLeap.lightningPrefab, pos, arenaCenter.rotation).GetComponent<LightningStrikeInstance>().Initialize(pos, _blastInfo, delay, true);
                 }
 
@@ -2371,14 +2368,14 @@ namespace StormboundFalseSon.Changes
             Vector3 newPos = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position;
             newPos.y += -1;
             RoR2.Navigation.NodeGraph groundNodes = RoR2.SceneInfo.instance.GetNodeGraph(RoR2.Navigation.MapNodeGroup.GraphType.Ground);
-            List<RoR2.Navigation.NodeGraph.NodeIndex> testNodes = groundNodes.FindNodesInRange(newPos, 0, 3, RoR2.HullMask.Human);
+            List<RoR2.Navigation.NodeGraph.NodeIndex> centerNodes = groundNodes.FindNodesInRange(newPos, 0, 3, RoR2.HullMask.Human);
             // First throws if no ground node lies within 3 units of the point just below the arena
             // centre.
-            groundNodes.GetNodePosition(testNodes.First(), out Vector3 _testPos);
+            groundNodes.GetNodePosition(centerNodes.First(), out Vector3 teleportPos);
 
-            EffectManager.SpawnEffect(meridianTeleportEffect1, new EffectData { origin = self.transform.position }, true);
-            TeleportHelper.TeleportBody(self.characterBody, _testPos, false);
-            EffectManager.SpawnEffect(meridianTeleportEffect2, new EffectData { origin = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position }, true);
+            EffectManager.SpawnEffect(meridianTeleportOutEffect, new EffectData { origin = self.transform.position }, true);
+            TeleportHelper.TeleportBody(self.characterBody, teleportPos, false);
+            EffectManager.SpawnEffect(meridianTeleportInEffect, new EffectData { origin = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position }, true);
 
             EntityStateMachine automaticWeaponMachine = EntityStateMachine.FindByCustomName(self.characterBody.gameObject, "Weapon");
             if (automaticWeaponMachine != null)
@@ -2398,10 +2395,10 @@ namespace StormboundFalseSon.Changes
             Util.PlaySound(EntityStates.FalseSonBoss.PrimeDevastator.chargeSoundString, self.gameObject);
 
             self.modelTransform = self.GetModelTransform();
-            ChildLocator component = self.modelTransform.GetComponent<ChildLocator>();
-            if ((bool)component)
+            ChildLocator childLocator = self.modelTransform.GetComponent<ChildLocator>();
+            if (childLocator)
             {
-                self.clubSlamMuzzleTransform = component.FindChild("WeaponTipMuzzle");
+                self.clubSlamMuzzleTransform = childLocator.FindChild("WeaponTipMuzzle");
             }
 
             self.originalLayer = self.gameObject.layer;
@@ -2433,9 +2430,9 @@ namespace StormboundFalseSon.Changes
                     // The animation slows after half the normal slam delay so the slam lines up
                     // with the longer shockwave delay. With a slam delay of 1 and a shockwave
                     // delay of 2, it plays at 0.25 speed from 0.5 seconds for 1.5 seconds.
-                    float velocityMultiplier = EntityStates.FalseSonBoss.PrimeDevastator.slamEffectDelay / Configs.thunderShockwaveDelay * 0.5f;
-                    float velocityDelay = EntityStates.FalseSonBoss.PrimeDevastator.slamEffectDelay * 0.5f;
-                    self.characterBody.StartCoroutine(AdjustAnimationSpeed(animator, velocityMultiplier, velocityDelay, Configs.thunderShockwaveDelay - velocityDelay));
+                    float speedMultiplier = EntityStates.FalseSonBoss.PrimeDevastator.slamEffectDelay / Configs.thunderShockwaveDelay * 0.5f;
+                    float slowDelay = EntityStates.FalseSonBoss.PrimeDevastator.slamEffectDelay * 0.5f;
+                    self.characterBody.StartCoroutine(AdjustAnimationSpeed(animator, speedMultiplier, slowDelay, Configs.thunderShockwaveDelay - slowDelay));
                 }
 
                 GameObject warningParticles = UnityEngine.Object.Instantiate(shockwaveWarningParticles, RoR2.MeridianEventTriggerInteraction.instance.arenaCenter.transform.position, Quaternion.identity);
@@ -2502,14 +2499,14 @@ namespace StormboundFalseSon.Changes
         public void OnDevastatorFire(On.EntityStates.FalseSonBoss.PrimeDevastator.orig_FireDevastator orig, EntityStates.FalseSonBoss.PrimeDevastator self, string targetMuzzle)
         {
             self.projectileRay = self.GetAimRay();
-            if ((bool)self.modelTransform)
+            if (self.modelTransform)
             {
-                ChildLocator component = self.modelTransform.GetComponent<ChildLocator>();
-                if ((bool)component)
+                ChildLocator childLocator = self.modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform = component.FindChild(targetMuzzle);
-                    Vector3 position = transform.position;
-                    if ((bool)transform)
+                    Transform muzzleTransform = childLocator.FindChild(targetMuzzle);
+                    Vector3 position = muzzleTransform.position;
+                    if (muzzleTransform)
                     {
                         self.projectileRay.origin = position;
                     }
@@ -2520,27 +2517,27 @@ namespace StormboundFalseSon.Changes
             float offsetValue = 9f + (self.orbNumber * 9f);
             if (self.isAuthority)
             {
-                FireProjectileInfo fireProjectileInfo4 = default(FireProjectileInfo);
-                fireProjectileInfo4.projectilePrefab = StormboundFalseSon.Modules.Projectiles.fsOrbList[self.orbNumber];
-                fireProjectileInfo4.position = self.gameObject.transform.position + new Vector3(offsetValue, 0, 0);
-                fireProjectileInfo4.rotation = Quaternion.identity;
-                fireProjectileInfo4.owner = self.gameObject;
-                fireProjectileInfo4.damage = self.damageStat * Configs.devastatorOrbDamage;
-                fireProjectileInfo4.force = 0f;
-                fireProjectileInfo4.crit = Util.CheckRoll(self.critStat, self.characterBody.master);
-                ProjectileManager.instance.FireProjectile(fireProjectileInfo4);
+                FireProjectileInfo orbInfo = default(FireProjectileInfo);
+                orbInfo.projectilePrefab = StormboundFalseSon.Modules.Projectiles.fsOrbList[self.orbNumber];
+                orbInfo.position = self.gameObject.transform.position + new Vector3(offsetValue, 0, 0);
+                orbInfo.rotation = Quaternion.identity;
+                orbInfo.owner = self.gameObject;
+                orbInfo.damage = self.damageStat * Configs.devastatorOrbDamage;
+                orbInfo.force = 0f;
+                orbInfo.crit = Util.CheckRoll(self.critStat, self.characterBody.master);
+                ProjectileManager.instance.FireProjectile(orbInfo);
 
                 if (Main.hardMode && Configs.thunderDevastatorOrbs)
                 {
-                    FireProjectileInfo fireProjectileInfo5 = default(FireProjectileInfo);
-                    fireProjectileInfo5.projectilePrefab = StormboundFalseSon.Modules.Projectiles.fsOrbList2[self.orbNumber];
-                    fireProjectileInfo5.position = self.gameObject.transform.position + new Vector3(offsetValue, 0, 0);
-                    fireProjectileInfo5.rotation = Quaternion.identity;
-                    fireProjectileInfo5.owner = self.gameObject;
-                    fireProjectileInfo5.damage = self.damageStat * Configs.devastatorOrbDamage;
-                    fireProjectileInfo5.force = 0f;
-                    fireProjectileInfo5.crit = Util.CheckRoll(self.critStat, self.characterBody.master);
-                    ProjectileManager.instance.FireProjectile(fireProjectileInfo5);
+                    FireProjectileInfo thunderOrbInfo = default(FireProjectileInfo);
+                    thunderOrbInfo.projectilePrefab = StormboundFalseSon.Modules.Projectiles.fsOrbList2[self.orbNumber];
+                    thunderOrbInfo.position = self.gameObject.transform.position + new Vector3(offsetValue, 0, 0);
+                    thunderOrbInfo.rotation = Quaternion.identity;
+                    thunderOrbInfo.owner = self.gameObject;
+                    thunderOrbInfo.damage = self.damageStat * Configs.devastatorOrbDamage;
+                    thunderOrbInfo.force = 0f;
+                    thunderOrbInfo.crit = Util.CheckRoll(self.critStat, self.characterBody.master);
+                    ProjectileManager.instance.FireProjectile(thunderOrbInfo);
                 }
             }
             self.characterBody.AddSpreadBloom(EntityStates.FalseSonBoss.PrimeDevastator.spreadBloomValue);
@@ -2574,7 +2571,7 @@ namespace StormboundFalseSon.Changes
         {
             // Devastator orbs orbit the arena centre in place of their owner. Removing the handler
             // stops it from running again on initialization.
-            if (self.gameObject.TryGetComponent<PrimeDevastatorProjectileController>(out var componennt))
+            if (self.gameObject.TryGetComponent<PrimeDevastatorProjectileController>(out _))
             {
                 self.ownerTransform = RoR2.MeridianEventTriggerInteraction.instance.arenaCenter;
                 controller.onInitialized -= self.AcquireOwner;
