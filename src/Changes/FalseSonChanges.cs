@@ -1257,7 +1257,7 @@ namespace StormboundFalseSon.Changes
 
             yield return new WaitForSeconds(delay);
 
-            DamageTypeCombo overrideDamageType = new DamageTypeCombo(DamageType.AOE, DamageTypeExtended.GenericUtility, DamageSource.Equipment);
+            DamageTypeCombo overrideDamageType = new DamageTypeCombo(DamageType.AOE, (DamageTypeExtended)8192, DamageSource.Equipment);
             DamageAPI.AddModdedDamageType(ref overrideDamageType, Modules.DamageTypes.stormboundLunarRuin);
             Quaternion angle = Quaternion.LookRotation(origin - position);
             // LookRotation points from the column toward origin; the 180 degree turn makes the
@@ -1618,7 +1618,7 @@ namespace StormboundFalseSon.Changes
                     return false;
                 }
 
-                if (damageInfo.damageType.damageType == DamageType.ApplyMercExpose || damageInfo.damageType.damageType == (DamageType)2048)
+                if (damageInfo.damageType.damageType == (DamageType)67108864 || damageInfo.damageType.damageType == (DamageType)2048)
                 {
                     return false;
                 }
@@ -2009,7 +2009,7 @@ namespace StormboundFalseSon.Changes
             info.baseDamage = 0f;
             info.baseForce = 0f;
             info.crit = false;
-            info.damageType.damageTypeExtended = DamageTypeExtended.GenericUtility;
+            info.damageType.damageTypeExtended = (DamageTypeExtended)8192;
             info.falloffModel = BlastAttack.FalloffModel.None;
             info.procCoefficient = 0f;
             info.radius = 0;
@@ -2129,7 +2129,7 @@ namespace StormboundFalseSon.Changes
             blastAttack.procCoefficient = LunarRainDeathState.explosionProcCoefficient;
             blastAttack.teamIndex = TeamIndex.Monster;
             blastAttack.damageType = DamageType.AOE;
-            blastAttack.damageType.damageTypeExtended = DamageTypeExtended.GenericUtility;
+            blastAttack.damageType.damageTypeExtended = (DamageTypeExtended)8192;
             blastAttack.position = self.transform.position;
             blastAttack.baseForce = LunarRainDeathState.explosionForce;
             blastAttack.canRejectForce = LunarRainDeathState.canRejectForce;
