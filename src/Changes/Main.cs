@@ -219,7 +219,7 @@ namespace StormboundFalseSon.Changes
         private static void SetupAIFixes()
         {
             // The same custom-target "moveAroundPillars" driver is added to phases two and three.
-            Modules.Skills.AISkillDriverData simpleFollowTile = new()
+            Modules.Skills.AISkillDriverData phase2PillarDriver = new()
             {
                 masterPrefab = fs2MasterPrefab,
                 customName = "moveAroundPillars",
@@ -233,9 +233,9 @@ namespace StormboundFalseSon.Changes
                 desiredIndex = 7,
                 driverUpdateTimerOverride = -1f
             };
-            Modules.Skills.CreateAISkillDriver(simpleFollowTile);
+            Modules.Skills.CreateAISkillDriver(phase2PillarDriver);
 
-            Modules.Skills.AISkillDriverData broken = new()
+            Modules.Skills.AISkillDriverData phase3PillarDriver = new()
             {
                 masterPrefab = fs3MasterPrefab,
                 customName = "moveAroundPillars",
@@ -249,7 +249,7 @@ namespace StormboundFalseSon.Changes
                 desiredIndex = 7,
                 driverUpdateTimerOverride = -1f
             };
-            Modules.Skills.CreateAISkillDriver(broken);
+            Modules.Skills.CreateAISkillDriver(phase3PillarDriver);
 
             UpdateSkillDrivers();
 
@@ -265,8 +265,8 @@ namespace StormboundFalseSon.Changes
         {
             RoR2.CharacterAI.AISkillDriver fs2hangDriver = null;
 
-            var drivers = fs1MasterPrefab.GetComponents<RoR2.CharacterAI.AISkillDriver>();
-            foreach (var driver in drivers)
+            var fs1Drivers = fs1MasterPrefab.GetComponents<RoR2.CharacterAI.AISkillDriver>();
+            foreach (var driver in fs1Drivers)
             {
                 var name = driver.customName;
                 if (name == "FissureSlam" && Configs.slamEnable)
@@ -290,8 +290,8 @@ namespace StormboundFalseSon.Changes
 
 
 
-            var drivers2 = fs2MasterPrefab.GetComponents<RoR2.CharacterAI.AISkillDriver>();
-            foreach (var driver in drivers2)
+            var fs2Drivers = fs2MasterPrefab.GetComponents<RoR2.CharacterAI.AISkillDriver>();
+            foreach (var driver in fs2Drivers)
             {
                 var name = driver.customName;
                 if (name == "FissureSlam" && Configs.slamEnable)
@@ -351,8 +351,8 @@ namespace StormboundFalseSon.Changes
 
             }
 
-            var drivers3 = fs3MasterPrefab.GetComponents<RoR2.CharacterAI.AISkillDriver>();
-            foreach (var driver in drivers3)
+            var fs3Drivers = fs3MasterPrefab.GetComponents<RoR2.CharacterAI.AISkillDriver>();
+            foreach (var driver in fs3Drivers)
             {
                 var name = driver.customName;
                 if (name == "FissureSlam" && Configs.slamEnable)
@@ -698,7 +698,7 @@ namespace StormboundFalseSon.Changes
                         // the results array.
                         List<HurtBox> list = CollectionPool<HurtBox, List<HurtBox>>.RentCollection();
 
-                        sphereSearch.mask = (LayerMask)LayerIndex.entityPrecise.mask;
+                        sphereSearch.mask = LayerIndex.entityPrecise.mask;
                         sphereSearch.origin = body.transform.position;
                         sphereSearch.radius = Configs.pulseDetection;
                         sphereSearch.RefreshCandidates();
@@ -711,9 +711,9 @@ namespace StormboundFalseSon.Changes
                         sphereSearch.ClearCandidates();
                         HurtBox[] results = sphereSearch.RefreshCandidates().GetHurtBoxes();
 
-                        foreach (HurtBox bustedbox in list)
+                        foreach (HurtBox hurtBox in list)
                         {
-                            if (bustedbox.healthComponent && bustedbox.healthComponent.body && bustedbox.healthComponent.body.isPlayerControlled && bustedbox.healthComponent.health > 0)
+                            if (hurtBox.healthComponent && hurtBox.healthComponent.body && hurtBox.healthComponent.body.isPlayerControlled && hurtBox.healthComponent.health > 0)
                             {
                                 found = true;
                                 break;
