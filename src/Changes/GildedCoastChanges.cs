@@ -66,12 +66,12 @@ namespace StormboundFalseSon.Changes
              // Alpha 0.2 and half width make the tether fainter than the source effect.
              if (lineRenderer != null)
              {
-                Color originA = lineRenderer.startColor;
-                originA.a = 0.2f; 
-                lineRenderer.startColor = originA;
-                Color originB = lineRenderer.endColor;
-                originB.a = 0.2f;
-                lineRenderer.endColor = originB;
+                Color startColor = lineRenderer.startColor;
+                startColor.a = 0.2f; 
+                lineRenderer.startColor = startColor;
+                Color endColor = lineRenderer.endColor;
+                endColor.a = 0.2f;
+                lineRenderer.endColor = endColor;
                 lineRenderer.widthMultiplier *= 0.5f;
              }
             BezierCurveLine tetherWind = tether.GetComponent<BezierCurveLine>();
@@ -144,7 +144,7 @@ namespace StormboundFalseSon.Changes
                     }
 
                     MoneyPickup moneyPickup = goldOrb.GetComponentInChildren<MoneyPickup>();
-                    if ((bool)moneyPickup)
+                    if (moneyPickup)
                     {
                         moneyPickup.baseGoldReward = 10;
                     }
@@ -362,8 +362,7 @@ namespace StormboundFalseSon.Changes
         }
         public void OnStageStart(Stage stage)
         {
-            GameObject largeChestPrefab = largeChest; 
-            if (largeChestPrefab.TryGetComponent<PurchaseInteraction>(out var purchase))
+            if (largeChest.TryGetComponent<PurchaseInteraction>(out var purchase))
             {
                 purchase.automaticallyScaleCostWithDifficulty = true;
             }
@@ -376,7 +375,7 @@ namespace StormboundFalseSon.Changes
                 Vector3 pos = new Vector3(76.39f, -10.300f, -111.200f);
                 Vector3 rot = Vector3.zero;
 
-                SpawnChest(largeChestPrefab, pos, rot);
+                SpawnChest(largeChest, pos, rot);
             }
         }
         public void SpawnChest(GameObject prefab, Vector3 position, Vector3 rotation)
