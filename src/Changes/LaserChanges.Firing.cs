@@ -27,7 +27,7 @@ namespace StormboundFalseSon.Changes
                 self.characterBody.RecalculateStats();
             }
 
-            if ((bool)self.GetAimAnimator())
+            if (self.GetAimAnimator())
             {
                 self.GetAimAnimator().enabled = true;
             }
@@ -41,23 +41,23 @@ namespace StormboundFalseSon.Changes
             self.currentEyeEmissionColor = eye.material.GetColor("_EmColor");
 
             IEnumerable<HurtBox> hurtBoxes;
-            if ((bool)self.meridianStatueHeadTransform)
+            if (self.meridianStatueHeadTransform)
             {
                 ChildLocator childLocator = self.meridianStatueHeadTransform.GetComponent<ChildLocator>();
-                if ((bool)childLocator)
+                if (childLocator)
                 {
                     self.muzzleTransform = childLocator.FindChild("HeadMuzzleLaser");
                 }
             }
-            if ((bool)self.burstEffectPrefab)
+            if (self.burstEffectPrefab)
             {
-                GameObject.Instantiate((GameObject)self.burstEffectPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation).transform.parent = self.muzzleTransform;
+                GameObject.Instantiate(self.burstEffectPrefab, self.muzzleTransform.position, self.muzzleTransform.rotation).transform.parent = self.muzzleTransform;
             }
             // The arena centre is used instead of a transform on the statue.
             self.laserTargetStartTransform = MeridianEventTriggerInteraction.instance.arenaCenter;
             self.aimRay = new Ray(self.meridianStatueHeadTransform.position, self.meridianStatueHeadTransform.forward);
             self.enemyFinder = new BullseyeSearch();
-            if ((bool)self.characterBody)
+            if (self.characterBody)
             {
                 self.enemyFinder.viewer = self.characterBody;
             }
@@ -68,7 +68,7 @@ namespace StormboundFalseSon.Changes
             self.enemyFinder.filterByLoS = false;
             self.enemyFinder.sortMode = BullseyeSearch.SortMode.Angle;
             self.enemyFinder.teamMaskFilter = TeamMask.allButNeutral;
-            if ((bool)self.teamComponent)
+            if (self.teamComponent)
             {
                 self.enemyFinder.teamMaskFilter.RemoveTeam(self.teamComponent.teamIndex);
             }
@@ -165,7 +165,7 @@ namespace StormboundFalseSon.Changes
                     force = self.force,
                     damageType = combo,
                     muzzleName = targetMuzzle,
-                    hitEffectPrefab = (GameObject)self.hitEffectPrefab,
+                    hitEffectPrefab = self.hitEffectPrefab,
                     procCoefficient = 1f,
                     HitEffectNormal = false,
                     radius = 0.6f,
@@ -179,9 +179,9 @@ namespace StormboundFalseSon.Changes
                 if (laserTargetInfo.laserActive)
                 {
                     attack.AddModdedDamageType(Modules.DamageTypes.stormboundLaser);
-                    if ((bool)self.effectPrefab)
+                    if (self.effectPrefab)
                     {
-                        EffectManager.SimpleMuzzleFlash((GameObject)self.effectPrefab, self.gameObject, targetMuzzle, transmit: false);
+                        EffectManager.SimpleMuzzleFlash(self.effectPrefab, self.gameObject, targetMuzzle, transmit: false);
                     }
                 }
                 else
