@@ -81,7 +81,7 @@ namespace StormboundFalseSon.Changes
 
             // The sprite is loaded from the add-on's own bundle, so the bundle has to be loaded
             // before Init runs.
-            thunderUnlockDef = Unlockables.CreateAndAddUnlockbleDef("Artifacts.ArtifactOfThunder", "BRALERIA_THUNDERARTIFACT_ACHIEVEMENT",
+            thunderUnlockDef = Unlockables.CreateAndAddUnlockableDef("Artifacts.ArtifactOfThunder", "BRALERIA_THUNDERARTIFACT_ACHIEVEMENT",
                 Assets.mainBundle.LoadAsset<Sprite>("Assets/texArtifactOfThunderEnabled.png"));
         }
         /// <summary>

@@ -17,7 +17,7 @@ namespace StormboundFalseSon.Modules
         /// Each def made here is hidden, sorts with score 200 and is appended to unlockableDefs.
         /// Two calls with one identifier add two entries.
         /// </summary>
-        internal static UnlockableDef CreateAndAddUnlockbleDef(string identifier, string nameToken, Sprite achievementIcon)
+        internal static UnlockableDef CreateAndAddUnlockableDef(string identifier, string nameToken, Sprite achievementIcon)
         {
             var unlockableDef = ScriptableObject.CreateInstance<UnlockableDef>();
             unlockableDef.cachedName = identifier;
